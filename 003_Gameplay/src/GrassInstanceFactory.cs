@@ -1,0 +1,14 @@
+using Dalvetra.FarmFrenzy2.Gameplay;
+using Dalvetra.FarmFrenzy2.Gameplay.Level;
+using CYVEREX.Framework.Hierarchy;
+
+// ReSharper disable CheckNamespace
+// ==================================================
+internal sealed class GrassInstanceFactory : ModelInstanceFactory<TemplatedGameObject, Grass, GrassTemplate>
+{
+  private static void ReturnToPool(GrassTemplate template, Grass instance)
+  {
+    // Returning grass hands the instance back to the template through SetGrass.
+    template.SetGrass(instance);
+  }
+}

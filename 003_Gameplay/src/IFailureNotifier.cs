@@ -1,0 +1,9 @@
+using System;
+
+/// <summary>
+/// Raised when the implementer detects a failure.
+/// </summary>
+internal interface IFailureNotifier
+{
+  event EventHandler Fail;
+}

@@ -1,0 +1,33 @@
+#region Using Directives
+using CSLib.Net.Annotations;
+
+using CYVEREX.Framework.Bindings;
+#endregion
+
+namespace CYVEREX.Framework.Commands
+{
+  /// <summary>
+  /// Holds one routed command; derived types must take off their handlers in RemoveHandlers.
+  /// </summary>
+  public abstract class CommandBinding : DependencyObject
+  {
+    private RoutedCommandBase routedCommand;
+
+    [NotNull]
+    public RoutedCommandBase CommandBase
+    {
+      get { return routedCommand; }
+    }
+
+    /// <summary>
+    /// Private, so only this class can set the command; until then CommandBase returns null despite
+    /// the NotNull mark.
+    /// </summary>
+    private void SetCommandBase(RoutedCommandBase value)
+    {
+      routedCommand = value;
+    }
+
+    public abstract void RemoveHandlers();
+  }
+}
