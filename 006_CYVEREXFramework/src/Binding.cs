@@ -49,6 +49,11 @@ internal sealed class CachedFactory : DelegateFactory
 
     #endregion
 
+    public CachedFactory([NotNull] Delegate initializer)
+        : base(initializer)
+    {
+    }
+
     public object GetCachedValue()
     {
         return _value;

@@ -7,6 +7,9 @@ namespace CYVEREX.Framework
 	{
 		Self,
 		SelfAndChildren,
-		SelfAndDescendants
+		SelfAndDescendants,
+		Single = Self,
+		Down = SelfAndDescendants,
+		Parents
 	}
 }

@@ -17,6 +17,6 @@ namespace CYVEREX.Framework
 		/// <summary>
 		/// Being internal abstract, this member lets only this assembly derive from RegistryItem.
 		/// </summary>
-		internal abstract void AssignOwnerType(Type value);
+		internal abstract void SetOwnerType(Type value);
 	}
 }

@@ -4,6 +4,7 @@ namespace CYVEREX.Framework.Serialization
     using System.Diagnostics.CodeAnalysis;
     using System.IO;
     using CSLib.Net.Annotations;
+    using NotNullAttribute = CSLib.Net.Annotations.NotNullAttribute;
 
     /// <summary>
     /// Provides serialization for a <see cref="Guid"/>.

@@ -8,7 +8,6 @@ namespace CYVEREX.Framework.Bindings
 	using System.Xml.Serialization;
 	using CSLib.Net.Annotations;
 	using CSLib.Net.Diagnostics;
-	using CYVEREX.Framework.Reflection;
 	using CYVEREX.Framework.Serialization;
 
 

@@ -4,6 +4,7 @@ namespace CYVEREX.Framework.Bindings
 	using System.Diagnostics.CodeAnalysis;
 	using CSLib.Net.Annotations;
 	using CSLib.Net.Diagnostics;
+	using NotNullAttribute = CSLib.Net.Annotations.NotNullAttribute;
 
 
 

@@ -5,7 +5,6 @@ namespace CYVEREX.Framework.Bindings
 	using System.Globalization;
 	using CSLib.Net.Annotations;
 	using CSLib.Net.Diagnostics;
-	using CYVEREX.Framework.Reflection;
 	using DependencyPropertiesDictionary = System.Collections.Generic.Dictionary<string, DependencyProperty>;
 
 

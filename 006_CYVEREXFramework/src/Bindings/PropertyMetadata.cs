@@ -39,6 +39,21 @@ namespace CYVEREX.Framework.Bindings
         /// <param name="equalityComparer">
         /// The delegate used to compare two values of <typeparamref name="TValue"/>.
         /// </param>
+        public PropertyMetadata()
+            : this(null, null)
+        {
+        }
+
+        public PropertyMetadata([CanBeNull] Func<TValue> defaultValue)
+            : this(defaultValue, null)
+        {
+        }
+
+        public PropertyMetadata([CanBeNull] Func<TValue, TValue, bool> equalityComparer)
+            : this(null, equalityComparer)
+        {
+        }
+
         public PropertyMetadata([CanBeNull] Func<TValue> defaultValue, [CanBeNull] Func<TValue, TValue, bool> equalityComparer)
         {
             // The getter is never null after construction, so callers can invoke DefaultValue

@@ -249,7 +249,7 @@ namespace CYVEREX.Framework.BoundingVolumes
     [NotNull]
     private static ContainmentType ContainsFrustum([NotNull] BoundingVolume a, BoundingVolume b)
     {
-      return ((Ray) a).XnaRay.Intersects(((Frustum) b).XnaBoundingFrustum) < ((Ray) a).Length
+      return ((Frustum) b).XnaBoundingFrustum.Intersects(((Ray) a).XnaRay) < ((Ray) a).Length
                ? ContainmentType.Intersects
                : ContainmentType.Disjoint;
     }
@@ -336,7 +336,7 @@ namespace CYVEREX.Framework.BoundingVolumes
     {
       var ray = (Ray) a;
 
-      float? intersection = ray.XnaRay.Intersects(((Frustum) b).XnaBoundingFrustum);
+      float? intersection = ((Frustum) b).XnaBoundingFrustum.Intersects(ray.XnaRay);
       float length = ray.Length;
       return intersection < length && intersection != null;
     }

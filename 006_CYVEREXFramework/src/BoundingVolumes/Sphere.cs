@@ -379,7 +379,7 @@ namespace CYVEREX.Framework.BoundingVolumes
     [NotNull]
     private static bool IntersectsFrustum(BoundingVolume a, [NotNull] BoundingVolume b)
     {
-      return ((Sphere) a).GetBoundingSphere().Intersects(((Frustum) b).XnaBoundingFrustum);
+      return ((Frustum) b).XnaBoundingFrustum.Intersects(((Sphere) a).GetBoundingSphere());
     }
 
     /// <summary>

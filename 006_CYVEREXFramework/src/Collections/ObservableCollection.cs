@@ -41,6 +41,14 @@ namespace CYVEREX.Framework.Collections
         private EventHandler<NotifyCollectionChangedEventArgs<T>> collectionChanged;
 
         /// <summary>
+        ///     返回新的空實例。
+        /// </summary>
+        public ObservableCollection()
+            : this(null)
+        {
+        }
+
+        /// <summary>
         ///     返回新實例。
         /// </summary>
         /// <param name="list">已知清單。</param>

@@ -50,16 +50,16 @@ namespace CYVEREX.Framework.Commands
                 previewArgs = new PreviewExecutedEventArgs<TParameter>(command);
             }
 
-            // Only waterfall commands get a route function; for direct and bubble commands
-            // routeFunc stays null and must not be invoked.
-            if (command.RoutingStrategy != CommandRoutingStrategy.Waterfall)
+            // Only commands routed down the tree (waterfall, broadcast, tunnel) get a route
+            // function; for direct and bubble commands routeFunc stays null and must not be invoked.
+            if (command.RoutingStrategy != CommandRoutingStrategy.Waterfall && command.RoutingStrategy != CommandRoutingStrategy.BroadcastDown && command.RoutingStrategy != CommandRoutingStrategy.TunnelWithoutBubble)
             {
                 return;
             }
 
             // BreakIfHandled picks tunnel routing, which stops at the first handled child;
             // otherwise bubble routing visits every child before deciding.
-            if (command.BreakIfHandled)
+            if (command.BreakIfHandled || command.RoutingStrategy == CommandRoutingStrategy.TunnelWithoutBubble)
             {
                 routeFunc = RouteTunnel;
             }

@@ -13,6 +13,11 @@ namespace CYVEREX.Framework.Commands
   {
     private RoutedCommandBase routedCommand;
 
+    protected CommandBinding([NotNull] RoutedCommandBase command)
+    {
+      SetCommandBase(command);
+    }
+
     [NotNull]
     public RoutedCommandBase CommandBase
     {
@@ -20,8 +25,7 @@ namespace CYVEREX.Framework.Commands
     }
 
     /// <summary>
-    /// Private, so only this class can set the command; until then CommandBase returns null despite
-    /// the NotNull mark.
+    /// Private, so only this class can set the command, once, from its constructor.
     /// </summary>
     private void SetCommandBase(RoutedCommandBase value)
     {

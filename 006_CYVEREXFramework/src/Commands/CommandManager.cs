@@ -84,6 +84,8 @@ namespace CYVEREX.Framework.Commands
                     handled = ExecuteCommandOnDirect(target, previewExecutedEventArgs, executedEventArgs);
                     break;
                 case CommandRoutingStrategy.Waterfall:
+                case CommandRoutingStrategy.BroadcastDown:
+                case CommandRoutingStrategy.TunnelWithoutBubble:
                     // Waterfall routing goes through the binding, which fills in its shared args
                     // itself; the args prepared above are not used for it.
                     handled = ExecuteCommandOnWaterfall(command, target, parameter);

@@ -7,6 +7,8 @@ namespace CYVEREX.Framework.Commands
 	{
 		Direct,
 		Waterfall,
-		Bubble
+		Bubble,
+		BroadcastDown,
+		TunnelWithoutBubble
 	}
 }

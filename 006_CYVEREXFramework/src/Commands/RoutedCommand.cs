@@ -13,11 +13,27 @@ namespace CYVEREX.Framework.Commands
     public sealed class RoutedCommand<TParameter> : RoutedCommandBase
     {
         /// <summary>
-        /// These args are read by CommandManager for direct and bubble routing; they stay null
-        /// unless the setters are called.
+        /// These args are read by CommandManager for direct and bubble routing; the constructor
+        /// creates them.
         /// </summary>
         private ExecutedEventArgs<TParameter> _executedEventArgs;
         private PreviewExecutedEventArgs<TParameter> _previewExecutedEventArgs;
+
+        /// <summary>
+        /// Creates a command; it is not registered here: callers add it to
+        /// <see cref="CommandManager.RegisteredCommands"/> themselves.
+        /// </summary>
+        public RoutedCommand([NotNull] string name, [NotNull] Type ownerType, CommandRoutingStrategy routingStrategy, HierarchyRange range)
+            : this(name, ownerType, routingStrategy, range, false)
+        {
+        }
+
+        public RoutedCommand([NotNull] string name, [NotNull] Type ownerType, CommandRoutingStrategy routingStrategy, HierarchyRange range, bool breakIfHandled)
+            : base(name, ownerType, routingStrategy, range, breakIfHandled)
+        {
+            SetExecutedEventArgs(new ExecutedEventArgs<TParameter>(this));
+            SetPreviewExecutedEventArgs(new PreviewExecutedEventArgs<TParameter>(this));
+        }
 
         internal ExecutedEventArgs<TParameter> GetExecutedArgs()
         {

@@ -9,6 +9,12 @@ namespace CYVEREX.Framework.Hierarchy
 		private CollectionAction m_collectionAction;
 		private GameEntity m_gameEntity;
 
+		public ChildAction(GameEntity gameEntity, CollectionAction action)
+		{
+			m_gameEntity = gameEntity;
+			m_collectionAction = action;
+		}
+
 		public CollectionAction Action
 		{
 			get { return m_collectionAction; }

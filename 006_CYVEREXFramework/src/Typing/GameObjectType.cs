@@ -18,6 +18,11 @@ namespace CYVEREX.Framework.Typing
 		/// With a base type, the final condition is an And of the base's final condition and this
 		/// one, built once here. For example, C on B on A gives And(And(A, B), C).
 		/// </summary>
+		public GameObjectType([NotNull] Condition condition)
+			: this(condition, null)
+		{
+		}
+
 		public GameObjectType([NotNull] Condition condition, [CanBeNull] GameObjectType baseType)
 		{
 			this.baseType = baseType;
