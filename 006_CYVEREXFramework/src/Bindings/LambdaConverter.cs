@@ -20,6 +20,23 @@ namespace CYVEREX.Framework.Bindings
 
 
 
+		/// <summary>
+		/// A converter made for one binding: it goes away with its last binding.
+		/// </summary>
+		public LambdaConverter([CanBeNull] Func<TInputValue, TOutputValue> convertFunction)
+			: this(convertFunction, null, null, true)
+		{
+		}
+
+
+		public LambdaConverter(
+			[CanBeNull] Func<TInputValue, TOutputValue> convertFunction,
+			[CanBeNull] Func<TOutputValue, TInputValue> convertBackFunction)
+			: this(convertFunction, convertBackFunction, null, true)
+		{
+		}
+
+
 		public LambdaConverter(
 			[CanBeNull] Func<TInputValue, TOutputValue> convertFunction,
 			[CanBeNull] Func<TOutputValue, TInputValue> convertBackFunction,

@@ -18,6 +18,11 @@ namespace CYVEREX.Framework.Templates
         private bool _needsUpdate;
         private bool _playedOnStateChangesOnly;
 
+        public LambdaPlayback([NotNull] Action playAction)
+            : this(playAction, null, null)
+        {
+        }
+
         public LambdaPlayback(
             [NotNull] Action playAction, [CanBeNull] Action stopAction, [CanBeNull] Action<GameTime> updateAction)
         {

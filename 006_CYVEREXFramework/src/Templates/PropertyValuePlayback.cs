@@ -40,6 +40,17 @@ namespace CYVEREX.Framework.Templates
             _propertyValue = _dependencyObject.GetDependencyPropertyValue<TPropertyValue>(_property);
         }
 
+        /// <summary>
+        /// Sets the value on Play and keeps it when stopped.
+        /// </summary>
+        public PropertyValuePlayback(
+            [NotNull] DependencyObject dependencyObject,
+            [NotNull] DependencyProperty<TPropertyValue> property,
+            TPropertyValue value)
+            : this(dependencyObject, property, value, value)
+        {
+        }
+
         public PropertyValuePlayback(
             [NotNull] DependencyObject dependencyObject,
             [NotNull] DependencyProperty<TPropertyValue> property,
