@@ -7,6 +7,14 @@ using CYVEREX.Framework;
 internal sealed class SoundInstanceFactory : InstanceFactory<SoundInstance>
 {
     /// <summary>
+    /// Gets a released sound instance again, or a new one when none is left.
+    /// </summary>
+    public SoundInstance GetSoundInstance()
+    {
+        return GetInstance(() => new SoundInstance());
+    }
+
+    /// <summary>
     /// Occurs when an instance was released.
     /// </summary>
     protected override void OnInstanceReleased(SoundInstance instance)

@@ -9,6 +9,17 @@ namespace CYVEREX.Framework.Audio
     public sealed class Sound : Asset<Microsoft.Xna.Framework.Audio.SoundEffect>
     {
         /// <summary>
+        /// Initializes a new instance of the Sound class.
+        /// </summary>
+        /// <param name="resource">Required. The sound effect resource.</param>
+        /// <param name="fileName">The asset's file name.</param>
+        /// <param name="contentManager">The content manager that loaded the resource.</param>
+        public Sound([NotNull] Microsoft.Xna.Framework.Audio.SoundEffect resource, [CanBeNull] string fileName, [CanBeNull] IContentManager contentManager)
+            : base(resource, fileName, contentManager)
+        {
+        }
+
+        /// <summary>
         /// Gets the duration of the sound.
         /// </summary>
         public TimeSpan Duration

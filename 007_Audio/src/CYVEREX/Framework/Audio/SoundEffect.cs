@@ -19,6 +19,15 @@ namespace CYVEREX.Framework.Audio
         private SoundState state;
 
         /// <summary>
+        /// Initializes a new instance of the SoundEffect class.
+        /// </summary>
+        /// <param name="sound">Required. The sound resource to play.</param>
+        public SoundEffect([NotNull] Sound sound)
+        {
+            SetSound(sound);
+        }
+
+        /// <summary>
         /// Gets or sets the name of the sound effect category.
         /// </summary>
         public string Category

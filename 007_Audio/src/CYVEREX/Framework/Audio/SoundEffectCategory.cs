@@ -21,6 +21,16 @@ namespace CYVEREX.Framework.Audio
         public event EventHandler VolumeChanged;
 
         /// <summary>
+        /// Initializes a new instance of the <see cref="SoundEffectCategory"/> class at full volume.
+        /// </summary>
+        /// <param name="name">Category name</param>
+        public SoundEffectCategory([NotNull] string name)
+        {
+            this.Name = name;
+            this.volume = 1f;
+        }
+
+        /// <summary>
         /// Gets the name of the sound effect category.
         /// </summary>
         public string Name { get; private set; }

@@ -82,6 +82,18 @@ namespace CYVEREX.Framework.Audio
             this.NeedsUpdate = getDelayFunction != null;
         }
 
+        /// <summary>
+        /// Initializes a new instance of the <see cref="SoundPlayback"/> class that plays the sound
+        /// while its state lasts, again after each delay if one is given.
+        /// </summary>
+        /// <param name="emitter">Sound emitter that should play the sound</param>
+        /// <param name="soundEffect">Sound effect to playback</param>
+        /// <param name="delay">Function returning delay time</param>
+        public SoundPlayback([NotNull] SoundEmitter emitter, [NotNull] SoundEffect soundEffect, [CanBeNull] Func<TimeSpan> delay = null)
+            : this(emitter, soundEffect, SoundPlaybackMode.Playback, delay)
+        {
+        }
+
         #region == IPlayback member ==
 
         /// <summary>
