@@ -82,7 +82,7 @@ internal sealed class MaterialFactory : AssetFactory
         ConstructorInfo constructor = GetMaterialConstructor(parameters.MaterialTypeName);
 
         // Argument order must match the parameter types array in GetMaterialConstructor.
-        return constructor.Invoke(new object[] { _contentManager, name, parameters });
+        return constructor.Invoke(new object[] { _contentManager, parameters, _graphicsDeviceService });
     }
 
     #endregion
@@ -100,7 +100,7 @@ internal sealed class MaterialFactory : AssetFactory
         // Type.GetType searches only the calling assembly and mscorlib unless the name is
         // assembly-qualified.
         Type type = Type.GetType(typeName);
-        Type[] parameterTypes = new[] { typeof(IContentManager), typeof(string), typeof(MaterialParameters) };
+        Type[] parameterTypes = new[] { typeof(IContentManager), typeof(MaterialParameters), typeof(IGraphicsDeviceService) };
         // GetConstructor matches public instance constructors only, with exactly these three
         // parameter types in this order.
         ConstructorInfo constructor = type.GetConstructor(parameterTypes);

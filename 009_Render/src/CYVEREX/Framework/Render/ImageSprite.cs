@@ -319,7 +319,7 @@ namespace CYVEREX.Framework.Render
                 }
             }
 
-            DrawCore(spriteBatch, new SpriteQuad(bounds, origin, scale, Position));
+            DrawCore(spriteBatch, new SpriteQuad(bounds, Position, origin, scale));
         }
 
         /// <summary>
@@ -366,7 +366,7 @@ namespace CYVEREX.Framework.Render
                     Vector2 layerScale = new Vector2(xScale, yScale);
                     Vector2 layerPosition = position + new Vector2(xAccumulated, yAccumulated);
 
-                    _layers[i][j] = new SpriteQuad(layerRect, origin, layerScale, layerPosition);
+                    _layers[i][j] = new SpriteQuad(layerRect, layerPosition, origin, layerScale);
                     // Each row is placed after the scaled heights of the rows above it, and each
                     // column after the scaled widths to its left.
                     yAccumulated += layerHeight * scales[j].Y;

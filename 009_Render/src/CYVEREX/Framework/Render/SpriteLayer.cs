@@ -39,6 +39,17 @@ namespace CYVEREX.Framework.Render
       }
 
       /// <summary>
+      /// Uses the sprite batch's default sampler, depth-stencil and rasterizer states.
+      /// </summary>
+      public SpriteLayer(
+         [NotNull] object id,
+         SpriteSortMode sortMode,
+         [NotNull] BlendState blendState)
+         : this(id, sortMode, blendState, SamplerState.LinearClamp, DepthStencilState.None, RasterizerState.CullCounterClockwise)
+      {
+      }
+
+      /// <summary>
       /// The finalizer passes false, and Dispose(false) returns at once, so a layer that is never
       /// disposed keeps its reference on the shared settings.
       /// </summary>

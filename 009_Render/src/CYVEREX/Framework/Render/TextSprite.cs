@@ -7,6 +7,7 @@ using Microsoft.Xna.Framework.Graphics;
 using CYVEREX.Framework.Bindings;
 using CYVEREX.Framework.Collections;
 using CYVEREX.Framework.Render.Assets;
+using SpriteFont = CYVEREX.Framework.Render.Assets.SpriteFont;
 
 namespace CYVEREX.Framework.Render
 {

@@ -13,6 +13,14 @@ namespace CYVEREX.Framework.Render.Assets
 		private Effect effect;
 
 		#endregion
+		#region Constructors (protected)
+
+		protected Material([NotNull] MaterialParameters parameters, [CanBeNull] string fileName, [CanBeNull] IContentManager contentManager)
+			: base(parameters, fileName, contentManager)
+		{
+		}
+
+		#endregion
 		#region Properties (protected)
 
 		[NotNull]

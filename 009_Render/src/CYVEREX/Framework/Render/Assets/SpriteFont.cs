@@ -12,6 +12,11 @@ namespace CYVEREX.Framework.Render.Assets
     /// </summary>
     public class SpriteFont : Asset<Microsoft.Xna.Framework.Graphics.SpriteFont>
     {
+        internal SpriteFont([NotNull] Microsoft.Xna.Framework.Graphics.SpriteFont font, [CanBeNull] string fileName, [CanBeNull] IContentManager contentManager)
+            : base(font, fileName, contentManager)
+        {
+        }
+
         /// <summary>
         /// Gets the collection of characters in this <see cref="SpriteFont"/>.
         /// </summary>

@@ -130,6 +130,7 @@ namespace CYVEREX.Framework.Render.Assets
                 Name = "__auto_sprite_state__",
                 NumberOfRows = 1,
                 NumberOfFramesPerRow = 1,
+                SourceRectangle = texture.Rectangle,
                 StartFrame = 0
             };
 

@@ -1,5 +1,7 @@
+using CSLib.Net.Annotations;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using CYVEREX.Framework.Content;
 
 namespace CYVEREX.Framework.Render.Assets
 {
@@ -8,6 +10,11 @@ namespace CYVEREX.Framework.Render.Assets
     /// </summary>
     public sealed class Texture : CYVEREX.Framework.Content.Asset<Texture2D>
     {
+        internal Texture([NotNull] Texture2D texture, [CanBeNull] string fileName, [CanBeNull] IContentManager contentManager)
+            : base(texture, fileName, contentManager)
+        {
+        }
+
         public SurfaceFormat Format => Resource.Format;
 
         public int Height => GetTexture2D().Height;
