@@ -12,7 +12,6 @@ using Assert = Xunit.Assert;
 
 namespace Tests.Content
 {
-    [Collection("GraphicsDevice")]
     public class ContentBuilderTests
     {
         [Fact]
@@ -25,9 +24,9 @@ namespace Tests.Content
             File.WriteAllText(list, "texture Buttons\\white 4x2\n");
             Builder.Build(list, output, TextWriter.Null);
 
-            using (var game = new GraphicsGame())
-            using (var content = new ContentManager(game.Services, "BuiltContent/" + Builder.ContentFolder))
+            Tests.Render.RenderHost.Run(host =>
             {
+                using var content = new ContentManager(host.Game.Services, "BuiltContent/" + Builder.ContentFolder);
                 var texture = content.Load<Texture2D>(@"Buttons\white");
                 Assert.Equal(new Point(4, 2), new Point(texture.Width, texture.Height));
 
@@ -40,7 +39,7 @@ namespace Tests.Content
                 MediaPlayer.Play(song);
                 MediaPlayer.Stop();
                 Assert.True(song.Duration > TimeSpan.Zero);
-            }
+            });
         }
 
         [Fact]
@@ -71,15 +70,6 @@ namespace Tests.Content
             var folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Directory.CreateDirectory(folder);
             return folder;
-        }
-
-        /// <summary>A game whose only part is a graphics device, for loading textures and fonts.</summary>
-        private sealed class GraphicsGame : Game
-        {
-            public GraphicsGame()
-            {
-                ((IGraphicsDeviceManager)new GraphicsDeviceManager(this)).CreateDevice();
-            }
         }
     }
 }
