@@ -600,7 +600,7 @@ namespace Dalvetra.FarmFrenzy2
 
             // Add gamepad bindings.
 
-            var backKeyGesture = new GamepadKeyGesture(Buttons.Back, KeyGestureType.Press);
+            var backKeyGesture = new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyPress);
             configuration.AddMapping(backKeyGesture, UICommands.InputCommand, () => backKeyGesture);
 
             // Add touch panel input device. 
@@ -613,9 +613,9 @@ namespace Dalvetra.FarmFrenzy2
             var tapGestureToSkipLogo = new TouchGesture(GestureType.Tap);
             _loadingScreenSkipLogoGestureMonitor = _touchPanelDevice.GetGestureMonitor(tapGestureToSkipLogo);
             // Both drag directions map to the same UI input command as taps and the back button.
-            var swipeToRightGesture = new TouchDragGesture(AxisGestureType.DragLeft, 50);
+            var swipeToRightGesture = new TouchDragGesture(AxisGestureType.MoveLeft, 50);
             configuration.AddMapping(swipeToRightGesture, UICommands.InputCommand, () => swipeToRightGesture);
-            var swipeToLeftGesture = new TouchDragGesture(AxisGestureType.DragRight, 50);
+            var swipeToLeftGesture = new TouchDragGesture(AxisGestureType.MoveRight, 50);
             configuration.AddMapping(swipeToLeftGesture, UICommands.InputCommand, () => swipeToLeftGesture);
 
             _inputComponent.InputManager.AddInputConfiguration(PlayerIndex.One, PlayerIndex.One, configuration);

@@ -60,7 +60,7 @@ internal sealed partial class AchievementDialog : GameObjectTemplate<Dialog>
 		background.Click += (sender, e) => OnBackgroundClick(target);
 		// The Back button raises the same click as a tap, so both paths dismiss through
 		// OnBackgroundClick.
-		background.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.Pressed));
+		background.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyPress));
 		background.VerticalAlignment = Alignment.Center;
 		background.HorizontalAlignment = Alignment.Center;
 		target.Children.Add(background);

@@ -356,7 +356,7 @@ internal sealed class DepotDialog : GameObjectTemplate<Dialog>
         // The gamepad Back gesture is registered twice on the Cancel button, so whether pressing
         // Back starts a new order once or twice depends on how the gesture list handles
         // duplicates.
-        applyButton.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.Pressed));
+        applyButton.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyPress));
 
         // The handler named applyButton carries the Cancel label, yet it calls NewOrder before
         // closing the dialog. The OK button only closes it.
@@ -365,7 +365,7 @@ internal sealed class DepotDialog : GameObjectTemplate<Dialog>
             vw.NewOrder();
             parent.Close();
         };
-        applyButton.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.Pressed));
+        applyButton.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyPress));
 
         var realConverter = new ValueToStringConverter<int>((builder, value) => builder.Append(value));
         var ordersLabelTemplate = new LabelTemplate { Skin = new FontSkin(GlobalResources.Depot_TextFont2) };

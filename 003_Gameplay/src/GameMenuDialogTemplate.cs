@@ -91,7 +91,7 @@ internal sealed partial class GameMenuDialogTemplate : GameObjectTemplate<Dialog
 
 		// The hardware Back button acts as Continue, so pressing Back closes the menu instead of
 		// leaving the game.
-		continueButton.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.Press));
+		continueButton.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyPress));
 
 		continueButton.Click += handlers.OnContinueClicked;
 

@@ -363,7 +363,7 @@ internal sealed class AirplaneDepotDialogTemplate : GameObjectTemplate<Dialog>
         okButton.Click += (s, e) => this.GetAirplaneModel().Airplane.Active = true;
 
         // The phone's hardware Back button has the same effect as tapping Cancel.
-        cancelButton.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.Press));
+        cancelButton.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyPress));
         cancelButton.Click += (t, e) => target.Close();
     }
 

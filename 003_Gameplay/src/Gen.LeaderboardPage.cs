@@ -201,7 +201,7 @@ __c3_result.SetBinding(Control.EnabledProperty, __scope.Leaderboard, Leaderboard
 __c3_result.SetBinding(Control.VisibilityProperty, __c3_result, Control.EnabledProperty);
 // A downward drag anywhere the gesture is caught acts as a click on Next; a disabled button is
 // expected not to fire, so paging stops at the last page.
-__c3_result.InputGestures.Add(new TouchDragGesture(AxisGestureType.Down));
+__c3_result.InputGestures.Add(new TouchDragGesture(AxisGestureType.MoveDown));
 LabelTemplate __c4_template = new LabelTemplate();
 __c4_template.Skin = new FontSkin(LocalizationHelper.Localize("Default_bold"));
 Label __c4_result = __c4_template.Build<Label>(injector);
@@ -229,7 +229,7 @@ __c3_result.VerticalAlignment = Alignment.Stretch;
 // click.
 __c3_result.SetBinding(Control.EnabledProperty, __scope.Leaderboard, LeaderboardService.CanPageUpProperty);
 __c3_result.SetBinding(Control.VisibilityProperty, __c3_result, Control.EnabledProperty);
-__c3_result.InputGestures.Add(new TouchDragGesture(AxisGestureType.Up));
+__c3_result.InputGestures.Add(new TouchDragGesture(AxisGestureType.MoveUp));
 LabelTemplate __c4_template = new LabelTemplate();
 __c4_template.Skin = new FontSkin(LocalizationHelper.Localize("Default_bold"));
 Label __c4_result = __c4_template.Build<Label>(injector);
@@ -405,7 +405,7 @@ __c4.Name = "HelpBack";
 // carry the Back gesture, which fires on release and runs the root scope handler.
 __c4.Position = new Vector2(-100, -100);
 Button __result = __c4;
-__result.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.Released));
+__result.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyUp));
 __result.Click += new System.EventHandler(__scope.OnClick);
 ((GameObject)__scope.OwnerDialog).Children.Add(__result);
 __results.Add(__result);

@@ -374,7 +374,7 @@ sealed class HelpDialogTemplate : GameObjectTemplate<Dialog>
 		// An invisible button placed off screen at (-100, -100), used only to receive the Back key
 		// gesture.
 		var button = new CYVEREX.Framework.UI.Controls.Button() { Name = StringTable.GetString(-144773070), Position = new Vector2(-100, -100) };
-		button.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.Down));
+		button.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyDown));
 
 		button.Click += delegate
 		{
@@ -410,7 +410,7 @@ sealed class HelpDialogTemplate : GameObjectTemplate<Dialog>
 		
 		// A drag toward the right acts as a click on the previous button, so swiping goes back a
 		// page; it is bound to this button so it obeys the same enabled rule.
-		previousButton.InputGestures.Add(new TouchDragGesture(AxisGestureType.Right));
+		previousButton.InputGestures.Add(new TouchDragGesture(AxisGestureType.MoveRight));
 
 		var prevTitle = new LabelTemplate()
 		{
@@ -447,7 +447,7 @@ sealed class HelpDialogTemplate : GameObjectTemplate<Dialog>
 		nextButton.SetBinding(Control.VisibilityProperty, nextButton, Control.EnabledProperty);
 		
 		// A drag toward the left acts as a click on the next button, moving forward a page.
-		nextButton.InputGestures.Add(new TouchDragGesture(AxisGestureType.Left));
+		nextButton.InputGestures.Add(new TouchDragGesture(AxisGestureType.MoveLeft));
 
 		var title = new LabelTemplate()
 		{

@@ -164,7 +164,7 @@ internal sealed class LevelGoalsDialog : GameObjectTemplate<Dialog>
         background.LayerId = SpriteLayerId.Dialog;
         background.Click += (sender, args) => dialog.Close();
         // The phone Back button triggers the same Click, so it closes the dialog as well.
-        background.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.Pressed));
+        background.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyPress));
         dialog.Children.Add(background);
         children.Add(background);
 

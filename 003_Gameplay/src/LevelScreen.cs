@@ -313,7 +313,7 @@ internal sealed class GameHudTemplate : GameObjectTemplate<Control>
 		menuLabel.Name = StringTable.GetString(-144776854);
 		menuLabel.Text.Append(GlobalResources.Menu);
 		// Lets the hardware Back button trigger the same click as a tap.
-		menuButton.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.Pressed));
+		menuButton.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyPress));
 		menuButton.Click += (_1, _2) => dialog.LockedVisibility = true;
 		disposables.Add(menuButton);
 		disposables.Add(menuLabel);

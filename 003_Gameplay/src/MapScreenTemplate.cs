@@ -361,7 +361,7 @@ internal sealed partial class MapScreenTemplate : GameObjectTemplate<Control>
         menuButton.HorizontalAlignment = Alignment.Near;
         menuButton.VerticalAlignment = Alignment.Near;
         // The hardware Back button triggers the menu button.
-        menuButton.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.Pressed));
+        menuButton.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyPress));
 
         LabelTemplate labelTemplate = new LabelTemplate();
         labelTemplate.Skin = new FontSkin(LocalizationHelper.Localize(StringTable.GetString(-144776144)));

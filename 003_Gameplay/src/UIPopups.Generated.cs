@@ -70,7 +70,7 @@ internal sealed partial class OptionsDialogTemplate : GameObjectTemplate<Dialog>
         __button__.HorizontalAlignment = Alignment.Center;
         __button__.VerticalAlignment = Alignment.Center;
         // Press rather than release: the dialog starts destroying as soon as Back goes down.
-        __button__.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.Press));
+        __button__.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyPress));
 
         var textLabel =
             new LabelTemplate

@@ -56,6 +56,23 @@ namespace CYVEREX.Framework.Input
         public override Boolean IsConnected => this.m_IsConnected;
 
         /// <summary>
+        /// Creates and returns a gesture monitor for specified gesture.
+        /// </summary>
+        /// <param name="gesture"> The gesture for which gesture monitor should be created. </param>
+        /// <exception cref="NotSupportedException"/>
+        [NotNull]
+        protected override InputGestureMonitor CreateGestureMonitor<TInputGesture>(TInputGesture gesture)
+        {
+            // Only key gestures over Keys are accepted, read from the chatpad's keyboard state.
+            if (gesture is KeyGesture<Keys> keyGesture)
+            {
+                return new KeyGestureMonitor<Keys>(keyGesture, m_KeyboardKeysState);
+            }
+
+            throw new NotSupportedException("Input_UnsupportedGesture");
+        }
+
+        /// <summary>
         /// Updates the input device state.
         /// </summary>
         protected override void UpdateState()

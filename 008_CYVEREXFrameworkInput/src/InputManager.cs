@@ -15,9 +15,9 @@ using CYVEREX.Framework.Input;
 internal sealed class InputManager : IInputManager
 {
     private readonly Dictionary<PlayerIndex, PlayerInputSlot> channels = new Dictionary<PlayerIndex, PlayerInputSlot>();
-    /// <remarks>
-    /// This field is unused.
-    /// </remarks>
+    /// <summary>
+    /// Every added device once, so each is updated once per frame even when it serves every slot.
+    /// </summary>
     private readonly List<InputDevice> devices = new List<InputDevice>();
 
     public InputManager()
@@ -28,6 +28,51 @@ internal sealed class InputManager : IInputManager
         channels.Add(PlayerIndex.Two, new PlayerInputSlot(PlayerIndex.Two));
         channels.Add(PlayerIndex.Three, new PlayerInputSlot(PlayerIndex.Three));
         channels.Add(PlayerIndex.Four, new PlayerInputSlot(PlayerIndex.Four));
+    }
+
+    public void AddDevice([NotNull] InputDevice inputDevice)
+    {
+        Validate.ArgumentNotNull(inputDevice, nameof(inputDevice));
+
+        devices.Add(inputDevice);
+
+        // A device without a player index, such as the keyboard, serves every player.
+        if (inputDevice.PlayerIndex.HasValue)
+        {
+            channels[inputDevice.PlayerIndex.Value].AddDevice(inputDevice);
+            return;
+        }
+
+        foreach (var channel in channels.Values)
+        {
+            channel.AddDevice(inputDevice);
+        }
+    }
+
+    public void RemoveDevice([NotNull] InputDevice inputDevice)
+    {
+        Validate.ArgumentNotNull(inputDevice, nameof(inputDevice));
+
+        devices.Remove(inputDevice);
+
+        foreach (var channel in channels.Values)
+        {
+            channel.RemoveDevice(inputDevice);
+        }
+    }
+
+    public void Update([NotNull] GameTime gameTime)
+    {
+        // Every device reads its state before any slot updates the gesture monitors over it.
+        foreach (var device in devices)
+        {
+            device.Update(gameTime);
+        }
+
+        foreach (var channel in channels.Values)
+        {
+            channel.Update(gameTime);
+        }
     }
 
     #region Implementation of IInputManager

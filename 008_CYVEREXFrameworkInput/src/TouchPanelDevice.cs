@@ -27,6 +27,21 @@ namespace CYVEREX.Framework.Input
 
         #endregion
 
+        #region Constructors
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="TouchPanelDevice"/> class.
+        /// </summary>
+        /// <param name="playerIndex">The player index</param>
+        public TouchPanelDevice(PlayerIndex playerIndex)
+            : base("TouchPanel", playerIndex)
+        {
+            // Touch location and drag gestures find the state of the first touch under this id.
+            this.AddAxisState(InputAxis.TouchLocation, new States.TouchLocationState(this, 0));
+        }
+
+        #endregion
+
         #region Public Properties
 
         /// <summary>
@@ -112,7 +127,7 @@ namespace CYVEREX.Framework.Input
                 var axisState = this.AxisStates[touchLocationGesture.AxisId];
                 return new TouchLocationGestureMonitor(
                     touchLocationGesture,
-                    (TouchLocationState)axisState);
+                    (States.TouchLocationState)axisState);
             }
 
             var touchGesture = gesture as TouchGesture;
@@ -125,7 +140,7 @@ namespace CYVEREX.Framework.Input
             if (dragGesture != null)
             {
                 var axisState = this.AxisStates[dragGesture.AxisId];
-                return new TouchDragGestureMonitor(dragGesture, (TouchLocationState)axisState);
+                return new TouchDragGestureMonitor(dragGesture, (States.TouchLocationState)axisState);
             }
 
             // Gesture types not matched above cannot be monitored by this device.

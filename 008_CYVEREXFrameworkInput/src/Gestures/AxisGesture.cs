@@ -13,6 +13,19 @@ namespace CYVEREX.Framework.Input.Gestures
         private AxisGestureType m_GestureType;
 
         /// <summary>
+        /// Initializes a new instance of the <see cref="AxisGesture"/> class.
+        /// </summary>
+        /// <param name="deviceType"> The type of the device the axis belongs to. </param>
+        /// <param name="axisId"> The id under which the device registers the axis state. </param>
+        /// <param name="gestureType"> The axis gesture type. </param>
+        protected AxisGesture([NotNull] Type deviceType, [NotNull] object axisId, AxisGestureType gestureType)
+            : base(deviceType)
+        {
+            SetAxisId(axisId);
+            SetGestureType(gestureType);
+        }
+
+        /// <summary>
         /// Gets the axis identifier.
         /// </summary>
         public object AxisId => this.m_AxisId;

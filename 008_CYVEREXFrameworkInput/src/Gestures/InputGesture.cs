@@ -11,6 +11,15 @@ namespace CYVEREX.Framework.Input.Gestures
     public abstract class InputGesture
     {
         /// <summary>
+        /// Initializes a new instance of the <see cref="InputGesture"/> class.
+        /// </summary>
+        /// <param name="deviceType"> The type of the device whose monitors track the gesture. </param>
+        protected InputGesture([NotNull] Type deviceType)
+        {
+            SetDeviceType(deviceType);
+        }
+
+        /// <summary>
         /// Gets the type of the allowed device type.
         /// </summary>
         [NotNull] public Type DeviceType => this.m_DeviceType;

@@ -12,6 +12,22 @@ namespace CYVEREX.Framework.Input.Gestures
     public abstract class InputGestureMonitor
     {
         /// <summary>
+        /// Initializes a new instance whose subclass sets the gesture itself.
+        /// </summary>
+        protected InputGestureMonitor()
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="InputGestureMonitor"/> class.
+        /// </summary>
+        /// <param name="inputGesture"> The input gesture processed by the monitor. </param>
+        protected InputGestureMonitor([NotNull] InputGesture inputGesture)
+        {
+            SetInputGesture(inputGesture);
+        }
+
+        /// <summary>
         /// Gets a value indicates whether the gesture monitor state is changed by the last update call.
         /// </summary>
         /// <remarks>

@@ -11,6 +11,19 @@ namespace CYVEREX.Framework.Input.Gestures
         private TKeys m_Key;
 
         /// <summary>
+        /// Initializes a new instance of the <see cref="KeyGesture{TKeys}"/> class.
+        /// </summary>
+        /// <param name="deviceType"> The type of the device the key belongs to. </param>
+        /// <param name="key"> The key. </param>
+        /// <param name="gestureType"> The gesture type. </param>
+        protected KeyGesture([NotNull] System.Type deviceType, TKeys key, KeyGestureType gestureType)
+            : base(deviceType)
+        {
+            SetKey(key);
+            SetGestureType(gestureType);
+        }
+
+        /// <summary>
         /// Gets the gesture type.
         /// </summary>
         public KeyGestureType GestureType => this.m_GestureType;

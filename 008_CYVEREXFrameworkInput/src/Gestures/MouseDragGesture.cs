@@ -21,6 +21,18 @@ namespace CYVEREX.Framework.Input.Gestures
         private Vector2 m_PreviousCursorPosition;
 
         /// <summary>
+        /// Initializes a new instance of the <see cref="MouseDragGesture"/> class.
+        /// </summary>
+        /// <param name="mouseKey"> The mouse key held during the drag. </param>
+        /// <param name="minimumOffset"> The offset from the starting point a drag must surpass. </param>
+        public MouseDragGesture(MouseKey mouseKey, Int32 minimumOffset)
+            : base(typeof(MouseDevice))
+        {
+            SetMouseKey(mouseKey);
+            SetMinimumOffset(minimumOffset);
+        }
+
+        /// <summary>
         /// Gets the mouse delta.
         /// </summary>
         public Vector2 Delta => this.delta;

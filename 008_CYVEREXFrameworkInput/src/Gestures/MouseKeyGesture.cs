@@ -17,6 +17,16 @@ namespace CYVEREX.Framework.Input.Gestures
         private Vector2 m_CursorPosition;
 
         /// <summary>
+        /// Initializes a new instance of the <see cref="MouseKeyGesture"/> class.
+        /// </summary>
+        /// <param name="mouseKey"> The mouse key. </param>
+        /// <param name="gestureType"> The gesture type. </param>
+        public MouseKeyGesture(MouseKey mouseKey, KeyGestureType gestureType)
+            : base(typeof(MouseDevice), mouseKey, gestureType)
+        {
+        }
+
+        /// <summary>
         /// Gets the mouse cursor position the mouse key was pressed.
         /// </summary>
         public Vector2 CursorPosition

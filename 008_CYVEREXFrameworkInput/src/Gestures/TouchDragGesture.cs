@@ -17,6 +17,26 @@ namespace CYVEREX.Framework.Input.Gestures
         private TouchLocationState m_TouchLocationState;
 
         /// <summary>
+        /// Initializes a new instance of the <see cref="TouchDragGesture"/> class with no threshold.
+        /// </summary>
+        /// <param name="gestureType"> The drag direction. </param>
+        public TouchDragGesture(AxisGestureType gestureType)
+            : this(gestureType, 0)
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="TouchDragGesture"/> class.
+        /// </summary>
+        /// <param name="gestureType"> The drag direction. </param>
+        /// <param name="threshold"> The distance the touch must move in that direction. </param>
+        public TouchDragGesture(AxisGestureType gestureType, Int32 threshold)
+            : base(typeof(TouchPanelDevice), InputAxis.TouchLocation, gestureType)
+        {
+            SetThreshold(threshold);
+        }
+
+        /// <summary>
         /// Gets the threshold for drag gesture.
         /// </summary>
         [UsedImplicitly]

@@ -9,6 +9,15 @@ namespace CYVEREX.Framework.Input.Gestures
     public class TouchLocationGesture : Vector2AxisGesture
     {
         /// <summary>
+        /// Initializes a new instance of the <see cref="TouchLocationGesture"/> class that reports
+        /// every change of the tracked touch.
+        /// </summary>
+        public TouchLocationGesture()
+            : base(typeof(TouchPanelDevice), InputAxis.TouchLocation, AxisGestureType.Change)
+        {
+        }
+
+        /// <summary>
         /// Gets the touch location state.
         /// </summary>
         public TouchLocationState TouchLocationState { get; private set; }

@@ -10,6 +10,17 @@ namespace CYVEREX.Framework.Input.Gestures
     public abstract class Vector2AxisGesture : AxisGesture
     {
         /// <summary>
+        /// Initializes a new instance of the <see cref="Vector2AxisGesture"/> class.
+        /// </summary>
+        /// <param name="deviceType"> The type of the device the axis belongs to. </param>
+        /// <param name="axisId"> The id under which the device registers the axis state. </param>
+        /// <param name="gestureType"> The axis gesture type. </param>
+        protected Vector2AxisGesture([NotNull] System.Type deviceType, [NotNull] object axisId, AxisGestureType gestureType)
+            : base(deviceType, axisId, gestureType)
+        {
+        }
+
+        /// <summary>
         /// Gets or sets the change in the <see cref="Vector2"/> value.
         /// </summary>
         public Vector2 AxisDelta { get; set; }

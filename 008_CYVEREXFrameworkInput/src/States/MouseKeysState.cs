@@ -32,7 +32,7 @@ namespace CYVEREX.Framework.Input.States
         {
             // The button is read straight from the device's current state, not from a value cached
             // by an update.
-            return GetKeyState(key, this.mouseDevice.CurrentState) == KeyState.Down;
+            return GetKeyState(key, this.mouseDevice.CurrentState) == ButtonState.Pressed;
         }
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace CYVEREX.Framework.Input.States
         /// <returns>A value indicating if the key is currently up</returns>
         public override bool IsKeyUp(MouseKey key)
         {
-            return GetKeyState(key, this.mouseDevice.CurrentState) == KeyState.Up;
+            return GetKeyState(key, this.mouseDevice.CurrentState) == ButtonState.Released;
         }
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace CYVEREX.Framework.Input.States
         /// <param name="key">The key</param>
         /// <param name="state">The mousestate</param>
         /// <returns>The button state of the mouse key</returns>
-        private static KeyState GetKeyState(MouseKey key, MouseState state)
+        private static ButtonState GetKeyState(MouseKey key, MouseState state)
         {
             // Only the five listed buttons map to a device state.
             switch (key)
@@ -64,7 +64,7 @@ namespace CYVEREX.Framework.Input.States
 
                 // Any other value reports Up, so IsKeyUp is true and IsKeyDown is false for it.
                 default:
-                    return KeyState.Up;
+                    return ButtonState.Released;
             }
         }
     }

@@ -365,7 +365,7 @@ namespace CYVEREX.Framework.UI.Controls
                     if (AllowDownIfDown || State != CommonVisualState.Down)
                     {
                         // the button is pressed when hovering the mouse over it.
-                        if (mouseKeyGesture.GestureType == KeyGestureType.Activated)
+                        if (mouseKeyGesture.GestureType == KeyGestureType.KeyDown)
                         {
                             // A mouse press does not subscribe to any gesture. Cancelling a mouse
                             // drag therefore depends on the cursor gesture picked up further down
@@ -382,7 +382,7 @@ namespace CYVEREX.Framework.UI.Controls
                     }
 
                     // mouse button was released.
-                    if (State == CommonVisualState.Down && mouseKeyGesture.GestureType == KeyGestureType.Deactivated)
+                    if (State == CommonVisualState.Down && mouseKeyGesture.GestureType == KeyGestureType.KeyUp)
                     {
                         State = CommonVisualState.Normal;
                         DoClick();

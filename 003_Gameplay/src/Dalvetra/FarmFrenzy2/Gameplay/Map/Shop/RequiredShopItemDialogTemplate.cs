@@ -91,7 +91,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Map.Shop
             // Tapping anywhere on the fade, including over the dialog that sits inside it, cancels
             // the dialog; the Back button gesture below does the same.
             blackBackground.Click += (o, e) => gameObject.Cancel();
-            blackBackground.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.Click));
+            blackBackground.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyPress));
             blackBackground.VerticalAlignment = Alignment.Near;
             blackBackground.HorizontalAlignment = Alignment.Near;
 
