@@ -27,7 +27,11 @@ internal sealed partial class PlayerInputSlot
 
     public void RemoveDevice([NotNull] InputDevice inputDevice)
     {
-        devices.Remove(inputDevice);
+        // The manager asks every slot; the monitors of a slot without the device stay.
+        if (!devices.Remove(inputDevice))
+        {
+            return;
+        }
 
         foreach (var configuration in configurations.Values)
         {
@@ -89,7 +93,7 @@ internal sealed partial class PlayerInputSlot
     }
 
     /// <summary>
-    /// Updates the gesture monitors of every connected device and routes the commands of the
+    /// Updates the gesture monitors of every device and routes the commands of the
     /// executed gestures to the listeners of their configuration.
     /// </summary>
     public void Update([NotNull] GameTime gameTime)
@@ -98,11 +102,6 @@ internal sealed partial class PlayerInputSlot
 
         foreach (var device in devices)
         {
-            if (!device.IsConnected)
-            {
-                continue;
-            }
-
             foreach (var configuration in configurations)
             {
                 List<GameEntity> configurationListeners;
