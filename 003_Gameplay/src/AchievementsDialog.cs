@@ -258,7 +258,7 @@ internal sealed class AchievementsDialog : GameObjectTemplate<Dialog>
         #endregion
 
         // The phone's hardware Back button, on release, acts the same as tapping OK.
-        dialogOkButton.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyUp));
+        dialogOkButton.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyPress));
         dialogOkButton.Children.Add(dialogOkLabel);
         disposables.Add(dialogOkLabel);
         parent.Children.Add(dialogOkButton);

@@ -405,7 +405,7 @@ __c4.Name = "HelpBack";
 // carry the Back gesture, which fires on release and runs the root scope handler.
 __c4.Position = new Vector2(-100, -100);
 Button __result = __c4;
-__result.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyUp));
+__result.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyPress));
 __result.Click += new System.EventHandler(__scope.OnClick);
 ((GameObject)__scope.OwnerDialog).Children.Add(__result);
 __results.Add(__result);

@@ -374,7 +374,7 @@ sealed class HelpDialogTemplate : GameObjectTemplate<Dialog>
 		// An invisible button placed off screen at (-100, -100), used only to receive the Back key
 		// gesture.
 		var button = new CYVEREX.Framework.UI.Controls.Button() { Name = StringTable.GetString(-144773070), Position = new Vector2(-100, -100) };
-		button.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyDown));
+		button.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyPress));
 
 		button.Click += delegate
 		{

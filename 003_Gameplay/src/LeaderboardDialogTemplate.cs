@@ -52,7 +52,7 @@ internal sealed class LeaderboardDialogTemplate : GameObjectTemplate<Dialog>
         // A tap anywhere or the Back key closes the dialog; unlike the product dialog, no third
         // argument is passed to Close.
         border.Click += (sender, e) => gameObject.Close(UIEventResult.Default, ExitDialogState.Max400);
-        border.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyUp));
+        border.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyPress));
         border.VerticalAlignment = Alignment.Mid;
         border.HorizontalAlignment = Alignment.Mid;
         gameObject.Children.Add(border);

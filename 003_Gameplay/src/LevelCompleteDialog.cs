@@ -205,7 +205,7 @@ sealed partial class LevelCompleteDialog: GameObjectTemplate<Dialog>
 
 		// Any tap on the dimmed area, or the Back gesture below, closes the dialog as a victory.
 		panel.Click += (sender, args) => mainmenu.Close(LevelState.Victory);
-		panel.InputGestures.Add(new CYVEREX.Framework.Input.Gestures.GamepadKeyGesture(Microsoft.Xna.Framework.Input.Buttons.Back, CYVEREX.Framework.Input.Gestures.KeyGestureType.KeyUp));
+		panel.InputGestures.Add(new CYVEREX.Framework.Input.Gestures.GamepadKeyGesture(Microsoft.Xna.Framework.Input.Buttons.Back, CYVEREX.Framework.Input.Gestures.KeyGestureType.KeyPress));
 		
 		mainmenu.Children.Add(panel);
 		disposables.Add(panel);

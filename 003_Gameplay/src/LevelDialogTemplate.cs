@@ -109,7 +109,7 @@ internal sealed partial class LevelDialogTemplate : CYVEREX.Framework.Templates.
         noButton.VerticalAlignment = CYVEREX.Framework.UI.Alignment.Center;
         // The gamepad Back button, on release, acts as a press of No, so backing out of the dialog
         // declines it.
-        noButton.InputGestures.Add(new CYVEREX.Framework.Input.Gestures.GamepadKeyGesture(Microsoft.Xna.Framework.Input.Buttons.Back, CYVEREX.Framework.Input.Gestures.KeyGestureType.KeyUp));
+        noButton.InputGestures.Add(new CYVEREX.Framework.Input.Gestures.GamepadKeyGesture(Microsoft.Xna.Framework.Input.Buttons.Back, CYVEREX.Framework.Input.Gestures.KeyGestureType.KeyPress));
         panel.Children.Add(noButton);
         children.Add(noButton);
         noButton.Click += context.OnNoClick;

@@ -80,7 +80,7 @@ internal sealed class ProductDialogTemplate : GameObjectTemplate<Dialog>
         // Any tap on the dim layer or the Back key closes the dialog, since the board is a child
         // of this button.
         border.Click += (sender, e) => gameObject.Close(UIEventResult.Default, ExitDialogState.Max400, null);
-        border.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyUp));
+        border.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyPress));
         border.VerticalAlignment = Alignment.Mid;
         border.HorizontalAlignment = Alignment.Mid;
         gameObject.Children.Add(border);

@@ -63,7 +63,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.UI
 			overlay.LayerId = SpriteLayerId.Dialog;
 			// A tap, or Back once released, hides the dialog instead of removing it.
 			overlay.Click += (x, y) => gameObject.Visibility = false;
-			overlay.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyUp));
+			overlay.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyPress));
 			gameObject.Children.Add(overlay);
 			relatedObjects.Add(overlay);
 
