@@ -37,6 +37,30 @@ namespace CYVEREX.Framework.UI
         /// <summary>
         /// The control is stretched to fill all available space.
         /// </summary>
-        Stretch
+        Stretch,
+
+        /// <summary>Same as <see cref="Left"/>.</summary>
+        Near = Left,
+
+        /// <summary>Same as <see cref="Left"/>.</summary>
+        Min = Left,
+
+        /// <summary>Same as <see cref="Center"/>.</summary>
+        Mid = Center,
+
+        /// <summary>Same as <see cref="Center"/>.</summary>
+        Middle = Center,
+
+        /// <summary>Same as <see cref="Center"/>.</summary>
+        Centre = Center,
+
+        /// <summary>Same as <see cref="Right"/>.</summary>
+        Far = Right,
+
+        /// <summary>Same as <see cref="Right"/>.</summary>
+        End = Right,
+
+        /// <summary>Same as <see cref="Right"/>.</summary>
+        Max = Right
     }
 }

@@ -1,6 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 
-using CYVEREX.Framework.DataStructures;
 using CYVEREX.Framework.Hierarchy;
 
 namespace CYVEREX.Framework.UI

@@ -361,6 +361,16 @@ namespace CYVEREX.Framework.UI.Controls
 			set => visibilityValue.Value = value;
 		}
 
+		/// <summary>
+		///   Gets or sets <see cref="Visibility" /> under the name the game's dialogs and buttons use.
+		/// </summary>
+		public bool Visible
+		{
+			get => Visibility;
+
+			set => Visibility = value;
+		}
+
 		protected internal Control ControlParent
 		{
 			get => controlParent;

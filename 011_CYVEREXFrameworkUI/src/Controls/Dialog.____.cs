@@ -16,9 +16,55 @@ namespace CYVEREX.Framework.UI.Controls
         private Action _actionOnHide;
 
         /// <summary>
+        /// Initializes a new instance of the <see cref="Dialog"/> class. A dialog starts hidden
+        /// until it is shown.
+        /// </summary>
+        public Dialog()
+        {
+            Visibility = false;
+            SetCommandHandlers<InputGesture>(UICommands.InputCommand, HandleCommandPreview, HandleCommand);
+        }
+
+        /// <summary>
         /// Occurs when dialog is shown.
         /// </summary>
         public event EventHandler Show;
+
+        /// <summary>
+        /// Gets or sets the result the dialog was closed with; <see cref="Cancel"/> sets it to
+        /// false.
+        /// </summary>
+        [CanBeNull]
+        public bool? DialogResult { get; set; }
+
+        /// <summary>
+        /// Gets or sets a value indicating whether the dialog is shown modally: setting it to
+        /// true shows it as <see cref="ShowModal"/> does, setting it to false closes it.
+        /// </summary>
+        public bool LockedVisibility
+        {
+            get => Visibility;
+            set
+            {
+                if (value)
+                {
+                    ShowModal(null, null);
+                }
+                else
+                {
+                    Close();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Closes this instance with a false <see cref="DialogResult"/>.
+        /// </summary>
+        public void Cancel()
+        {
+            DialogResult = false;
+            Close();
+        }
 
         /// <summary>
         /// Closes this instance.
@@ -36,6 +82,11 @@ namespace CYVEREX.Framework.UI.Controls
                 _actionOnHide = null;
             }
         }
+
+        /// <summary>
+        /// Starts closing this instance; the dialog stays usable and may be shown again.
+        /// </summary>
+        public void StartDestroying() => Close();
 
         /// <summary>
         /// Shows modal.

@@ -19,6 +19,22 @@ namespace CYVEREX.Framework.UI.Skins
         private string _path;
 
         /// <summary>
+        /// Initializes a new instance of the <see cref="FontSkin"/> class with no font.
+        /// </summary>
+        public FontSkin()
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="FontSkin"/> class.
+        /// </summary>
+        /// <param name="path">The path of the sprite font.</param>
+        public FontSkin([NotNull] string path)
+        {
+            _path = path;
+        }
+
+        /// <summary>
         /// Gets or sets the path to spritefont defined in content service.
         /// </summary>
         /// <value>

@@ -21,6 +21,25 @@ namespace CYVEREX.Framework.UI.Skins
         private Vector2 _size;
 
         /// <summary>
+        /// Initializes a new instance of the <see cref="SliderSkin"/> class with no sheet.
+        /// </summary>
+        public SliderSkin()
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="SliderSkin"/> class.
+        /// </summary>
+        /// <param name="path">The path of the sprite sheet.</param>
+        /// <param name="width">The width of the slider.</param>
+        /// <param name="height">The height of the slider.</param>
+        public SliderSkin([NotNull] string path, int width, int height)
+        {
+            _path = path;
+            _size = new Vector2(width, height);
+        }
+
+        /// <summary>
         /// Gets or sets the path of a texture.
         /// </summary>
         /// <value>

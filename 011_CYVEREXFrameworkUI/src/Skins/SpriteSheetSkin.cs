@@ -23,6 +23,64 @@ namespace CYVEREX.Framework.UI.Skins
         private Vector2 _size;
 
         /// <summary>
+        /// Initializes a new instance of the <see cref="SpriteSheetSkin"/> class with no sheet.
+        /// </summary>
+        public SpriteSheetSkin()
+            : this(null, null)
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="SpriteSheetSkin"/> class showing the
+        /// sheet's default state at its natural size.
+        /// </summary>
+        /// <param name="path">The path of the sprite sheet.</param>
+        public SpriteSheetSkin([NotNull] string path)
+            : this(path, null)
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="SpriteSheetSkin"/> class showing the
+        /// given state at its natural size.
+        /// </summary>
+        /// <param name="path">The path of the sprite sheet.</param>
+        /// <param name="stateName">The state to show; null for the default state.</param>
+        public SpriteSheetSkin([NotNull] string path, [CanBeNull] string stateName)
+        {
+            _path = path;
+            _stateName = stateName;
+            // A NaN size keeps the control at the frame's natural size (see BuildSkin).
+            _size = Measurement.NaNVector;
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="SpriteSheetSkin"/> class showing the
+        /// sheet's default state scaled to the given size.
+        /// </summary>
+        /// <param name="path">The path of the sprite sheet.</param>
+        /// <param name="width">The width of the skin.</param>
+        /// <param name="height">The height of the skin.</param>
+        public SpriteSheetSkin([NotNull] string path, int width, int height)
+            : this(path, null, width, height)
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="SpriteSheetSkin"/> class showing the
+        /// given state scaled to the given size.
+        /// </summary>
+        /// <param name="path">The path of the sprite sheet.</param>
+        /// <param name="stateName">The state to show; null for the default state.</param>
+        /// <param name="width">The width of the skin.</param>
+        /// <param name="height">The height of the skin.</param>
+        public SpriteSheetSkin([NotNull] string path, [CanBeNull] string stateName, int width, int height)
+            : this(path, stateName)
+        {
+            _size = new Vector2(width, height);
+        }
+
+        /// <summary>
         /// Gets or sets the path of a set-of-image that loaded from content service.
         /// </summary>
         /// <value>

@@ -238,12 +238,12 @@ namespace CYVEREX.Framework.UI.Templates
             if (normalSequence.Any())
             {
                 // Skipping empty lists keeps states with nothing to run out of the state manager.
-                _ = stateManager.RegisterNewStateSequence(CommonVisualState.Normal, normalSequence);
+                stateManager.RegisterNewStateSequence(CommonVisualState.Normal, normalSequence);
             }
 
             if (downSequence.Any())
             {
-                _ = stateManager.RegisterNewStateSequence(CommonVisualState.Down, downSequence);
+                stateManager.RegisterNewStateSequence(CommonVisualState.Down, downSequence);
             }
 
             return stateManager;

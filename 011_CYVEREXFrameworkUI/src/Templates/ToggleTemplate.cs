@@ -125,7 +125,7 @@ namespace CYVEREX.Framework.UI.Templates
 
             // The click sound is always part of the true sequence, even when
             // playClickSoundOnlyWhenChecked is set.
-            _ = stateManager.RegisterNewStateSequence(
+            stateManager.RegisterNewStateSequence(
                 true,
                 uncheckedStateSprite,
                 buttonClickedSoundPlayback);
@@ -153,7 +153,7 @@ namespace CYVEREX.Framework.UI.Templates
                 checkedStatePlaybacks.Add(buttonClickedSoundPlayback!);
             }
 
-            _ = stateManager.RegisterNewStateSequence(
+            stateManager.RegisterNewStateSequence(
                 false,
                 checkedStatePlaybacks);
 

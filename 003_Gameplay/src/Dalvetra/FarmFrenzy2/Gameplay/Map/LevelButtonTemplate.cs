@@ -320,7 +320,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Map
                 new AnimationPlayback(normalStateName) { Sprite = sprite });
 
             spriteState.RegisterNewStateSequence(
-                CommonVisualState.Over,
+                CommonVisualState.Hover,
                 new AnimationPlayback(overStateName) { Sprite = sprite });
 
             // The pressed sequence is a list so that the shared click playbacks can be added after
@@ -337,7 +337,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Map
                 pressedPlaybacks.AddRange(ButtonTemplate.DefaultClickPlaybacks());
             }
 
-            spriteState.RegisterNewStateSequence(CommonVisualState.Pressed, pressedPlaybacks);
+            spriteState.RegisterNewStateSequence(CommonVisualState.Down, pressedPlaybacks);
             return spriteState;
         }
     }
