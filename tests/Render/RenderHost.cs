@@ -25,7 +25,8 @@ namespace Tests.Render
         private static RenderHost host;
 
         public readonly InstanceContainer Container = new InstanceContainer();
-        public readonly Dictionary<string, Texture2D> Textures = new Dictionary<string, Texture2D>();
+        /// <summary>The assets the content manager serves by name: textures, and whatever else a test puts here.</summary>
+        public readonly Dictionary<string, object> Textures = new Dictionary<string, object>();
         public Game Game;
         public RenderComponent Render;
         public ISceneManager Scenes;
@@ -124,9 +125,9 @@ namespace Tests.Render
 
         private sealed class TextureContent : IContentManager
         {
-            private readonly Dictionary<string, Texture2D> textures;
+            private readonly Dictionary<string, object> textures;
 
-            public TextureContent(Dictionary<string, Texture2D> textures) => this.textures = textures;
+            public TextureContent(Dictionary<string, object> textures) => this.textures = textures;
 
             public string RootDirectory => null;
 
