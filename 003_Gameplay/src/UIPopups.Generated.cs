@@ -14,7 +14,6 @@ using CYVEREX.Framework.UI.Controls;
 using CYVEREX.Framework.UI.Skins;
 using CYVEREX.Framework.UI.Templates;
 using GlobalResources = Dalvetra.FarmFrenzy2.Gameplay.Content.GlobalResources;
-using NotNullAttribute = CSLib.Net.Annotations.NotNullAttribute;
 
 internal sealed partial class OptionsDialogTemplate : GameObjectTemplate<Dialog>
 {

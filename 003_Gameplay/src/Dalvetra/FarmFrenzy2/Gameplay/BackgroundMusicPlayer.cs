@@ -6,6 +6,8 @@ namespace Dalvetra.FarmFrenzy2.Gameplay
 
     using CSLib.Net.Annotations;
 
+    using NotNullAttribute = CSLib.Net.Annotations.NotNullAttribute;
+
     using Microsoft.Xna.Framework.Media;
 
     using CYVEREX.Framework.Content;

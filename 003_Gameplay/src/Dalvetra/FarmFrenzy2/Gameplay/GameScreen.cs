@@ -7,6 +7,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay
     using CYVEREX.Framework.Hierarchy;
     using CYVEREX.Framework.Render;
     using CSLib.Net.Annotations;
+    using NotNullAttribute = CSLib.Net.Annotations.NotNullAttribute;
     using Viewport = CYVEREX.Framework.Render.Viewport;
 
     /// <summary>

@@ -6,7 +6,7 @@ using CYVEREX.Framework.Serialization;
 
 using Dalvetra.FarmFrenzy2.Gameplay.Buildings;
 
-namespace Dalvetra.FarmFrenzy2.Gameplay {
+namespace Dalvetra.FarmFrenzy2.Gameplay.Map {
 	[Serializer("ProducingBuildingSiteDescriptionSerializer")]
 	public sealed class ProducingBuildingSiteDescription {
 		/// <summary>

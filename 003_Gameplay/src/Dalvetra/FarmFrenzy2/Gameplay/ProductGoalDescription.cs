@@ -4,7 +4,7 @@ using CYVEREX.Framework.Serialization;
 
 using Dalvetra.FarmFrenzy2.Gameplay.Products;
 
-namespace Dalvetra.FarmFrenzy2.Gameplay {
+namespace Dalvetra.FarmFrenzy2.Gameplay.Map {
 
 	[Serializer("ProductGoalDescriptionSerializer")]
 	public class ProductGoalDescription : LevelGoalDescription {

@@ -8,6 +8,8 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Animals
 
     using CSLib.Net.Annotations;
 
+    using NotNullAttribute = CSLib.Net.Annotations.NotNullAttribute;
+
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
 

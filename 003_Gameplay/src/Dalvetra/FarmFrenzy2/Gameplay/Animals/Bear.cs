@@ -5,6 +5,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Animals
   using System.Diagnostics.CodeAnalysis;
   using System.Threading;
   using CSLib.Net.Annotations;
+  using NotNullAttribute = CSLib.Net.Annotations.NotNullAttribute;
   using Dalvetra.FarmFrenzy2.Gameplay.Buildings;
   using CYVEREX.Framework.Bindings;
   using CYVEREX.Framework.Collections;

@@ -5,6 +5,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Animals
   using System.Diagnostics.CodeAnalysis;
   using System.Linq;
   using CSLib.Net.Annotations;
+  using NotNullAttribute = CSLib.Net.Annotations.NotNullAttribute;
   using Dalvetra.FarmFrenzy2.Gameplay.Level;
   using CYVEREX.Framework.Audio;
   using CYVEREX.Framework.Bindings;

@@ -7,7 +7,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Animals {
     using CYVEREX.Framework.Render;
     using CYVEREX.Framework.Serialization;
 
-    [Serializer(typeof(DogSerializer))]
+    [Serializer("DogSerializer")]
     public sealed class Dog : AnimalBase {
         #region Fields
 

@@ -3,7 +3,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Animals {
     using CYVEREX.Framework.Serialization;
     using Products;
 
-    [Serializer(typeof(OstrichSerializer))]
+    [Serializer("OstrichSerializer")]
     public sealed class Ostrich : ProducingAnimal {
         #region Methods
 

@@ -3,7 +3,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Animals {
     using CYVEREX.Framework.Serialization;
     using Products;
 
-    [Serializer(typeof(PigSerializer))]
+    [Serializer("PigSerializer")]
     public sealed class Pig : ProducingAnimal {
         #region Methods
 

@@ -19,6 +19,8 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Map
 
     using CSLib.Net.Annotations;
 
+    using NotNullAttribute = CSLib.Net.Annotations.NotNullAttribute;
+
     using Microsoft.Xna.Framework;
 
     using EventArgs = System.EventArgs;
