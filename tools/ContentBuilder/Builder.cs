@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using CYVEREX.Framework.Render.Assets;
+using CYVEREX.Framework.Render.Content;
+using Microsoft.Xna.Framework;
 
 namespace ContentBuilder
 {
@@ -21,6 +24,7 @@ namespace ContentBuilder
         private const int GlyphWidth = 8;
         private const int GlyphHeight = 16;
         private const char DefaultCharacter = '?';
+        private const float FrameDurationSeconds = 0.1f;
 
         private readonly string _listDirectory;
         private readonly string _contentDirectory;
@@ -68,13 +72,63 @@ namespace ContentBuilder
         }
 
         /// <summary>
-        /// <c>spritesheet &lt;name&gt; &lt;width&gt;x&lt;height&gt; &lt;state names...&gt;</c>: SpriteSheetData for the reader
-        /// "CYVEREX.Framework.Render.Assets.SpriteSheetReader, CYVEREX.Framework.Render" (the first state is the default),
-        /// plus one placeholder texture of that size per state's ImageFileName.
+        /// <c>spritesheet &lt;name&gt; &lt;width&gt;x&lt;height&gt; &lt;state&gt;[:&lt;frames&gt;]...</c>: SpriteSheetData for
+        /// the reader "CYVEREX.Framework.Render.Assets.SpriteSheetReader, CYVEREX.Framework.Render" (the first state is the
+        /// default), plus one placeholder texture per state's ImageFileName "&lt;name&gt;.state&lt;index&gt;", holding the
+        /// state's frames of that size in one row, a tenth of a second each.
         /// </summary>
         private bool WriteSpriteSheet(Asset asset)
         {
-            return NotYetSupported(asset);
+            var (width, height) = asset.GetSize(0);
+            if (asset.Arguments.Count < 2)
+            {
+                throw asset.Error("at least one state is expected");
+            }
+
+            var data = new SpriteSheetData();
+            for (var index = 1; index < asset.Arguments.Count; index++)
+            {
+                var (name, frames) = ParseState(asset, asset.Arguments[index]);
+                if (data.States.Any(state => state.Name == name))
+                {
+                    throw asset.Error($"state '{name}' is listed twice");
+                }
+
+                var image = $"{asset.Name}.state{index - 1}";
+                data.States.Add(new SpriteStateData
+                {
+                    Name = name,
+                    ImageFileName = image,
+                    AnimationDuration = frames * FrameDurationSeconds,
+                    EndFrame = frames - 1,
+                    NumberOfFramesPerRow = frames,
+                    NumberOfRows = 1,
+                    SourceRectangle = new Rectangle(0, 0, width * frames, height)
+                });
+                WriteTexture(image, width * frames, height);
+            }
+
+            data.DefaultStateName = data.States[0].Name;
+            XnbFile.Write(PathOf(asset.Name), new[] { XnbFile.SpriteSheetReader },
+                writer => SpriteSheetDataSerializer.Serialize(data, writer));
+            return true;
+        }
+
+        /// <summary>A state token: its name, then optionally ':' and its number of frames (1 when not given).</summary>
+        private static (string Name, int Frames) ParseState(Asset asset, string token)
+        {
+            var colon = token.LastIndexOf(':');
+            if (colon < 0)
+            {
+                return (token, 1);
+            }
+
+            if (!int.TryParse(token.Substring(colon + 1), out var frames) || frames <= 0)
+            {
+                throw asset.Error($"state '{token}': a number of frames above zero is expected after ':'");
+            }
+
+            return (token.Substring(0, colon), frames);
         }
 
         /// <summary>
