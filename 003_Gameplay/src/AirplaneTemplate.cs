@@ -17,7 +17,7 @@ internal sealed class AirplaneTemplate : BuildingTemplate<Airplane>
     {
         // Puts the upgrade button 60 units to the right of the finish position, at a fixed height
         // of 375; a finish X of 200 gives (260, 375).
-        return new Vector2(GetBuilding().GetFinishPosition().X + 60, 375);
+        return new Vector2(GetBuilding().GetPlacement().X + 60, 375);
     }
 
     [SuppressMessage("Microsoft.Reliability", "CA2000:Dispose objects before losing scope", Justification = "Those objects will be disposed later.")]
@@ -56,8 +56,8 @@ internal sealed class AirplaneTemplate : BuildingTemplate<Airplane>
 
         var stateManager = new StateManager<BuildingState>();
 
-        // The building is shown again once it returns to ReadyForWork.
-        stateManager.RegisterNewStateSequence(BuildingState.ReadyForWork, new PropertyValuePlayback<bool>(gameObject, Control.VisibilityProperty, () => true, () => true));
+        // The building is shown again once it returns to Idle.
+        stateManager.RegisterNewStateSequence(BuildingState.Idle, new PropertyValuePlayback<bool>(gameObject, Control.VisibilityProperty, () => true, () => true));
 
         // While working, the building is hidden and the work sound plays once.
         var workingPlayback = new List<IPlayback>()

@@ -67,11 +67,11 @@ internal sealed class CarSoundTemplate : BuildingTemplate<Car>
         this.GetSoundEmitter().Children.Add(workingSoundEffect);
         disposables.Add(workingSoundEffect);
 
-        // Waiting shows the parent and Working hides it while playing the working sound; both
+        // Idle shows the parent and Working hides it while playing the working sound; both
         // getters return the same value, so the property is fixed for the whole state.
         StateManager<BuildingState> stateManager = new StateManager<BuildingState>();
         stateManager.RegisterNewStateSequence(
-            BuildingState.Waiting,
+            BuildingState.Idle,
             new[]
                 {
                     new PropertyValuePlayback<bool>(parent, Control.VisibilityProperty, () => true, () => true)

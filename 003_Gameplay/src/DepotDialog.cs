@@ -358,11 +358,11 @@ internal sealed class DepotDialog : GameObjectTemplate<Dialog>
         // duplicates.
         applyButton.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyPress));
 
-        // The handler named applyButton carries the Cancel label, yet it calls NewOrder before
+        // The handler named applyButton carries the Cancel label, yet it empties the boxes before
         // closing the dialog. The OK button only closes it.
         applyButton.Click += (sender, args) =>
         {
-            vw.NewOrder();
+            vw.EmptyBoxes();
             parent.Close();
         };
         applyButton.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyPress));

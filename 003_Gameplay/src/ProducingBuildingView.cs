@@ -56,7 +56,7 @@ internal sealed class ProducingBuildingView : BuildingTemplate<ProducingBuilding
   // ------------------------------------------------
   protected override Vector2 GetProgressBarPosition(ProducingBuilding building)
   {
-    var arrowPosition = building.GetPosition();
+    var arrowPosition = building.GetPlacement();
     // The bar sits 70 above the building and 70 to the side it is aligned to: a building at (300,
     // 200) aligned left gets (230, 130).
     arrowPosition.Y -= 70f;
@@ -71,8 +71,8 @@ internal sealed class ProducingBuildingView : BuildingTemplate<ProducingBuilding
   // ------------------------------------------------
   protected override Vector2 GetUpgradeButtonPosition()
   {
-    float y = GetBuilding().GetPosition().Y - 50;
-    float x = GetBuilding().GetPosition().X;
+    float y = GetBuilding().GetPlacement().Y - 50;
+    float x = GetBuilding().GetPlacement().X;
 
     // The button is 50 above the building; on the right side it moves +50 then −40, a net 10
     // right, otherwise 50 left. At x = 300 that gives 310 or 250.

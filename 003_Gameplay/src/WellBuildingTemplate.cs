@@ -61,7 +61,7 @@ internal sealed class WellBuildingTemplate : BuildingTemplate<Well>
     /// <inheritdoc/>
     protected override Vector2 GetProgressBarPosition(Well well)
     {
-        Vector2 anchor = well.GetAnchor();
+        Vector2 anchor = well.GetPlacement();
         anchor.Y -= 60;
         // The bar moves 50 pixels left for the default alignment and 50 pixels right for any other
         // value, and it always sits 60 pixels above the anchor.

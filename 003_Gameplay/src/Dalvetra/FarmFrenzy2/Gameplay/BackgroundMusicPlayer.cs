@@ -148,7 +148,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay
             }
 
             // The same song already active is not restarted; isRepeating is then left as it was.
-            if (MediaPlayer.Queue != null && MediaPlayer.Queue.Count > 0 && MediaPlayer.Queue.ActiveSong == track)
+            if (MediaPlayer.Queue != null && MediaPlayer.Queue.ActiveSong == track)
             {
                 return;
             }

@@ -443,9 +443,9 @@ namespace Dalvetra.FarmFrenzy2.Gameplay
 			var bear = animalBase as Bear;
 			if (bear != null)
 			{
-				if (bear.State == AnimalState.Normal)
+				if (bear.State == AnimalState.Idle)
 				{
-					// BearHint is queued directly, so a bear in Normal state can queue both
+					// BearHint is queued directly, so a bear in Idle state can queue both
 					// BearHint and BearClickHint in one call.
 					if (!IsShownOrPending(HelpPopupId.BearHint))
 					{

@@ -456,12 +456,12 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Animals
             // Single throws unless the sprite has exactly one "down" state.
             SpriteState state = this.sprite.States.Where(e => e.Name == "down").Single();
             // The first meadow vertex's Y serves as the reference height for the scale factors.
-            float w = Meadow.GetVertices()[0].Y;
+            float w = Meadow.GetPastureOutline()[0].Y;
             // Shrinks the meadow by a third of a frame so the sprite stays on the field. With w =
             // 300 and a 90 px high frame, scaleY = (300 - 30) / 300 = 0.9.
             float scaleY = (w - state.FrameHeight / 3f) / w;
             float scaleX = (w - state.FrameWidth / 3f) / w;
-            BoundsPolygon = new Polygon(Meadow.GetVertices());
+            BoundsPolygon = new Polygon(Meadow.GetPastureOutline());
             BoundsPolygon.Scale(scaleX, scaleY);
             // After scaling, shift the polygon down so its first vertex sits a third of a frame
             // below the original one.

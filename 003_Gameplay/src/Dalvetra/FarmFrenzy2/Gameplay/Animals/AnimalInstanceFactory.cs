@@ -1,5 +1,8 @@
 namespace Dalvetra.FarmFrenzy2.Gameplay.Animals
 {
+    using System;
+    using CSLib.Net.Annotations;
+    using CYVEREX.Framework.DependencyInjection;
     using CYVEREX.Framework.UI.Controls;
 
     /// <summary>
@@ -8,6 +11,22 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Animals
     public class AnimalInstanceFactory<TModel> : ModelInstanceFactory<Control, TModel, AnimalTemplate>
         where TModel : AnimalBase, new()
     {
+        /// <summary>
+        /// Puts each model on the shared template before its control is built.
+        /// </summary>
+        private static readonly Action<AnimalTemplate, TModel> InitializeViewTarget;
+
+        /// <summary>
+        /// returnToPool readies each model as it enters the pool, new or handed back.
+        /// </summary>
+        public AnimalInstanceFactory(
+            [NotNull] AnimalTemplate template,
+            [NotNull] IInstanceResolver instanceResolver,
+            [CanBeNull] Action<TModel> returnToPool)
+            : base(template, instanceResolver, returnToPool, InitializeViewTarget)
+        {
+        }
+
         static AnimalInstanceFactory()
         {
             // Static constructor: each closed generic type sets this once, before it is first

@@ -17,5 +17,6 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Animals
     Killed,
     Working,
     Attacking,
+    Wander,
   }
 }

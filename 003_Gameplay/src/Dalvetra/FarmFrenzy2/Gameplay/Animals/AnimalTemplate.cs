@@ -119,7 +119,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Animals
 				Emitter.Children.Add(effect);
 				result.Add(effect); // Dispose on close.                
 
-				stateManager.RegisterNewStateSequence(AnimalState.Flee, new IPlayback[] { new SoundPlayback(Emitter, effect) });
+				stateManager.RegisterNewStateSequence(AnimalState.Fleeing, new IPlayback[] { new SoundPlayback(Emitter, effect) });
 			}
 
 			// Idle
@@ -141,19 +141,19 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Animals
 				stateManager.RegisterNewStateSequence(AnimalState.Wander, new IPlayback[] { playback });
 			}
 
-			// Eating
+			// Working
 			if (Animal.GetAnimalProperties().WorkingSound != null)
 			{
 				var sound = contentService.Load<Sound>(Animal.GetAnimalProperties().WorkingSound);
-				// Looped, so the sound keeps playing for as long as the animal stays in Eating or
-				// Dancing.
+				// Looped, so the sound keeps playing for as long as the animal stays in Working or
+				// Attacking.
 				var effect = new SoundEffect(sound) { IsLooped = true };
 				Emitter.Children.Add(effect);
 				result.Add(effect); // Dispose on close.
 				var playback = new SoundPlayback(Emitter, effect);
 
-				stateManager.RegisterNewStateSequence(AnimalState.Eating, new IPlayback[] { playback });
-				stateManager.RegisterNewStateSequence(AnimalState.Dancing, new IPlayback[] { playback });
+				stateManager.RegisterNewStateSequence(AnimalState.Working, new IPlayback[] { playback });
+				stateManager.RegisterNewStateSequence(AnimalState.Attacking, new IPlayback[] { playback });
 			}
 
 			// Landing

@@ -8,6 +8,17 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Animals
   public class BearProperties : AnimalPropertiesBase
   {
     /// <summary>
+    /// The two times are given in whole seconds.
+    /// </summary>
+    public BearProperties(GeneralAnimalParameters generalParameters, float fleeSpeed, int inCageTime, int cageBreakTime)
+      : base(generalParameters)
+    {
+      FleeSpeed = fleeSpeed;
+      InCageTime = TimeSpan.FromSeconds(inCageTime);
+      CageBreakTime = TimeSpan.FromSeconds(cageBreakTime);
+    }
+
+    /// <summary>
     /// Length of the Panic state before the bear flees.
     /// </summary>
     private TimeSpan _cageBreakTime;

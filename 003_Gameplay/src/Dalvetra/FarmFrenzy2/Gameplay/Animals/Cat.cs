@@ -97,7 +97,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Animals
       foreach (var product in GetNearbyProducts())
       {
         // Products that are not idle, or that are already claimed by being active, are skipped.
-        if (product.State != ProductState.Idle || product.IsActive())
+        if (product.State != ProductState.InGame || product.IsActive())
           continue;
         var posDistance = product.Position - Position;
         float distance = posDistance.LengthSquared();

@@ -13,7 +13,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Animals {
         [SuppressMessage("Microsoft.Reliability", "CA2000:Dispose objects before losing scope", Justification = "As designed.")]
         protected override Product GetProduct() {
             // Pigs yield meat each production cycle.
-            return ProductSource.Instance.CreateProduct(ProductType.Meat);
+            return GetProductFactory().CreateProduct(ProductType.Meat);
         }
         #endregion
     }

@@ -44,6 +44,19 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Buildings
 
         #region Public Properties
 
+        /// <summary>
+        /// Set by the depot's OK; the level then pays for the order and sends the plane.
+        /// </summary>
+        internal bool Active { get; set; }
+
+        /// <summary>
+        /// The money the orders are paid from.
+        /// </summary>
+        internal GameUI.Money DepartureCounter
+        {
+            get { return this.GetMoney(); }
+        }
+
         [Serializer("TimeSpanSerializer", SerializerNamespace = "YF.Framework.Serialization")]
         public TimeSpan DeliveryTime
         {
@@ -75,7 +88,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Buildings
         /// Measured in milliseconds, the same unit UpdateMovement writes into CurrentProgress. For
         /// example, a 20-second trip gives 20000.
         /// </summary>
-        internal override float MaxProgress()
+        internal override float GetProductionDuration()
         {
             return (float)this.GetDeliveryProperties().DeliveryTime.TotalMilliseconds;
         }
@@ -198,7 +211,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Buildings
 
         private Product CreateProduct(ProductType productType)
         {
-            return this.GetVisual().CreateProductObject(productType);
+            return this.GetVisual().CreateProduct(productType);
         }
     }
 }

@@ -81,7 +81,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Buildings
         private int availableMaxLevel;
         private Money coins;
         private BuildingPropertiesBase currentLevelProperties;
-        private BuildingVisual visual;
+        private ProductionManager visual;
         private Alignment alignment;
         private Rectangle bounds;
         private Vector2 origin;
@@ -199,6 +199,16 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Buildings
 
         internal abstract void ApplyPlacement(Vector2 position);
 
+        /// <summary>
+        /// The point the building rests on; progress bars and buttons are placed from it.
+        /// </summary>
+        internal abstract Vector2 GetPlacement();
+
+        /// <summary>
+        /// The CurrentProgress value of a finished run, the maximum of the progress bar.
+        /// </summary>
+        internal abstract float GetProductionDuration();
+
         internal abstract bool CheckUpgradeable();
 
         protected abstract void UpdateProperties();
@@ -250,12 +260,12 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Buildings
             coins.AmountChanged += CoinsAmountChanged;
         }
 
-        internal BuildingVisual GetVisual()
+        internal ProductionManager GetVisual()
         {
             return visual;
         }
 
-        internal void SetVisual(BuildingVisual value)
+        internal void SetVisual(ProductionManager value)
         {
             visual = value;
         }

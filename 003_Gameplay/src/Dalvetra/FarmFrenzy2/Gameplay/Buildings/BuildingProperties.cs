@@ -84,7 +84,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Buildings
 			// The dairy chain is Milk to SourCream (YogurtMachine) to Butter (Churn), and Butter
 			// plus CheeseFerment to Cheese. Editing one link changes what the next building can
 			// receive.
-			productionBuilding.Add(ProducingBuildingType.Churn, new ReadOnlyCollection<ProducingBuildingProperties>(
+			productionBuilding.Add(ProducingBuildingType.ButterHouse, new ReadOnlyCollection<ProducingBuildingProperties>(
 				new List<ProducingBuildingProperties>()
 				{
 					new ProducingBuildingProperties(0,  StringTable.GetString(-144772563), 15.0f, 1, new List<ProductType>() { ProductType.SourCream }, ProductType.Butter, 12500, 10000),
@@ -95,7 +95,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Buildings
 				}));
 			// This is the egg chain: Egg becomes DriedEggs (DryingShed), then Cake here, then
 			// FlouryCake with Flour (FlourMill).
-			productionBuilding.Add(ProducingBuildingType.CakeOven, new ReadOnlyCollection<ProducingBuildingProperties>(
+			productionBuilding.Add(ProducingBuildingType.CakeHouse, new ReadOnlyCollection<ProducingBuildingProperties>(
 				new List<ProducingBuildingProperties>()
 				{
 					new ProducingBuildingProperties(0,  StringTable.GetString(-144772593), 15.0f, 1, new List<ProductType>() { ProductType.DriedEggs }, ProductType.Cake, 200, 120),
@@ -106,7 +106,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Buildings
 				}));
 			// The carnival dress sits at the end of the hat chain. PlumedHat comes from the
 			// SpinningWheel entry, which uses Plume and Hat.
-			productionBuilding.Add(ProducingBuildingType.CarnivalDressSewingTable, new ReadOnlyCollection<ProducingBuildingProperties>(
+			productionBuilding.Add(ProducingBuildingType.CarnivalDressHouse, new ReadOnlyCollection<ProducingBuildingProperties>(
 				new List<ProducingBuildingProperties>()
 				{
 					new ProducingBuildingProperties(0,  StringTable.GetString(-144772497), 15.0f, 1, new List<ProductType>() { ProductType.PlumedHat, ProductType.Textile }, ProductType.CarnivalDress, 30000, 12000),
@@ -117,7 +117,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Buildings
 				}));
 			// This building takes two inputs, listed in the order Butter then CheeseFerment. Code
 			// matching inputs by position relies on this order staying fixed.
-			productionBuilding.Add(ProducingBuildingType.CheeseMakingTable, new ReadOnlyCollection<ProducingBuildingProperties>(
+			productionBuilding.Add(ProducingBuildingType.CheeseHouse, new ReadOnlyCollection<ProducingBuildingProperties>(
 				new List<ProducingBuildingProperties>()
 				{
 					new ProducingBuildingProperties(0,  StringTable.GetString(-144772522), 15.0f, 1, new List<ProductType>() { ProductType.Butter, ProductType.CheeseFerment }, ProductType.Cheese, 15000, 12000),
@@ -126,7 +126,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Buildings
 					new ProducingBuildingProperties(3,  StringTable.GetString(-144772522), 11.0f, 4, new List<ProductType>() { ProductType.Butter, ProductType.CheeseFerment }, ProductType.Cheese, 22500, 15000),
 					new ProducingBuildingProperties(4, StringTable.GetString(-144772522), 8.0f, 5, new List<ProductType>() { ProductType.Butter, ProductType.CheeseFerment }, ProductType.Cheese, 25000, 16000)
 				}));
-			productionBuilding.Add(ProducingBuildingType.DryingShed, new ReadOnlyCollection<ProducingBuildingProperties>(
+			productionBuilding.Add(ProducingBuildingType.DriedEggsHouse, new ReadOnlyCollection<ProducingBuildingProperties>(
 				new List<ProducingBuildingProperties>()
 				{
 					new ProducingBuildingProperties(0,  StringTable.GetString(-144772168), 15.0f, 1, new List<ProductType>() { ProductType.Egg }, ProductType.DriedEggs, 150, 100),
@@ -138,7 +138,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Buildings
 			// The top level here uses 7.5 rather than the 8 used by Churn, CakeOven,
 			// CarnivalDressSewingTable, CheeseMakingTable and DryingShed. The last-level floats
 			// differ per building.
-			productionBuilding.Add(ProducingBuildingType.FanSewingTable, new ReadOnlyCollection<ProducingBuildingProperties>(
+			productionBuilding.Add(ProducingBuildingType.FanHouse, new ReadOnlyCollection<ProducingBuildingProperties>(
 				new List<ProducingBuildingProperties>()
 				{
 					new ProducingBuildingProperties(0,  StringTable.GetString(-144772193), 15.0f, 1, new List<ProductType>() { ProductType.Plume }, ProductType.Fan, 20000, 10000),
@@ -147,7 +147,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Buildings
 					new ProducingBuildingProperties(3,  StringTable.GetString(-144772193), 11.0f, 4, new List<ProductType>() { ProductType.Plume }, ProductType.Fan, 35000, 14000),
 					new ProducingBuildingProperties(4, StringTable.GetString(-144772193), 7.5f, 5, new List<ProductType>() { ProductType.Plume }, ProductType.Fan, 40000, 15000)
 				}));
-			productionBuilding.Add(ProducingBuildingType.FlourMill, new ReadOnlyCollection<ProducingBuildingProperties>(
+			productionBuilding.Add(ProducingBuildingType.FlouryCakeHouse, new ReadOnlyCollection<ProducingBuildingProperties>(
 				new List<ProducingBuildingProperties>()
 				{
 					new ProducingBuildingProperties(0,  StringTable.GetString(-144772100), 15.0f, 1, new List<ProductType>() { ProductType.Cake, ProductType.Flour }, ProductType.FlouryCake, 400, 120),
@@ -159,7 +159,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Buildings
 			// The meat chain is Meat to MeatSirloin (Grinder), then MeatBacon (SmokeHouse), then
 			// MeatPacket with MeatPack (MeatPacker). Grinder's top level is the lowest float at
 			// 7.0.
-			productionBuilding.Add(ProducingBuildingType.Grinder, new ReadOnlyCollection<ProducingBuildingProperties>(
+			productionBuilding.Add(ProducingBuildingType.MeatSirloinHouse, new ReadOnlyCollection<ProducingBuildingProperties>(
 				new List<ProducingBuildingProperties>()
 				{
 					new ProducingBuildingProperties(0,  StringTable.GetString(-144772318), 15.0f, 1, new List<ProductType>() { ProductType.Meat }, ProductType.MeatSirloin, 1500, 1000),
@@ -168,7 +168,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Buildings
 					new ProducingBuildingProperties(3,  StringTable.GetString(-144772318), 11.0f, 4, new List<ProductType>() { ProductType.Meat }, ProductType.MeatSirloin, 4500, 1400),
 					new ProducingBuildingProperties(4, StringTable.GetString(-144772318), 7.0f, 5, new List<ProductType>() { ProductType.Meat }, ProductType.MeatSirloin, 5500, 1500)
 				}));
-			productionBuilding.Add(ProducingBuildingType.MeatPacker, new ReadOnlyCollection<ProducingBuildingProperties>(
+			productionBuilding.Add(ProducingBuildingType.MeatPacketHouse, new ReadOnlyCollection<ProducingBuildingProperties>(
 				new List<ProducingBuildingProperties>()
 				{
 					new ProducingBuildingProperties(0,  StringTable.GetString(-144772341), 15.0f, 1, new List<ProductType>() { ProductType.MeatBacon, ProductType.MeatPack }, ProductType.MeatPacket, 4000, 1200),
@@ -177,7 +177,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Buildings
 					new ProducingBuildingProperties(3,  StringTable.GetString(-144772341), 11.0f, 4, new List<ProductType>() { ProductType.MeatBacon, ProductType.MeatPack }, ProductType.MeatPacket, 7000, 1500),
 					new ProducingBuildingProperties(4, StringTable.GetString(-144772341), 7.5f, 5, new List<ProductType>() { ProductType.MeatBacon, ProductType.MeatPack }, ProductType.MeatPacket, 8000, 1600)
 				}));
-			productionBuilding.Add(ProducingBuildingType.SmokeHouse, new ReadOnlyCollection<ProducingBuildingProperties>(
+			productionBuilding.Add(ProducingBuildingType.MeatBaconHouse, new ReadOnlyCollection<ProducingBuildingProperties>(
 				new List<ProducingBuildingProperties>()
 				{
 					new ProducingBuildingProperties(0,  StringTable.GetString(-144772239), 15.0f, 1, new List<ProductType>() { ProductType.MeatSirloin }, ProductType.MeatBacon, 2000, 1200),
@@ -186,7 +186,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Buildings
 					new ProducingBuildingProperties(3,  StringTable.GetString(-144772239), 11.0f, 4, new List<ProductType>() { ProductType.MeatSirloin }, ProductType.MeatBacon, 5000, 1500),
 					new ProducingBuildingProperties(4, StringTable.GetString(-144772239), 7.5f, 5, new List<ProductType>() { ProductType.MeatSirloin }, ProductType.MeatBacon, 6000, 1600)
 				}));
-			productionBuilding.Add(ProducingBuildingType.SpinningWheel, new ReadOnlyCollection<ProducingBuildingProperties>(
+			productionBuilding.Add(ProducingBuildingType.PlumedHatHouse, new ReadOnlyCollection<ProducingBuildingProperties>(
 				new List<ProducingBuildingProperties>()
 				{
 					new ProducingBuildingProperties(0,  StringTable.GetString(-144772268), 15.0f, 1, new List<ProductType>() { ProductType.Plume, ProductType.Hat }, ProductType.PlumedHat, 25000, 10000),
@@ -195,7 +195,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Buildings
 					new ProducingBuildingProperties(3,  StringTable.GetString(-144772268), 11.0f, 4, new List<ProductType>() { ProductType.Plume, ProductType.Hat }, ProductType.PlumedHat, 40000, 14000),
 					new ProducingBuildingProperties(4, StringTable.GetString(-144772268), 7.5f, 5, new List<ProductType>() { ProductType.Plume, ProductType.Hat }, ProductType.PlumedHat, 45000, 15000)
 				}));
-			productionBuilding.Add(ProducingBuildingType.YogurtMachine, new ReadOnlyCollection<ProducingBuildingProperties>(
+			productionBuilding.Add(ProducingBuildingType.SourCreamHouse, new ReadOnlyCollection<ProducingBuildingProperties>(
 				new List<ProducingBuildingProperties>()
 				{
 					new ProducingBuildingProperties(0,  StringTable.GetString(-144769861), 15.0f, 1, new List<ProductType>() { ProductType.Milk }, ProductType.SourCream, 10000, 10000),

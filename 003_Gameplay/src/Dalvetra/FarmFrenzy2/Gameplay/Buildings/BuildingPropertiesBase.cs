@@ -46,6 +46,26 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Buildings
             this.isProducingBuilding = isProducingBuilding;
         }
 
+        /// <summary>
+        /// A building that does not produce: no working duration, finished sound or progress bar.
+        /// </summary>
+        protected BuildingPropertiesBase(int level, [NotNull] string spriteFileName, [CanBeNull] string workingSoundFileName,
+            int buildPrice, int upgradePrice)
+            : this(level, spriteFileName, false, 0f, workingSoundFileName, null, null, buildPrice, upgradePrice)
+        {
+        }
+
+        /// <summary>
+        /// A producing building, whose work lasts workingStateDuration seconds.
+        /// </summary>
+        protected BuildingPropertiesBase(int level, [NotNull] string spriteFileName, float workingStateDuration,
+            [CanBeNull] string workingSoundFileName, [CanBeNull] string workFinishedSoundFileName,
+            [CanBeNull] string progressBarSpriteFileName, int buildPrice, int upgradePrice)
+            : this(level, spriteFileName, true, workingStateDuration, workingSoundFileName, workFinishedSoundFileName,
+                progressBarSpriteFileName, buildPrice, upgradePrice)
+        {
+        }
+
         public int BuildPrice
         {
             get { return this.buildPrice; }

@@ -43,7 +43,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Buildings
 		/// Returns the full delivery time in milliseconds, the same scale CurrentProgress uses in
 		/// UpdateMovement.
 		/// </summary>
-		internal override float GetCurrentProgress()
+		internal override float GetProductionDuration()
 		{
 			return (float)this.GetDeliveryServiceProperties().DeliveryTime.TotalMilliseconds;
 		}

@@ -79,7 +79,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Buildings
 			set { this.expedientProductionCount = value; }
 		}
 
-        internal override float GetCurrentProgress()
+        internal override float GetProductionDuration()
         {
             return this.GetProperties().WorkingStateDuration;
         }
@@ -260,7 +260,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Buildings
             // Y-10 and Y-20.
             for (int l = 0; l < this.ProducedProductsCount; l++)
             {
-                var product = this.GetVisual().ut(this.properties.ProductType);
+                var product = this.GetVisual().CreateProduct(this.properties.ProductType);
                 product.Position = position;
 
                 products.Add(product);

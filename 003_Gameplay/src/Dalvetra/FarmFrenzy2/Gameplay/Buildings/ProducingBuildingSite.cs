@@ -30,7 +30,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Buildings {
         private EventHandler built;
         private ProducingBuilding building;
         private Money priceTag;
-        private BuildingVisual ageTimer;
+        private ProductionManager ageTimer;
         private Storehouse storehouse;
 
         /// <summary>
@@ -166,14 +166,14 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Buildings {
         /// <summary>
         /// Объект, передаваемый строениям площадки при их создании и инициализации.
         /// </summary>
-        internal BuildingVisual GetAgeTimer() {
+        internal ProductionManager GetAgeTimer() {
             return ageTimer;
         }
 
         /// <summary>
         /// Объект, передаваемый строениям площадки при их создании и инициализации.
         /// </summary>
-        internal void SetAgeTimer(BuildingVisual value) {
+        internal void SetAgeTimer(ProductionManager value) {
             ageTimer = value;
         }
 

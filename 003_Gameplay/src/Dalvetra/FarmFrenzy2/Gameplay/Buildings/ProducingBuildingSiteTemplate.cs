@@ -125,7 +125,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Buildings {
                 HelpPopupId.BuyBuildingHint,
                 new Rectangle((int)buildButton.Position.X, (int)buildButton.Position.Y, 51, 78));
 
-            buildButton.Click += (o, e) => { primaryBuilding.aii(); };
+            buildButton.Click += (o, e) => { primaryBuilding.TryBuild(); };
             var label = new LabelTemplate {
                 Skin = new FontSkin("BankingGothic"), 
                 AutoSize = true, 

@@ -59,8 +59,8 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Buildings
 		internal					SoundEmitter					GetDropEmitter				()						{ return mSndEmitter; }
 		internal					void							SetDropEmitter				(SoundEmitter emitter)	{ mSndEmitter = emitter; }
 		
-		internal override float	GetCurrentProgress				()						{ return 0; }
-		internal override Vector2	GetPosition				()						{ return mRectCenter; }
+		internal override float	GetProductionDuration			()						{ return 0; }
+		internal override Vector2	GetPlacement				()						{ return mRectCenter; }
 		internal override void		ApplyPlacement			(Vector2 position)		{ }
 
 		private StorehouseProperties GetDefinition	()								{ return mDefinition; }

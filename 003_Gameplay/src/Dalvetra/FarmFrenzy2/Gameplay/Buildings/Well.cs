@@ -22,8 +22,8 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Buildings
 							[SerializerAttribute("TimeSpanSerializer", SerializerNamespace = "YF.Framework.Serialization")]
 									public	TimeSpan		RefillTime			{ get { return mRefillTime; } set { mRefillTime = value; } }
 
-							internal override float	GetCurrentProgress				()						{ return WellProperties.WaterAmount; }
-							internal override Vector2	GetPosition						()						{ return mLocation;	}
+							internal override float	GetProductionDuration			()						{ return WellProperties.WaterAmount; }
+							internal override Vector2	GetPlacement					()						{ return mLocation;	}
 							internal override void	ApplyPlacement					(Vector2 position)		{ }
 
 							private Meadow	GetMeadow					()						{ return mMeadow;	}

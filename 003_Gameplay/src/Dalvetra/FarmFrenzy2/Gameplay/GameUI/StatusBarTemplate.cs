@@ -111,7 +111,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.GameUI
     private void OnMoneyFail(object sender, EventArgs e)
     {
       // Emits particles under the pause button, flipped both ways, each time the money fails.
-      GameLevel.AddScoreParticles(new Vector2(551, 100), SpriteEffects.FlipHorizontally | SpriteEffects.FlipVertically);
+      GameLevel.ExplainInstruction(new Vector2(551, 100), SpriteEffects.FlipHorizontally | SpriteEffects.FlipVertically);
     }
 
   }

@@ -157,9 +157,9 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Level
             GameLevel gameState = null;
 
             _backgroundMusicPlayer = InstanceContainer.Resolve<BackgroundMusicPlayer>();
-            _backgroundMusicPlayer.CreateChannel(BackgroundMusicTrackId.Game);
-            _backgroundMusicPlayer.CreateChannel(BackgroundMusicTrackId.LevelComplete);
-            _backgroundMusicPlayer.CreateChannel(BackgroundMusicTrackId.Award);
+            _backgroundMusicPlayer.LoadSong(BackgroundMusicTrackId.Game);
+            _backgroundMusicPlayer.LoadSong(BackgroundMusicTrackId.LevelComplete);
+            _backgroundMusicPlayer.LoadSong(BackgroundMusicTrackId.Award);
 
             var achievementTracker = InstanceContainer.Resolve<AchievementTracker>();
 
@@ -237,7 +237,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Level
             var inputManager = InstanceContainer.Resolve<IInputManager>();
             inputManager.AddInputListener(PlayerIndex.One, PlayerIndex.One, _scene);
 
-            _backgroundMusicPlayer.Play(BackgroundMusicTrackId.Game, true);
+            _backgroundMusicPlayer.PlaySong(BackgroundMusicTrackId.Game, true);
 
             // Delete game state since this game will be autosaved.
             GameDataManager.DeleteCurrentPlayerGameState();
@@ -308,7 +308,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Level
         {
             var mapData = GameDataManager.MapData;
             // First throws if no level has this ID; it does not return null.
-            return mapData.Levels.Where(x => x.LevelId == levelId).First();
+            return mapData.Levels.Where(x => x.Id == levelId).First();
         }
 
         #endregion

@@ -92,9 +92,9 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Products
             result.Add(soundEffect);
 
             var stateManager = new StateManager<ProductState>();
-            // On entering the Pickup state, the pick sound plays through the emitter.
+            // On entering the Flying state (picked up), the pick sound plays through the emitter.
             stateManager.RegisterNewStateSequence(
-                ProductState.Pickup,
+                ProductState.Flying,
                 new SoundPlayback(soundEmitter, soundEffect));
 
             stateManager.SetBinding(StateManager<ProductState>.StateProperty, Model, Product.StateProperty);

@@ -78,7 +78,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Level.AirplaneDepot
         {
             // Pays the current TotalPrice before the boxes are read and emptied, so the price must
             // already be up to date.
-            Airplane.DepartureCounter.Buy(TotalPrice);
+            Airplane.DepartureCounter.TrySpend(TotalPrice);
             var addedProducts = new System.Collections.Generic.List<ProductType>();
             foreach (Box boxItem in _boxes.Where(IsNotEmptyBox))
             {
@@ -93,7 +93,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Level.AirplaneDepot
             EmptyBoxes();
 
             UpdatePriceEventHandler();
-            Airplane.DispatchFullAirplane();
+            Airplane.CheckUpgradeable();
         }
 
         public void EmptyBoxes()

@@ -75,6 +75,11 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Level.AirplaneDepot
         /// A slot is empty only when it has no units and the Empty product type. A typed box with
         /// zero units is not empty, so it keeps its slot.
         /// </summary>
+        public bool IsFull()
+        {
+            return Value >= MaximumValue;
+        }
+
         public bool IsEmpty()
         {
             if (Value == 0)

@@ -28,6 +28,11 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Level.AirplaneDepot
         /// <summary>
         /// Dispatches product.
         /// </summary>
+        public ProductItem(ProductType productType)
+        {
+            this.productType = productType;
+        }
+
         public event EventHandler<ProductEventArgs> DispatchProduct
         {
             // Adding a handler is lock-free: it combines it with the current delegate and retries

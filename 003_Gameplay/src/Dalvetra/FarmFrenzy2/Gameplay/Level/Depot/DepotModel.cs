@@ -141,7 +141,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Level.Depot
                     var deleted = meadowAnimals.Where(animal => animal.Type == box.AnimalType).Take(box.Value).ToList();
                     meadowAnimals = meadowAnimals.Except(deleted).ToList();
 
-                    meadow.DeleteAnimals(deleted);
+                    meadow.QueueAnimalsRemoval(deleted);
                 }
             }
 
