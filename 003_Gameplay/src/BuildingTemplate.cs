@@ -236,7 +236,7 @@ internal class BuildingTemplate<T> : GameObjectTemplate<Control> where T : Build
 
     private static void BindBuildingPosition([NotNull] T building, [NotNull] Dictionary<int, Canvas> buildingSpriteSkins, [NotNull] GameObject gameObject, [NotNull] ICollection<IDisposable> disposables)
     {
-        foreach (KeyValuePair<int, Canvas> kvp in buildingSpriteSkins)
+        foreach (System.Collections.Generic.KeyValuePair<int, Canvas> kvp in buildingSpriteSkins)
         {
             int level = kvp.Key;
             Canvas skin = kvp.Value;

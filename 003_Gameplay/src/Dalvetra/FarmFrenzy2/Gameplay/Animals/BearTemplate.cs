@@ -56,7 +56,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Animals
 
       gameObject.Functionalities.Add(manager);
       // State 0, no taps yet, hides the cage.
-      manager.RegisterNewStateSequence(0, new LambdaPlayback(() => sprite.Renderable = false));
+      manager.RegisterNewStateSequence(0, new LambdaPlayback(() => sprite.IsVisible = false));
       for (int i = 1; i <= Model.GetCageProperties().NumberOfClicksToBuild; i++)
       {
         // The copy is needed so each lambda captures its own stage number, not the shared loop
@@ -66,6 +66,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Animals
         LambdaPlayback lambdaPlayback = new LambdaPlayback(() =>
         {
           // Build stage n shows frame n−1. The sound restarts on every tap.
+          sprite.IsVisible = true;
           sprite.CurrentAnimationFrame = buildNumber - 1;
         });
 

@@ -10,6 +10,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Buildings
     using Products;
     using CYVEREX.Framework.Bindings;
     using CYVEREX.Framework.Collections;
+    using CYVEREX.Framework.Extensions;
     using CYVEREX.Framework.Render;
     using CYVEREX.Framework.Render.Assets;
     using CYVEREX.Framework.Serialization;
