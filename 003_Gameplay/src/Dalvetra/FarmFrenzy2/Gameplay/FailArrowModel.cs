@@ -21,7 +21,8 @@ namespace Dalvetra.FarmFrenzy2.Gameplay
 
         [UsedImplicitly]
         public static readonly DependencyProperty<SpriteEffects> EffectsProperty =
-            DependencyProperty.Register<SpriteEffects>("Effects", typeof(FailArrowModel));
+            DependencyProperty.Register<SpriteEffects>(
+                "Effects", typeof(FailArrowModel), new PropertyMetadata<SpriteEffects>(() => SpriteEffects.None, (e, v) => e == v));
 
         [UsedImplicitly]
         public static readonly DependencyProperty<bool> IsVisibleProperty =

@@ -421,7 +421,6 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Level
         {
             var description = GetLevelInfo();
             this.numberOfRestarts++;
-            this.state = LevelState.Playing;
             this.collectedProducts.Clear();
             Playtime = TimeSpan.Zero;
             ResetStatistics();
@@ -450,10 +449,14 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Level
                 StartSite(site, true);
             }
 
+            // The goals are zeroed after the meadow lets its animals go; the start animals it queues
+            // count again as they are added.
+            Meadow.AddAnimalsImmediately(description.Animals);
             LevelGoals.ResetGoals(description);
             Money.SetAmount(description.StartMoney);
-            Meadow.AddAnimalsImmediately(description.Animals);
 
+            // Played again only now: the goals that were met are counted down on the way.
+            this.state = LevelState.Playing;
             ResumeLevel();
         }
 
