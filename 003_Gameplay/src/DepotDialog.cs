@@ -1,9 +1,8 @@
 using System.Collections.Generic;
 using System.Globalization;
 using Dalvetra.FarmFrenzy2.Gameplay;
-using Dalvetra.FarmFrenzy2.Gameplay.Audio;
+using Dalvetra.FarmFrenzy2.Gameplay.Content;
 using Dalvetra.FarmFrenzy2.Gameplay.Buildings;
-using Dalvetra.FarmFrenzy2.Gameplay.Debug;
 using Dalvetra.FarmFrenzy2.Gameplay.Level.Depot;
 using CSLib.Net.Annotations;
 using Microsoft.Xna.Framework;

@@ -380,8 +380,8 @@ sealed class HelpDialogTemplate : GameObjectTemplate<Dialog>
 		{
 			// The hardware Back key steps back one page and stops at page 0, matching the previous
 			// button; on page 0 the press changes nothing.
-			if (viewModel.Value() > 0)
-				viewModel.Value(viewModel.Value() - 1);
+			if (viewModel.Value > 0)
+				viewModel.Value = viewModel.Value - 1;
 		};
 		dialog.Children.Add(button);
 
@@ -420,7 +420,7 @@ sealed class HelpDialogTemplate : GameObjectTemplate<Dialog>
 		prevTitle.Text.Append(GlobalResources.DefaultHelpPrev);
 
 		// Guards against going below page 0 even if a click arrives while the button is disabled.
-		previousButton.Click += delegate { if (GetState().Value() > 0) { GetState().Value(GetState().Value() - 1); } };
+		previousButton.Click += delegate { if (GetState().Value > 0) { GetState().Value = GetState().Value - 1; } };
 		disposables.Add(previousButton);
 		disposables.Add(prevTitle);
 
@@ -468,8 +468,8 @@ sealed class HelpDialogTemplate : GameObjectTemplate<Dialog>
 	{
 		// Caps the page index at 6, the last of the seven pages, so repeated clicks or swipes on
 		// the last page leave the value unchanged.
-		if (GetState().Value() < 6)
-			GetState().Value(GetState().Value() + 1);
+		if (GetState().Value < 6)
+			GetState().Value = GetState().Value + 1;
 
 	}
 }

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Dalvetra.FarmFrenzy2.Gameplay;
 using Dalvetra.FarmFrenzy2.Gameplay.Content;
-using Dalvetra.FarmFrenzy2.Gameplay.Dialogs;
 using Dalvetra.FarmFrenzy2.Gameplay.Leaderboard;
 using Dalvetra.FarmFrenzy2.Gameplay.XBoxLiveServices;
 using CYVEREX.Framework.DependencyInjection;
@@ -49,9 +48,8 @@ internal sealed class LeaderboardDialogTemplate : GameObjectTemplate<Dialog>
         border.LayerDepth = 0.9f;
         border.Position = new Vector2(0, 0);
         ((Control)border).LayerId = SpriteLayerId.Dialog;
-        // A tap anywhere or the Back key closes the dialog; unlike the product dialog, no third
-        // argument is passed to Close.
-        border.Click += (sender, e) => gameObject.Close(UIEventResult.Default, ExitDialogState.Max400);
+        // A tap anywhere or the Back key closes the dialog.
+        border.Click += (sender, e) => gameObject.Close();
         border.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyPress));
         border.VerticalAlignment = Alignment.Mid;
         border.HorizontalAlignment = Alignment.Mid;

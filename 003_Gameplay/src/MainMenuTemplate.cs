@@ -218,7 +218,7 @@ internal sealed partial class MainMenuTemplate : GameObjectTemplate<Control>
         // The options dialog takes its settings from the host's data model, so it needs the host
         // and is built per menu instance rather than statically.
         var dialogTemplate = new OptionsDialogTemplate();
-        dialogTemplate.Settings(Host().GetDataModel());
+        dialogTemplate.Settings = Host().GetDataModel();
         var mainScreenOptionsDialog = dialogTemplate.Build(instanceResolver);
         // The dialog is added as a child of the menu, not of the button, so it is laid out over
         // the whole screen and is disposed through components along with the menu.

@@ -28,7 +28,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework.Input;
-using CYVEREX.Framework.UI.Popups;
 
 #endregion
 #region Using Directives

@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Dalvetra.FarmFrenzy2.Gameplay;
 using Dalvetra.FarmFrenzy2.Gameplay.Content;
-using Dalvetra.FarmFrenzy2.Gameplay.Dialogs;
 using Dalvetra.FarmFrenzy2.Gameplay.Products;
 using CYVEREX.Framework.Bindings;
 using CYVEREX.Framework.DependencyInjection;
@@ -79,7 +78,7 @@ internal sealed class ProductDialogTemplate : GameObjectTemplate<Dialog>
         ((Control)border).LayerId = SpriteLayerId.Dialog;
         // Any tap on the dim layer or the Back key closes the dialog, since the board is a child
         // of this button.
-        border.Click += (sender, e) => gameObject.Close(UIEventResult.Default, ExitDialogState.Max400, null);
+        border.Click += (sender, e) => gameObject.Close();
         border.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyPress));
         border.VerticalAlignment = Alignment.Mid;
         border.HorizontalAlignment = Alignment.Mid;

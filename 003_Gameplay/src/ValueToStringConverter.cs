@@ -14,6 +14,17 @@ internal sealed class ValueToStringConverter<T0>
     private Action<ObservableStringBuilder, T0> m_convertAction;
     private bool m_isDisposed = false;
 
+    /// <summary>
+    /// The output is one builder for the converter's life, which the action refills on every
+    /// input change.
+    /// </summary>
+    public ValueToStringConverter([NotNull] Action<ObservableStringBuilder, T0> convertAction)
+        : base((first, second) => ReferenceEquals(first, second), true)
+    {
+        m_convertAction = convertAction;
+        OutputValue = new ObservableStringBuilder();
+    }
+
     public override BindingMode BindingMode
     {
         get

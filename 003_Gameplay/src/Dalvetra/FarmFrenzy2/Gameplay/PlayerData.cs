@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using CSLib.Net.Annotations;
 using CYVEREX.Framework.Templates;
 using CYVEREX.Framework.Serialization;
-using CYVEREX.Framework.Core;
 using CYVEREX.Framework.Bindings;
 
 namespace Dalvetra.FarmFrenzy2.Gameplay

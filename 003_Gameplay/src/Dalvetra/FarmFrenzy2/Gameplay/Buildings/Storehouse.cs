@@ -4,7 +4,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.Xml.Serialization;
 using Dalvetra.FarmFrenzy2.Gameplay.GameUI;
-using Dalvetra.FarmFrenzy2.Gameplay.Primitives;
 using Dalvetra.FarmFrenzy2.Gameplay.Products;
 using CSLib.Net.Annotations;
 using Microsoft.Xna.Framework;

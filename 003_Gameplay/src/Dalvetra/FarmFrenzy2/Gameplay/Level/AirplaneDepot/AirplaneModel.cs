@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using Dalvetra.FarmFrenzy2.Gameplay.Buildings;
-using Dalvetra.FarmFrenzy2.Gameplay.PriceCounter;
 using Dalvetra.FarmFrenzy2.Gameplay.Products;
 using CSLib.Net.Annotations;
 using CYVEREX.Framework.Bindings;
