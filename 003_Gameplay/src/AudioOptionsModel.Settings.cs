@@ -1,4 +1,5 @@
 using CSLib.Net.Annotations;
+using Dalvetra.FarmFrenzy2.Gameplay;
 using Dalvetra.FarmFrenzy2.Gameplay.Content;
 
 internal sealed partial class AudioOptionsModel

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using CSLib.Net.Annotations;
 using Dalvetra.FarmFrenzy2.Gameplay;
+using Dalvetra.FarmFrenzy2.Gameplay.Controls;
 using Dalvetra.FarmFrenzy2.Gameplay.GameUI;
 using Dalvetra.FarmFrenzy2.Gameplay.Level;
 
@@ -42,7 +43,7 @@ partial class GameHudTemplate2
         resourses.Add(context.GoalDialog);
 
         var completeTemplate = new LevelCompleteDialog();
-        completeTemplate.GameLevel = GetLevel().MetaLevel;
+        completeTemplate.SetModel(GetLevel().MetaLevel);
         context.CompletedDialog = completeTemplate.Build<YFDialog>(context.Resolver);
         GetLevel().Completed += context.OnCompleted;
         context.Parent.Children.Add(context.CompletedDialog);

@@ -101,7 +101,7 @@ internal sealed partial class GameHudTemplate2 : GameObjectTemplate<Control>
         // The dialog must be a child of the parent before ShowModal is called; the context
         // callbacks run when it is shown and just before it is detached.
         context.Parent.Children.Add(context.Dialog);
-        context.Dialog.ShowModal(action: context.OnShown, beforeDetaching: context.OnBeforeDetaching);
+        context.Dialog.ShowModal(actionOnShow: context.OnShown, actionOnHide: context.OnBeforeDetaching);
     }
 
     private void BuildForegroundEffect([NotNull] GameObject hostObject, [NotNull] IInstanceResolver resolver, [NotNull] ICollection<IDisposable> resourses)

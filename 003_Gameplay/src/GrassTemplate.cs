@@ -51,7 +51,7 @@ internal sealed partial class GrassTemplate : GameObjectTemplate<TemplatedGameOb
 		sprite.LayerId = SpriteLayerId.Grass;
 		// Depth grows with screen height, so lower grass draws in front; e.g. Y = 240 on a
 		// 480-high default resolution gives half of the Grass layer's depth.
-		var layerDepthConverter = new LambdaConverter<Vector2, float>(vector => vector.Y/Constants.DefaultResolution.Y*SpriteLayerId.Grass.LayerDepth);
+		var layerDepthConverter = new LambdaConverter<Vector2, float>(PositionToLayerDepthConverter.TransformValueForFullDepth);
 		sprite.SetBinding(Sprite.LayerDepthProperty, grass, Grass.PositionProperty, layerDepthConverter);
 		// The converter is returned for disposal alongside the sprite because the binding keeps
 		// using it for as long as the sprite lives.

@@ -203,8 +203,8 @@ sealed partial class LevelCompleteDialog: GameObjectTemplate<Dialog>
 		// complete. Before that, neither a tap nor Back can close the dialog.
 		panel.SetBinding(Control.EnabledProperty, model, LevelCompleteDialogModel.GoalsShowCompletedProperty);
 
-		// Any tap on the dimmed area, or the Back gesture below, closes the dialog as a victory.
-		panel.Click += (sender, args) => mainmenu.Close(LevelState.Victory);
+		// Any tap on the dimmed area, or the Back gesture below, closes the dialog.
+		panel.Click += (sender, args) => mainmenu.Close();
 		panel.InputGestures.Add(new CYVEREX.Framework.Input.Gestures.GamepadKeyGesture(Microsoft.Xna.Framework.Input.Buttons.Back, CYVEREX.Framework.Input.Gestures.KeyGestureType.KeyPress));
 		
 		mainmenu.Children.Add(panel);

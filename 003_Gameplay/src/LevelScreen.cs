@@ -130,10 +130,9 @@ internal sealed class GameHudTemplate : GameObjectTemplate<Control>
 		disposables.Add(goalsPanelControl);
 		instance.Children.Add(goalsPanelControl);
 
-		// The train graphics come from Level.Train.Car and the airplane graphics from
-		// Level.Airplane.Airplane.
-		AddTrain(instance, instanceResolver, disposables, Level.Train.Car);
-		AddBuilding(instance, instanceResolver, disposables, Level.Airplane.Airplane);
+		// The train graphics come from Level.Car and the airplane graphics from Level.Airplane.
+		AddTrain(instance, instanceResolver, disposables, Level.Car);
+		AddBuilding(instance, instanceResolver, disposables, Level.Airplane);
 
 		return disposables;
 	}
@@ -286,8 +285,8 @@ internal sealed class GameHudTemplate : GameObjectTemplate<Control>
 	private void AddMenuButton(Control instance, IInstanceResolver instanceResolver, List<IDisposable> disposables)
 	{
 		var dialogTemplate = new GameMenuDialogTemplate() {Level = Level};
-		// The pause dialog is built and attached up front; the button only sets its
-		// LockedVisibility on click.
+		// The pause dialog is built and attached up front; the button pauses the level and sets
+		// the dialog's LockedVisibility on click.
 		var dialog = dialogTemplate.Build<Dialog>(instanceResolver);
 		disposables.Add(dialog);
 		instance.Children.Add(dialog);
@@ -314,7 +313,7 @@ internal sealed class GameHudTemplate : GameObjectTemplate<Control>
 		menuLabel.Text.Append(GlobalResources.Menu);
 		// Lets the hardware Back button trigger the same click as a tap.
 		menuButton.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyPress));
-		menuButton.Click += (_1, _2) => dialog.LockedVisibility = true;
+		menuButton.Click += (_1, _2) => { Level.IsPaused = true; dialog.LockedVisibility = true; };
 		disposables.Add(menuButton);
 		disposables.Add(menuLabel);
 		menuButton.Children.Add(menuLabel);

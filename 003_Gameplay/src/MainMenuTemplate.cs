@@ -116,7 +116,7 @@ internal sealed partial class MainMenuTemplate : GameObjectTemplate<Control>
         gameObject.Children.Add(button);
     }
 
-    private static void BuyButton ([NotNull] GameObject gameObject, [NotNull] IInstanceResolver instanceResolver, [NotNull] ICollection<IDisposable> components)
+    private void BuyButton ([NotNull] GameObject gameObject, [NotNull] IInstanceResolver instanceResolver, [NotNull] ICollection<IDisposable> components)
     {
         var button = new ButtonTemplate
         {

@@ -11,6 +11,12 @@ namespace Dalvetra.FarmFrenzy2.Gameplay
         private HelpPopupId popupId;
         private Rectangle rectangle;
 
+        public ShowPopupEventArgs(Rectangle rectangle, HelpPopupId popupId)
+        {
+            SetRectangle(rectangle);
+            this.popupId = popupId;
+        }
+
         public HelpPopupId PopupId
         {
             get => popupId;

@@ -962,6 +962,15 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Content {
         }
         
         /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        public static string BuildingIconPlaceholder {
+            get {
+                return ResourceManager.GetString("BuildingIconPlaceholder", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to To start and expedite production, click on this button when it flashes in the depot..
         /// </summary>
         public static string BuildingProduceHint {
@@ -985,6 +994,15 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Content {
         public static string ButterHouseHint {
             get {
                 return ResourceManager.GetString("ButterHouseHint", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        public static string ButtonClick {
+            get {
+                return ResourceManager.GetString("ButtonClick", resourceCulture);
             }
         }
         
@@ -1504,6 +1522,15 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Content {
         /// <summary>
         ///   Looks up a localized string.
         /// </summary>
+        public static string DefaultCreditsDevnameNorvator {
+            get {
+                return ResourceManager.GetString("DefaultCreditsDevnameNorvator", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
         public static string DefaultCreditsDevnamePelravio {
             get {
                 return ResourceManager.GetString("DefaultCreditsDevnamePelravio", resourceCulture);
@@ -1549,6 +1576,15 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Content {
         /// <summary>
         ///   Looks up a localized string.
         /// </summary>
+        public static string DefaultCreditsDupelev {
+            get {
+                return ResourceManager.GetString("DefaultCreditsDupelev", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
         public static string DefaultCreditsGalnevo {
             get {
                 return ResourceManager.GetString("DefaultCreditsGalnevo", resourceCulture);
@@ -1570,6 +1606,15 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Content {
         public static string DefaultCreditsIxvavan {
             get {
                 return ResourceManager.GetString("DefaultCreditsIxvavan", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        public static string DefaultCreditsKochergin {
+            get {
+                return ResourceManager.GetString("DefaultCreditsKochergin", resourceCulture);
             }
         }
         
@@ -1718,6 +1763,15 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Content {
         }
         
         /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        public static string DefaultCreditsNovitsky {
+            get {
+                return ResourceManager.GetString("DefaultCreditsNovitsky", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Original idea -.
         /// </summary>
         public static string DefaultCreditsOriginalIdea {
@@ -1777,6 +1831,15 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Content {
         public static string DefaultCreditsObdelor {
             get {
                 return ResourceManager.GetString("DefaultCreditsObdelor", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        public static string DefaultCreditsSyromolotov {
+            get {
+                return ResourceManager.GetString("DefaultCreditsSyromolotov", resourceCulture);
             }
         }
         
@@ -2087,6 +2150,15 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Content {
         }
         
         /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        public static string DefaultRalnotra_lazovskaya {
+            get {
+                return ResourceManager.GetString("DefaultRalnotra_lazovskaya", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Artists —.
         /// </summary>
         public static string DefaultRalnotraArtists {
@@ -2101,6 +2173,105 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Content {
         public static string DefaultRalnotraArtProducer {
             get {
                 return ResourceManager.GetString("DefaultRalnotraArtProducer", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        public static string DefaultRalnotraBaranovsky {
+            get {
+                return ResourceManager.GetString("DefaultRalnotraBaranovsky", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        public static string DefaultRalnotraFomin {
+            get {
+                return ResourceManager.GetString("DefaultRalnotraFomin", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        public static string DefaultRalnotraHmelevsky {
+            get {
+                return ResourceManager.GetString("DefaultRalnotraHmelevsky", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        public static string DefaultRalnotraMeleshkevich {
+            get {
+                return ResourceManager.GetString("DefaultRalnotraMeleshkevich", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        public static string DefaultRalnotraMichaelis {
+            get {
+                return ResourceManager.GetString("DefaultRalnotraMichaelis", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        public static string DefaultRalnotraMikhayloff {
+            get {
+                return ResourceManager.GetString("DefaultRalnotraMikhayloff", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        public static string DefaultRalnotraPavlov {
+            get {
+                return ResourceManager.GetString("DefaultRalnotraPavlov", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        public static string DefaultRalnotraPlotnikov {
+            get {
+                return ResourceManager.GetString("DefaultRalnotraPlotnikov", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        public static string DefaultRalnotraPribylov {
+            get {
+                return ResourceManager.GetString("DefaultRalnotraPribylov", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        public static string DefaultRalnotraShalnev {
+            get {
+                return ResourceManager.GetString("DefaultRalnotraShalnev", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        public static string DefaultRalnotraStebakov {
+            get {
+                return ResourceManager.GetString("DefaultRalnotraStebakov", resourceCulture);
             }
         }
         
@@ -2773,6 +2944,15 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Content {
         }
         
         /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        public static string DefaultTick {
+            get {
+                return ResourceManager.GetString("DefaultTick", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to for completing the level to get gold.
         /// </summary>
         public static string DefaultToForPassageGold {
@@ -2850,6 +3030,51 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Content {
         public static string Delete {
             get {
                 return ResourceManager.GetString("Delete", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        public static string Depot_ButtonPutToCar {
+            get {
+                return ResourceManager.GetString("Depot_ButtonPutToCar", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        public static string Depot_FrameToggle {
+            get {
+                return ResourceManager.GetString("Depot_FrameToggle", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        public static string Depot_PageBack {
+            get {
+                return ResourceManager.GetString("Depot_PageBack", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        public static string Depot_TextFont {
+            get {
+                return ResourceManager.GetString("Depot_TextFont", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        public static string Depot_TextFont2 {
+            get {
+                return ResourceManager.GetString("Depot_TextFont2", resourceCulture);
             }
         }
         
@@ -3003,6 +3228,15 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Content {
         public static string ForCompleting {
             get {
                 return ResourceManager.GetString("ForCompleting", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        public static string Frame64_Back {
+            get {
+                return ResourceManager.GetString("Frame64_Back", resourceCulture);
             }
         }
         
@@ -3295,6 +3529,15 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Content {
         }
         
         /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        public static string MoneyComplete {
+            get {
+                return ResourceManager.GetString("MoneyComplete", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Save game name "{0}" already exists in the storage, select another one, please.
         /// </summary>
         public static string NameConflict {
@@ -3439,6 +3682,15 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Content {
         }
         
         /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        public static string RequiredAddonsDialogSkin {
+            get {
+                return ResourceManager.GetString("RequiredAddonsDialogSkin", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to In order to finish the current level, you can tap the wrench here.
         ///A hint appears with the instructions::
         ///&quot;Pour the fuel in!&quot;..
@@ -3509,6 +3761,24 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Content {
         public static string ScorePrefix {
             get {
                 return ResourceManager.GetString("ScorePrefix", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        public static string ShopItemNamePopup {
+            get {
+                return ResourceManager.GetString("ShopItemNamePopup", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        public static string ShopItemNamePopupFont {
+            get {
+                return ResourceManager.GetString("ShopItemNamePopupFont", resourceCulture);
             }
         }
         
@@ -3808,6 +4078,15 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Content {
         public static string Time {
             get {
                 return ResourceManager.GetString("Time", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        public static string TransparentTexture {
+            get {
+                return ResourceManager.GetString("TransparentTexture", resourceCulture);
             }
         }
         

@@ -87,7 +87,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.GameUI
             var goalIconName = LevelGoal.GoalIconName;
             var spriteSheet = contentService.Load<SpriteSheet>(goalIconName);
             var icon = instanceResolver.Resolve<ImageSprite, SpriteSheet>(spriteSheet);
-            icon.CurrentState = icon.States.First(state => state.Id == goalIconName);
+            icon.CurrentState = icon.States.First(state => state.Name == goalIconName);
             icon.LayerId = SpriteLayerId.UI;
             // Centres the icon on x = 640 and shifts each slot right by 46 per PositionNumber.
             // Example: a 40-wide frame at scale 1 in slot 2 gives 640 - 20 + 92 = 712.

@@ -113,7 +113,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.GameUI
       completeLabel.LayerDepth = 1;
 
       // The text is fixed here, so this label needs no string converter.
-      completeLabel.Text.Append(Resources.MoneyComplete);
+      completeLabel.Text.Append(Content.GlobalResources.MoneyComplete);
       // Starts hidden; the IsComplete binding below controls its visibility from then on.
       completeLabel.Visibility = false;
 

@@ -61,8 +61,8 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.UI
 			overlay.LayerDepth = 0.1f;
 			overlay.Position = new Vector2(0.0f, 0.0f);
 			overlay.LayerId = SpriteLayerId.Dialog;
-			// A tap, or Back once released, hides the dialog instead of removing it.
-			overlay.Click += (x, y) => gameObject.Visibility = false;
+			// A tap, or Back once released, closes the dialog instead of removing it.
+			overlay.Click += (x, y) => gameObject.Close();
 			overlay.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyPress));
 			gameObject.Children.Add(overlay);
 			relatedObjects.Add(overlay);
