@@ -351,14 +351,18 @@ internal sealed class DepotDialog : GameObjectTemplate<Dialog>
         applyButton.Children.Add(noLabel);
 
 
-        quitButton.Click += (sender, args) => parent.Close();
+        quitButton.Click += (sender, args) =>
+        {
+            vw.SellAll();
+            parent.Close();
+        };
         // The gamepad Back gesture is registered twice on the Cancel button, so whether pressing
         // Back starts a new order once or twice depends on how the gesture list handles
         // duplicates.
         applyButton.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyPress));
 
         // The handler named applyButton carries the Cancel label, yet it empties the boxes before
-        // closing the dialog. The OK button only closes it.
+        // closing the dialog. The OK button sends the car with the boxes, then closes it.
         applyButton.Click += (sender, args) =>
         {
             vw.EmptyBoxes();
