@@ -281,6 +281,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Animals
             if (closest == null)
             {
                 // No grass on the meadow: the hungry animal wanders.
+                this.meal = null;
                 CanChangeDirection = true;
                 return;
             }
@@ -293,8 +294,13 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Animals
                 return;
             }
 
-            CanChangeDirection = false;
-            SetNewDirection(toGrass);
+            // The animal heads for the nearest patch once, and again only when another is nearer.
+            if (closest != this.meal)
+            {
+                this.meal = closest;
+                CanChangeDirection = false;
+                SetNewDirection(toGrass);
+            }
         }
 
         private void Produce()

@@ -486,6 +486,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Level
                 MetaLevel.Dispose();
                 FailIndicatorModel.Dispose();
                 StatusBar.Dispose();
+                AnimalButtons.Dispose();
                 Storehouse.Dispose();
                 Well.Dispose();
                 Car.Dispose();
@@ -617,7 +618,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Level
         private bool HandleTap(Point location)
         {
             // Products lying on the meadow come first: they sit in front of everything.
-            var product = Meadow.FindProductsNear(location).FirstOrDefault();
+            var product = Meadow.FindProductsNear(location).FirstOrDefault(x => x.State != ProductState.Destroyed);
             if (product != null)
             {
                 product.TryCollect();
