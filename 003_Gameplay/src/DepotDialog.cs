@@ -1,9 +1,8 @@
 using System.Collections.Generic;
 using System.Globalization;
 using Dalvetra.FarmFrenzy2.Gameplay;
-using Dalvetra.FarmFrenzy2.Gameplay.Audio;
+using Dalvetra.FarmFrenzy2.Gameplay.Content;
 using Dalvetra.FarmFrenzy2.Gameplay.Buildings;
-using Dalvetra.FarmFrenzy2.Gameplay.Debug;
 using Dalvetra.FarmFrenzy2.Gameplay.Level.Depot;
 using CSLib.Net.Annotations;
 using Microsoft.Xna.Framework;
@@ -352,17 +351,21 @@ internal sealed class DepotDialog : GameObjectTemplate<Dialog>
         applyButton.Children.Add(noLabel);
 
 
-        quitButton.Click += (sender, args) => parent.Close();
+        quitButton.Click += (sender, args) =>
+        {
+            vw.SellAll();
+            parent.Close();
+        };
         // The gamepad Back gesture is registered twice on the Cancel button, so whether pressing
         // Back starts a new order once or twice depends on how the gesture list handles
         // duplicates.
         applyButton.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyPress));
 
-        // The handler named applyButton carries the Cancel label, yet it calls NewOrder before
-        // closing the dialog. The OK button only closes it.
+        // The handler named applyButton carries the Cancel label, yet it empties the boxes before
+        // closing the dialog. The OK button sends the car with the boxes, then closes it.
         applyButton.Click += (sender, args) =>
         {
-            vw.NewOrder();
+            vw.EmptyBoxes();
             parent.Close();
         };
         applyButton.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyPress));

@@ -4,7 +4,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.Xml.Serialization;
 using Dalvetra.FarmFrenzy2.Gameplay.GameUI;
-using Dalvetra.FarmFrenzy2.Gameplay.Primitives;
 using Dalvetra.FarmFrenzy2.Gameplay.Products;
 using CSLib.Net.Annotations;
 using Microsoft.Xna.Framework;
@@ -59,8 +58,8 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Buildings
 		internal					SoundEmitter					GetDropEmitter				()						{ return mSndEmitter; }
 		internal					void							SetDropEmitter				(SoundEmitter emitter)	{ mSndEmitter = emitter; }
 		
-		internal override float	GetCurrentProgress				()						{ return 0; }
-		internal override Vector2	GetPosition				()						{ return mRectCenter; }
+		internal override float	GetProductionDuration			()						{ return 0; }
+		internal override Vector2	GetPlacement				()						{ return mRectCenter; }
 		internal override void		ApplyPlacement			(Vector2 position)		{ }
 
 		private StorehouseProperties GetDefinition	()								{ return mDefinition; }
