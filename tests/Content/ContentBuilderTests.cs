@@ -5,6 +5,10 @@ using System.Runtime.CompilerServices;
 using ContentBuilder;
 using CYVEREX.Framework.Render;
 using CYVEREX.Framework.Render.Content;
+using Dalvetra.FarmFrenzy2.Gameplay.Animals;
+using Dalvetra.FarmFrenzy2.Gameplay.Buildings;
+using Dalvetra.FarmFrenzy2.Gameplay.Map;
+using Dalvetra.FarmFrenzy2.Gameplay.Products;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
@@ -76,7 +80,7 @@ namespace Tests.Content
                     Assert.Equal(sheet.Arguments.Count - 1, sprite.States.Count);
                     foreach (var state in sprite.States)
                     {
-                        sprite.CurrentStateName = state.Name;
+                        sprite.CurrentState = state;
                         sprite.PlayAnimation();
                     }
                 }
@@ -99,14 +103,62 @@ namespace Tests.Content
         }
 
         [Fact]
-        public void LaterKindsAreReportedAndBadLinesNamed()
+        public void BuiltMapDataLoadsThroughTheGameContentManagerIntoTheLevelsOfTheXml()
+        {
+            var output = Path.Combine(AppContext.BaseDirectory, "BuiltMap");
+            Builder.Build(GameAssetList(), output, TextWriter.Null);
+            MapData map;
+            using (var content = new CYVEREX.Framework.Content.ContentManager(new GameServiceContainer(), "BuiltMap/" + Builder.ContentFolder))
+            {
+                map = content.Load<MapData>(nameof(MapData));
+            }
+
+            // The map starts at "1_1" and each level links to the next, up to the one the trial locks.
+            Assert.Equal(new[] { "1_1", "1_2", "1_3", "1_4", "1_5", "-144771456" }, map.Levels.Select(level => level.Id));
+            Assert.Equal(map.Levels.Skip(1).Select(level => level.Id), map.Levels.SelectMany(level => level.NextLevelIdentifiers));
+            var first = map.Levels[0];
+            Assert.Equal(("Level_1_1", 120, 380, 250, 90, 180), (first.NameId, first.LevelPositionX, first.LevelPositionY, first.StartMoney, first.GoldTime, first.SilverTime));
+            var animalGoal = Assert.IsType<AnimalGoalDescription>(first.Goals[0]);
+            Assert.Equal((AnimalType.Chicken, 4), (animalGoal.AnimalType, animalGoal.Amount));
+            var productGoal = Assert.IsType<ProductGoalDescription>(first.Goals[1]);
+            Assert.Equal((ProductType.Egg, 6), (productGoal.ProductType, productGoal.Amount));
+            Assert.Equal(8000, Assert.IsType<MoneyGoalDescription>(map.Levels[1].Goals[0]).Amount);
+
+            var site = map.Levels[1].Buildings[1];
+            Assert.Equal((ProducingBuildingType.SourCreamHouse, false, ProducingBuildingPlace.MiddleLeft, (ProducingBuildingType?)ProducingBuildingType.ButterHouse),
+                (site.BuildingType, site.IsBuilt, site.Place, site.SecondaryBuildingType));
+            var bear = map.Levels[1].BearAppearTimes.Single();
+            Assert.Equal((AnimalType.Panda, TimeSpan.FromSeconds(45)), (bear.BearType, TimeSpan.FromSeconds(bear.TimeInSeconds)));
+            var required = map.Levels[3].RequiredBuildings.Single();
+            Assert.Equal((UpgradeableBuildingType.Car, 1), (required.BuildingType, required.Level));
+            Assert.Equal(new[] { ProductType.Textile, ProductType.Hat }, map.Levels[3].AccessibleAirplaneProducts);
+
+            // Every feature of a level is met somewhere: each producing animal, cats and dogs, each bear.
+            Assert.Equal(new[] { AnimalType.Chicken, AnimalType.Cow, AnimalType.Pig, AnimalType.Cat, AnimalType.Dog, AnimalType.Ostrich },
+                map.Levels.SelectMany(level => level.Animals).Distinct().OrderBy(type => type));
+            Assert.Equal(new[] { AnimalType.Panda, AnimalType.BrownBear, AnimalType.Grizzly, AnimalType.WhiteBear },
+                map.Levels.SelectMany(level => level.BearAppearTimes).Select(time => time.BearType).Distinct().OrderBy(type => type));
+
+            // Pictures are shown from the start or by a level, and hidden by later levels; each is a built sprite sheet.
+            Assert.Equal(new[] { "Fog", "OldBarn" }, map.InitiallyShownPictures.Select(picture => picture.Id));
+            Assert.Equal(("NewBarn", "Map/NewBarn", 180, 250), map.Levels[1].PicturesToShow.Select(picture => (picture.Id, picture.AssetName, picture.PositionX, picture.PositionY)).Single());
+            Assert.Equal(new[] { "OldBarn", "Fog" }, map.Levels.SelectMany(level => level.PictureIdentifiersToHide));
+            var sheets = Asset.ReadList(GameAssetList()).Where(asset => asset.Kind == "spritesheet").Select(asset => asset.Name).ToList();
+            Assert.All(map.InitiallyShownPictures.Concat(map.Levels.SelectMany(level => level.PicturesToShow)),
+                picture => Assert.Contains(picture.AssetName, sheets));
+        }
+
+        [Fact]
+        public void BadLinesAreNamed()
         {
             var output = NewFolder();
             var list = Path.Combine(output, "assets.txt");
             var log = new StringWriter();
-            File.WriteAllText(list, "# later kinds\n\nmapdata MapData MapData.xml\n");
-            Assert.Equal(0, Builder.Build(list, output, log));
-            Assert.Contains("assets.txt(3): warning: mapdata MapData: not yet supported", log.ToString());
+            File.WriteAllText(Path.Combine(output, "Map.xml"), "<MapData><Levels><LevelDescription Id=\"1_1\"><Goals><Animal Type=\"Horse\" /></Goals></LevelDescription></Levels></MapData>");
+            File.WriteAllText(list, "# the level data\n\nmapdata MapData Map.xml\n");
+            var message = Assert.Throws<FormatException>(() => Builder.Build(list, output, log)).Message;
+            Assert.Contains("assets.txt(3): error: mapdata MapData: Map.xml: There is an error in XML document", message);
+            Assert.Contains("'Horse' is not a valid value for AnimalType", message);
 
             File.WriteAllText(list, "sound Sound\\take_pack\npicture Map\n");
             Assert.Contains("assets.txt(2): error: picture Map: unknown kind",

@@ -11,7 +11,7 @@ namespace ContentBuilder
     /// Writes each asset of the list as a placeholder in the format of the reader that loads it: a plain-coloured
     /// texture, a font whose glyphs are plain boxes, a silent sound, a song playing the silent .ogg kept beside the list.
     /// </summary>
-    public sealed class Builder
+    public sealed partial class Builder
     {
         public const string ContentFolder = "Content";
 
@@ -129,22 +129,6 @@ namespace ContentBuilder
             }
 
             return (token.Substring(0, colon), frames);
-        }
-
-        /// <summary>
-        /// <c>mapdata &lt;name&gt; &lt;xml file beside the list&gt;</c>: the level data through the game-data part's
-        /// MapDataSerializer for the reader
-        /// "Dalvetra.FarmFrenzy2.GameDataSerializers.MapDataReader, Dalvetra.FarmFrenzy2.GameDataSerializers".
-        /// </summary>
-        private bool WriteMapData(Asset asset)
-        {
-            return NotYetSupported(asset);
-        }
-
-        private bool NotYetSupported(Asset asset)
-        {
-            _log.WriteLine($"{asset.Location}: warning: {asset.Kind} {asset.Name}: not yet supported, nothing written");
-            return false;
         }
 
         private string PathOf(string name)

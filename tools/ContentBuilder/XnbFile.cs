@@ -21,6 +21,7 @@ namespace ContentBuilder
         public const string RectangleReader = "Microsoft.Xna.Framework.Content.RectangleReader, Microsoft.Xna.Framework, " + Xna;
         public const string Vector3Reader = "Microsoft.Xna.Framework.Content.Vector3Reader, Microsoft.Xna.Framework, " + Xna;
         public const string SpriteSheetReader = "CYVEREX.Framework.Render.Assets.SpriteSheetReader, CYVEREX.Framework.Render";
+        public const string MapDataReader = "Dalvetra.FarmFrenzy2.GameDataSerializers.MapDataReader, Dalvetra.FarmFrenzy2.GameDataSerializers";
         public const string RectangleListReader = "Microsoft.Xna.Framework.Content.ListReader`1[[Microsoft.Xna.Framework.Rectangle, Microsoft.Xna.Framework, " + Xna + "]], Microsoft.Xna.Framework, " + Xna;
         public const string CharListReader = "Microsoft.Xna.Framework.Content.ListReader`1[[System.Char, mscorlib, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089]], Microsoft.Xna.Framework, " + Xna;
         public const string Vector3ListReader = "Microsoft.Xna.Framework.Content.ListReader`1[[Microsoft.Xna.Framework.Vector3, Microsoft.Xna.Framework, " + Xna + "]], Microsoft.Xna.Framework, " + Xna;
