@@ -7,6 +7,7 @@ using CYVEREX.Framework.Render;
 using CYVEREX.Framework.Render.Content;
 using Dalvetra.FarmFrenzy2.Gameplay.Animals;
 using Dalvetra.FarmFrenzy2.Gameplay.Buildings;
+using Dalvetra.FarmFrenzy2.Gameplay.Level;
 using Dalvetra.FarmFrenzy2.Gameplay.Map;
 using Dalvetra.FarmFrenzy2.Gameplay.Products;
 using Microsoft.Xna.Framework;
@@ -85,20 +86,45 @@ namespace Tests.Content
                     }
                 }
 
-                // A bear: each heading of AnimalBase, and its caged state shown at frame 5.
-                var bear = Sprite("Bear_Grizzly");
-                Assert.Single(bear.States, state => state.Name == "down");
-                bear.CurrentStateName = "-144775391";
-                bear.CurrentAnimationFrame = 5;
-                // A cage of level 0 takes five taps, one frame each, for every bear type.
-                var cage = Sprite("-1447734180");
-                cage.CurrentStateName = "WhiteBear";
-                cage.CurrentAnimationFrame = 4;
-                // The goal icon of an animal goal is the state named as its sheet.
-                Assert.Contains(Sprite("icon_cow").States, state => state.Name == "icon_cow");
-                Assert.Equal(new Point(800, 480), new Point(Sprite("-144774040").CurrentState.FrameWidth, Sprite("-144774040").CurrentState.FrameHeight));
-                Assert.Contains(Sprite("-144773725").States, state => state.Name == "Button");
-                Assert.Contains(Sprite("-144775487").States, state => state.Name == "Gauge");
+                // The sheets the game names from its tables, with the states and frames the code selects there.
+                foreach (var type in Enum.GetValues<AnimalType>().Where(type => type.IsBearType()))
+                {
+                    var bear = Sprite(AnimalCatalog.GetBearProperties(type).SpriteFileName);
+                    Assert.Single(bear.States, state => state.Name == "down");
+                    // Bear.SetCagedSpriteState
+                    bear.CurrentStateName = "-144775391";
+                    bear.CurrentAnimationFrame = 5;
+                    foreach (var cage in BuildingProperties.CageProperties)
+                    {
+                        var sprite = Sprite(cage.SpriteFileName + cage.Level);
+                        sprite.CurrentStateName = type.ToString();
+                        sprite.CurrentAnimationFrame = cage.NumberOfClicksToBuild - 1;
+                    }
+                }
+
+                foreach (var building in BuildingProperties.ProducingBuildingProperties.Values.SelectMany(levels => levels))
+                {
+                    Sprite(building.SpriteFileName + building.Level).CurrentStateName = "Working";
+                }
+
+                foreach (var type in Enum.GetValues<UpgradeableBuildingType>())
+                {
+                    for (var level = 0; level <= type.GetMaximumLevel(); level++)
+                    {
+                        Sprite(BuildingUpgradeDialog.GetBuildingIcon(type, level)).CurrentStateName = "BuildingIconPlaceholder";
+                    }
+                }
+
+                // Each kind of goal shows its icon sheet in the state named as the sheet; the money panel shows the unnamed one.
+                var money = new MoneyGoal();
+                foreach (LevelGoal goal in new LevelGoal[] { new AnimalGoal { AnimalType = AnimalType.Ostrich }, new ProductGoal { ProductType = ProductType.Cheese }, money })
+                {
+                    var icon = Sprite(goal.GoalIconName);
+                    Assert.Contains(icon.States, state => state.Name == goal.GoalIconName);
+                    icon.CurrentStateName = goal.GoalIconStateName;
+                }
+
+                Assert.Contains(Sprite(money.GoalIconName).States, state => state.Name == string.Empty);
             });
         }
 
