@@ -92,7 +92,7 @@ internal sealed partial class BuildingUpgradeDialog
 		{
 			foreach (var site in level.Buildings)
 			{
-				foreach (var buildingType in new[] { site.BuildingType, site.SecondaryBuildingType })
+				foreach (var buildingType in new[] { site.BuildingType, site.SecondaryBuildingType }.Where(t => t != null))
 				{
 					// The producing types come first in UpgradeableBuildingType, in the same order.
 					var upgradeableType = (UpgradeableBuildingType)buildingType;

@@ -136,10 +136,32 @@ namespace ContentBuilder
             return Path.Combine(_contentDirectory, name.Replace('\\', '/') + ".xnb");
         }
 
+        /// <summary>
+        /// A texture of one opaque colour taken from its name, so that the placeholders of a screen tell apart.
+        /// </summary>
         private void WriteTexture(string name, int width, int height)
         {
+            var hash = Hash(name);
+            var colour = 0xFF000000u;
+            for (var shift = 0; shift < 24; shift += 8)
+            {
+                colour |= (64 + (hash >> shift) % 160) << shift;
+            }
+
             XnbFile.Write(PathOf(name), new[] { XnbFile.Texture2DReader },
-                writer => WriteTexturePayload(writer, width, height, (x, y) => 0xFF808080));
+                writer => WriteTexturePayload(writer, width, height, (x, y) => colour));
+        }
+
+        /// <summary>FNV-1a over the name's characters: the same on every run, unlike string.GetHashCode.</summary>
+        private static uint Hash(string name)
+        {
+            var hash = 2166136261u;
+            foreach (var character in name)
+            {
+                hash = (hash ^ character) * 16777619u;
+            }
+
+            return hash;
         }
 
         /// <summary>Texture2DReader: SurfaceFormat.Color, size, one mip level of RGBA pixels (<paramref name="pixel"/> gives 0xAABBGGRR).</summary>
