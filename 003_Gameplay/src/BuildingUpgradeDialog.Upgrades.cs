@@ -119,20 +119,35 @@ internal sealed partial class BuildingUpgradeDialog
 			gameData = this._gameData
 		};
 
-		var background = new ButtonTemplate { Skin = new SpriteSheetSkin("ModalWindow/bg", 800, 480) }.Build<Button>(instanceResolver);
+		var background = new CanvasTemplate { Skin = new SpriteSheetSkin("ModalWindow/bg", 800, 480) }.Build<Canvas>(instanceResolver);
 		background.Name = "ShopBackground";
 		background.SkinSprite.Scale = new Vector2(800f, 480f);
 		background.SkinSprite.Color = new Color(0f, 0f, 0f, 0.8f);
 		background.Position = Vector2.Zero;
 		background.LayerId = SpriteLayerId.Dialog;
 		background.LayerDepth = 0f;
-		// Back closes the shop.
-		background.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyPress));
-		background.Click += (sender, e) => dialog.Close();
 		dialog.Children.Add(background);
 		result.Add(background);
 
+		// OK, or Back, closes the shop.
+		var okButton = new ButtonTemplate { Skin = new SpriteSheetSkin("dialogbutton", 150, 55), ClickSound = "button" }.Build<Button>(instanceResolver);
+		okButton.Name = "ShopOk";
+		okButton.Position = new Vector2(623f, 420f);
+		okButton.LayerId = SpriteLayerId.Dialog;
+		okButton.LayerDepth = 0.2f;
+		okButton.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyPress));
+		okButton.Click += (sender, e) => dialog.Close();
+		background.Children.Add(okButton);
+		result.Add(okButton);
+
 		var labelTemplate = new LabelTemplate { Skin = new FontSkin(LocalizationHelper.Localize("Default_bold")) };
+
+		var okLabel = labelTemplate.Build<Label>(instanceResolver);
+		okLabel.Text.Append(GlobalResources.OK);
+		okLabel.HorizontalAlignment = Alignment.Center;
+		okLabel.VerticalAlignment = Alignment.Center;
+		result.Add(okLabel);
+		okButton.Children.Add(okLabel);
 
 		var bankLabel = labelTemplate.Build<Label>(instanceResolver);
 		bankLabel.Name = "Bank";

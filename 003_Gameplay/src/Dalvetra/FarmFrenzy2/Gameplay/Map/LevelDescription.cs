@@ -372,10 +372,10 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Map
 				// Copied into a local so the lambda captures this iteration's value rather than
 				// the loop variable.
 				BuildingUpgradeLevel localItem = item;
-				// Equality decides ownership, so an owned upgrade counts only if it equals the
-				// required entry; an empty owned list makes the first required entry the missing
-				// one.
-				if (!currentBuildingUpgradeLevels.Any(candidate => candidate.Equals(localItem)))
+				// Equality decides ownership, so an owned upgrade counts only if its building and
+				// level equal the required entry's; an empty owned list makes the first required
+				// entry the missing one.
+				if (!currentBuildingUpgradeLevels.Any(candidate => candidate.BuildingType == localItem.BuildingType && candidate.Level == localItem.Level))
 				{
 					newIsShopRequired = true;
 					requiredBuildingUpgradeLevel = item;
