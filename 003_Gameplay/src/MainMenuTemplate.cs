@@ -302,6 +302,7 @@ internal sealed partial class MainMenuTemplate : GameObjectTemplate<Control>
         // Capped at 150 so the text stays within the 169-wide button frame.
         hintLabel.MaxSize = new Vector2(150, float.NaN);
         hintLabel.Text.Append(GlobalResources.DefaultNewGame);
+        hint.Click += (sender, e) => hintService.ShowMessageBox(GlobalResources.DefaultNewGame, GlobalResources.DefaultNewGameAreYouSure, hintButtons, OnNewGameConfirmed);
 
         components.Add(hint);
         components.Add(hintLabel);

@@ -183,5 +183,30 @@ namespace Tests.Screens
                 }
             });
         }
+
+        [Fact]
+        public void ANewGameFromTheMenuDropsTheProgressOnlyOnYes()
+        {
+            RenderHost.Run(render =>
+            {
+                using (var host = new ScreenHost(render, Map()))
+                {
+                    var player = host.Data.GameData.PlayerData;
+                    player.CompletedLevels.Add(new CompletedLevelData { LevelId = "1_1", Result = CompletedLevelResult.Silver });
+                    host.Show(new MainMenuGameScreen(host.Container));
+                    host.Update();
+
+                    host.Guide.Answer = 1;
+                    host.Tap(host.Find<Button>("NewGameHint"));
+                    host.Update();
+                    Assert.IsType<MainMenuGameScreen>(host.Current);
+                    Assert.Single(player.CompletedLevels);
+
+                    host.Guide.Answer = 0;
+                    host.Tap(host.Find<Button>("NewGameHint"));
+                    Assert.Empty(player.CompletedLevels);
+                }
+            });
+        }
     }
 }

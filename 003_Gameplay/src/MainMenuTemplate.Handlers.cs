@@ -19,4 +19,22 @@ internal sealed partial class MainMenuTemplate
 
         Host().RaiseFinished();
     }
+
+    /// <summary>
+    /// Yes (button 0) to a new game drops the player's progress and the level left unfinished,
+    /// and the game starts again from the map.
+    /// </summary>
+    private void OnNewGameConfirmed(int? selectedButton, object state)
+    {
+        if (selectedButton != 0)
+        {
+            return;
+        }
+
+        var gameDataManager = Host().GetGameDataManager();
+        gameDataManager.ClearPlayerData();
+        gameDataManager.DeleteCurrentPlayerGameState();
+        gameDataManager.SaveGameData();
+        Host().RaiseFinished();
+    }
 }
