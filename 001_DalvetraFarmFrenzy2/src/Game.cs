@@ -30,7 +30,7 @@ using CYVEREX.Framework.Input.Gestures;
 using CYVEREX.Framework.Render;
 using CYVEREX.Framework.Templates;
 using CYVEREX.Framework.UI;
-using Timer=CYVEREX.Framework.Timer;
+using LeaderboardEntry = Dalvetra.FarmFrenzy2.Gameplay.XBoxLiveServices.LeaderboardEntry;
 
 namespace Dalvetra.FarmFrenzy2
 {
@@ -104,6 +104,8 @@ namespace Dalvetra.FarmFrenzy2
             InitializeGraphics();
 
             RegisterTemplates();
+
+            _gamerServicesComponent = new GamerServicesComponent(this);
 
             _guideHelper = new GuideHelper();
             _instanceContainer.RegisterType<IGuideHelper>(resolver => _guideHelper, true);

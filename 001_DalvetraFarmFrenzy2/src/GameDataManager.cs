@@ -97,7 +97,7 @@ namespace Dalvetra.FarmFrenzy2
 
             for (int levelId = 0; levelId < 90; levelId++)
             {
-                var completedLevelData = new CompletedLevelData { LevelId = levelId.ToString(CultureInfo.InvariantCulture), Result = CompletedLevelResult.BonusCompleted };
+                var completedLevelData = new CompletedLevelData { LevelId = levelId.ToString(CultureInfo.InvariantCulture), Result = CompletedLevelResult.Gold };
                 playerData.CompletedLevels.Add(completedLevelData);
             }
             GameData.PlayerData = playerData;
@@ -316,7 +316,7 @@ namespace Dalvetra.FarmFrenzy2
             // Disposing the reader also closes the stream it wraps.
             using (var reader = new BinaryReader(fileStream))
             {
-                return GameLevelSerializers.GameLevelSerializer.Deserialize(reader);
+                return GameDataSerializers.GameLevelSerializers.GameLevelSerializer.Deserialize(reader);
             }
         }
 
@@ -324,7 +324,7 @@ namespace Dalvetra.FarmFrenzy2
         {
             using (var writer = new BinaryWriter(fileStream))
             {
-                GameLevelSerializers.GameLevelSerializer.Serialize(gameLevel, writer);
+                GameDataSerializers.GameLevelSerializers.GameLevelSerializer.Serialize(gameLevel, writer);
             }
         }
 

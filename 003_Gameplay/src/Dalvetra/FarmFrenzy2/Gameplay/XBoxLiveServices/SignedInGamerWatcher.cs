@@ -18,6 +18,16 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.XBoxLiveServices
     private bool isDisabled;
 
     /// <summary>
+    /// Follows sign-in and sign-out from now on and reads the gamers already signed in.
+    /// </summary>
+    public SignedInGamerWatcher()
+    {
+      SignedInGamer.SignedIn += OnSignedIn;
+      SignedInGamer.SignedOut += OnSignedOut;
+      CheckSignedInGamers();
+    }
+
+    /// <summary>
     /// Gets a value that indicates if a gamer is signed in.
     /// </summary>
     public bool IsSignedIn
