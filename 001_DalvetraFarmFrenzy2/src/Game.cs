@@ -422,6 +422,8 @@ namespace Dalvetra.FarmFrenzy2
         protected override void Update([NotNull] GameTime gameTime) {
             try {
                 if (_isExiting) {
+                    // The guide still runs, since it shows the error dialog that ends the game.
+                    _guideHelper.Update();
                     SuppressDraw();
                     return;
                 }
@@ -536,10 +538,7 @@ namespace Dalvetra.FarmFrenzy2
                 webBrowserTask.Show();
             }
 
-            if (!_isExiting)
-            {
-                Exit();
-            }
+            Exit();
         }
 
         private void OnCurrentGameScreenEnded([NotNull] object sender, [NotNull] EventArgs e)
