@@ -1,9 +1,8 @@
 using System.Collections.Generic;
 using System.Globalization;
 using Dalvetra.FarmFrenzy2.Gameplay;
-using Dalvetra.FarmFrenzy2.Gameplay.Audio;
+using Dalvetra.FarmFrenzy2.Gameplay.Content;
 using Dalvetra.FarmFrenzy2.Gameplay.Buildings;
-using Dalvetra.FarmFrenzy2.Gameplay.Debug;
 using Dalvetra.FarmFrenzy2.Gameplay.Level.Depot;
 using CSLib.Net.Annotations;
 using Microsoft.Xna.Framework;
@@ -358,11 +357,11 @@ internal sealed class DepotDialog : GameObjectTemplate<Dialog>
         // duplicates.
         applyButton.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyPress));
 
-        // The handler named applyButton carries the Cancel label, yet it calls NewOrder before
+        // The handler named applyButton carries the Cancel label, yet it empties the boxes before
         // closing the dialog. The OK button only closes it.
         applyButton.Click += (sender, args) =>
         {
-            vw.NewOrder();
+            vw.EmptyBoxes();
             parent.Close();
         };
         applyButton.InputGestures.Add(new GamepadKeyGesture(Buttons.Back, KeyGestureType.KeyPress));

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using Dalvetra.FarmFrenzy2.Gameplay.Buildings;
-using Dalvetra.FarmFrenzy2.Gameplay.PriceCounter;
 using Dalvetra.FarmFrenzy2.Gameplay.Products;
 using CSLib.Net.Annotations;
 using CYVEREX.Framework.Bindings;
@@ -78,7 +77,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Level.AirplaneDepot
         {
             // Pays the current TotalPrice before the boxes are read and emptied, so the price must
             // already be up to date.
-            Airplane.DepartureCounter.Buy(TotalPrice);
+            Airplane.DepartureCounter.TrySpend(TotalPrice);
             var addedProducts = new System.Collections.Generic.List<ProductType>();
             foreach (Box boxItem in _boxes.Where(IsNotEmptyBox))
             {
@@ -93,7 +92,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Level.AirplaneDepot
             EmptyBoxes();
 
             UpdatePriceEventHandler();
-            Airplane.DispatchFullAirplane();
+            Airplane.CheckUpgradeable();
         }
 
         public void EmptyBoxes()
