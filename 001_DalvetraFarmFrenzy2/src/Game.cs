@@ -254,8 +254,9 @@ namespace Dalvetra.FarmFrenzy2
             _isDeactivated = false;
 
             // The trial flag is re-read from the guide only while it is still set. Once the game
-            // is no longer in trial, it is never checked again here.
-            if (_gameDataManager.GameData.IsInTrialMode)
+            // is no longer in trial, it is never checked again here. MonoGame raises the first
+            // activation before Initialize, while no game data is loaded yet.
+            if (_gameDataManager.GameData?.IsInTrialMode == true)
             {
                 _gameDataManager.GameData.IsInTrialMode = Guide.IsTrialMode;
                 _businessIntelligence.OnIsInTrialModeFlagUpdated("Startup");
