@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 
-namespace Tests.Game
+namespace Tests.Start
 {
     /// <summary>
     /// Runs the built game in a process of its own (one graphics device per process), from 001's output folder,
