@@ -5,12 +5,12 @@ using System.IO;
 namespace Tests.Start
 {
     /// <summary>
-    /// Runs the built game in a process of its own (one graphics device per process), from 001's output folder,
-    /// where its content is built, with its saves under a new temporary XDG_DATA_HOME.
+    /// Runs the built game in a process of its own (one graphics device per process) as its user starts it, from a
+    /// copy of 001's output folder with its built content, and with its saves under a new temporary XDG_DATA_HOME.
     /// </summary>
     internal static class GameProcess
     {
-        public static (int ExitCode, string Output) Run(params string[] args)
+        public static (int ExitCode, string Output) Run(string missingAsset, params string[] args)
         {
             string root = AppContext.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "FarmFrenzy2.slnx")))
@@ -19,12 +19,26 @@ namespace Tests.Start
             }
 
             string configuration = Path.GetFileName(Path.GetDirectoryName(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)));
+            string built = Path.Combine(root, "001_DalvetraFarmFrenzy2", "bin", configuration, "net10.0");
+            string folder = Directory.CreateTempSubdirectory().FullName;
+            foreach (string file in Directory.GetFiles(built, "*", SearchOption.AllDirectories))
+            {
+                string copy = Path.Combine(folder, Path.GetRelativePath(built, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+
+            if (missingAsset != null)
+            {
+                File.Delete(Path.Combine(folder, "Content", missingAsset));
+            }
+
             var start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
             {
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
             };
-            start.ArgumentList.Add(Path.Combine(root, "001_DalvetraFarmFrenzy2", "bin", configuration, "net10.0", "Dalvetra.FarmFrenzy2.dll"));
+            start.ArgumentList.Add(Path.Combine(folder, "Dalvetra.FarmFrenzy2.dll"));
             foreach (string arg in args)
             {
                 start.ArgumentList.Add(arg);
@@ -32,16 +46,25 @@ namespace Tests.Start
 
             start.Environment["ALSOFT_DRIVERS"] = "null";
             start.Environment["XDG_DATA_HOME"] = Directory.CreateTempSubdirectory().FullName;
-            using var process = Process.Start(start);
-            var error = process.StandardError.ReadToEndAsync();
-            var output = process.StandardOutput.ReadToEndAsync();
-            if (!process.WaitForExit(TimeSpan.FromMinutes(2)))
+            try
             {
-                process.Kill(true);
-                throw new TimeoutException("The game did not exit by itself:\n" + output.Result + error.Result);
-            }
+                using var process = Process.Start(start);
+                var error = process.StandardError.ReadToEndAsync();
+                var output = process.StandardOutput.ReadToEndAsync();
+                if (!process.WaitForExit(TimeSpan.FromMinutes(2)))
+                {
+                    process.Kill(true);
+                    throw new TimeoutException("The game did not exit by itself:\n" + output.Result + error.Result);
+                }
 
-            return (process.ExitCode, output.Result + error.Result);
+                process.WaitForExit();
+                return (process.ExitCode, output.Result + error.Result);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+                Directory.Delete(start.Environment["XDG_DATA_HOME"], true);
+            }
         }
     }
 }

@@ -1,0 +1,33 @@
+using Xunit;
+using Assert = Xunit.Assert;
+
+namespace Tests.Start
+{
+    public class GameRunTests
+    {
+        /// <summary>The map and a generated level run their updates, or frames, and the game exits by itself.</summary>
+        [Theory]
+        [InlineData("Map", "5", "false")]
+        [InlineData("Level", "5", "true")]
+        public void PerformanceTestRunsAndExits(string mode, string updates, string countRenderCalls)
+        {
+            (int exitCode, string output) = GameProcess.Run(null, mode, updates, countRenderCalls);
+
+            Assert.True(exitCode == 0, output);
+            Assert.DoesNotContain("Message box", output);
+        }
+
+        /// <summary>
+        /// Without the main menu's background the menu fails to load in two updates in a row: the error box offers
+        /// Exit and Support, and the game exits.
+        /// </summary>
+        [Fact]
+        public void TwoFailingUpdatesShowTheErrorBoxAndExit()
+        {
+            (int exitCode, string output) = GameProcess.Run("MainScreen/Textures/MainScreen.xnb");
+
+            Assert.True(exitCode == 0, output);
+            Assert.Contains("Message box: Warning\nUnfortunately, save failed.\nButtons: Exit | Send a Request\n", output);
+        }
+    }
+}
