@@ -30,7 +30,7 @@ using CYVEREX.Framework.Input.Gestures;
 using CYVEREX.Framework.Render;
 using CYVEREX.Framework.Templates;
 using CYVEREX.Framework.UI;
-using Timer=CYVEREX.Framework.Timer;
+using LeaderboardEntry = Dalvetra.FarmFrenzy2.Gameplay.XBoxLiveServices.LeaderboardEntry;
 
 namespace Dalvetra.FarmFrenzy2
 {
@@ -104,6 +104,8 @@ namespace Dalvetra.FarmFrenzy2
             InitializeGraphics();
 
             RegisterTemplates();
+
+            _gamerServicesComponent = new GamerServicesComponent(this);
 
             _guideHelper = new GuideHelper();
             _instanceContainer.RegisterType<IGuideHelper>(resolver => _guideHelper, true);
@@ -252,8 +254,9 @@ namespace Dalvetra.FarmFrenzy2
             _isDeactivated = false;
 
             // The trial flag is re-read from the guide only while it is still set. Once the game
-            // is no longer in trial, it is never checked again here.
-            if (_gameDataManager.GameData.IsInTrialMode)
+            // is no longer in trial, it is never checked again here. MonoGame raises the first
+            // activation before Initialize, while no game data is loaded yet.
+            if (_gameDataManager.GameData?.IsInTrialMode == true)
             {
                 _gameDataManager.GameData.IsInTrialMode = Guide.IsTrialMode;
                 _businessIntelligence.OnIsInTrialModeFlagUpdated("Startup");
@@ -420,6 +423,8 @@ namespace Dalvetra.FarmFrenzy2
         protected override void Update([NotNull] GameTime gameTime) {
             try {
                 if (_isExiting) {
+                    // The guide still runs, since it shows the error dialog that ends the game.
+                    _guideHelper.Update();
                     SuppressDraw();
                     return;
                 }
@@ -534,10 +539,7 @@ namespace Dalvetra.FarmFrenzy2
                 webBrowserTask.Show();
             }
 
-            if (!_isExiting)
-            {
-                Exit();
-            }
+            Exit();
         }
 
         private void OnCurrentGameScreenEnded([NotNull] object sender, [NotNull] EventArgs e)
