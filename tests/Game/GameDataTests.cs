@@ -34,7 +34,7 @@ namespace Tests.Start
             saved.GameData.MusicVolume = 0.25f;
             saved.GameData.VibrateOnTouch = false;
             saved.GameData.RunUnderALockedScreen = true;
-            saved.GameData.IsInTrialMode = true;
+            saved.GameData.IsInTrialMode = false;
             saved.GameData.PlayerData.CoinsCount = 1234;
             saved.SaveGameData();
             saved.SaveCurrentPlayerGameState(new GameLevel { LevelId = "1_2", Playtime = TimeSpan.FromSeconds(42) });
@@ -45,8 +45,8 @@ namespace Tests.Start
             PlayerData player = data.PlayerData;
             PlayerData savedPlayer = saved.GameData.PlayerData;
             Assert.Equal((0.25f, false, true), (data.MusicVolume, data.VibrateOnTouch, data.RunUnderALockedScreen));
-            // The trial state itself is not kept; the save records it as the state it was in.
-            Assert.Equal((false, true), (data.IsInTrialMode, data.WasInTrialMode));
+            // The trial state itself is not kept: a loaded game starts in trial until the guide says otherwise.
+            Assert.Equal((true, false), (data.IsInTrialMode, data.WasInTrialMode));
             Assert.Equal((savedPlayer.Id, "PerformanceTest", 1234), (player.Id, player.PlayerName, player.CoinsCount));
             Assert.Equal(savedPlayer.ShownHelpPopups, player.ShownHelpPopups);
             Assert.Equal(

@@ -6,7 +6,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay
     [Serializer("GameDataSerializer")]
     public class GameData
     {
-        private bool isInTrialMode = false;
+        private bool isInTrialMode = true;
         /// <summary>
         /// NaN means no volume has been stored yet, which 0 could not express because 0 is a valid
         /// volume.
@@ -18,8 +18,8 @@ namespace Dalvetra.FarmFrenzy2.Gameplay
         public event EventHandler IsTrialModeUpdated;
 
         /// <summary>
-        /// Trial state is excluded from saving, so after a load it is always false until it is set
-        /// again.
+        /// Trial state is excluded from saving, so after a load it starts as trial until the guide
+        /// says otherwise.
         /// </summary>
         [SerializerIgnore]
         public bool IsInTrialMode
