@@ -203,6 +203,7 @@ internal sealed partial class MainMenuTemplate : GameObjectTemplate<Control>
         var leaderboardService = instanceResolver.Resolve<LeaderboardService>();
         button.Click += (sender, e) => 
         {
+            leaderboardService.GetCurrentUserStatsPage();
             leaderboardBuild.Visible = true;
             leaderboardBuild.Enabled = true; 
         };

@@ -454,7 +454,7 @@ namespace Tests.Screens
         public void ShowTitleUpdateMessageBox(Action callback) => Shown.Add("TitleUpdate");
     }
 
-    /// <summary>The player's data and the map in memory, as GameDataManager holds them; business events are dropped.</summary>
+    /// <summary>The player's data and the map in memory, as GameDataManager holds them (with the locked-screen choice); business events are dropped.</summary>
     internal sealed class Data : IGameDataManager, IBusinessIntelligence
     {
         public Data(MapData mapData) => MapData = mapData;
@@ -483,9 +483,7 @@ namespace Tests.Screens
         {
         }
 
-        public void SetApplicationIdleDetectionMode(bool runUnderALockedScreen)
-        {
-        }
+        public void SetApplicationIdleDetectionMode(bool runUnderALockedScreen) => GameData.RunUnderALockedScreen = runUnderALockedScreen;
 
         public void ClearPlayerData() => GameData.PlayerData.Clear();
 

@@ -5,6 +5,7 @@ using Dalvetra.FarmFrenzy2.Gameplay.Buildings;
 using Dalvetra.FarmFrenzy2.Gameplay.Map;
 using Dalvetra.FarmFrenzy2.Gameplay.MainMenu;
 using Dalvetra.FarmFrenzy2.Gameplay.Products;
+using Dalvetra.FarmFrenzy2.Gameplay.XBoxLiveServices;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using CYVEREX.Framework.DependencyInjection;
@@ -207,6 +208,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Level
             GameLevel.GameStart();
             GameLevel.QuitToMainMenu += HandleLevelQuitToMainMenu;
             GameLevel.QuitToMap += HandleLevelQuitToMap;
+            GameLevel.Completed += HandleLevelCompleted;
 
             var hudTemplate = new GameHudTemplate2();
             hudTemplate.SetLevel(GameLevel);
@@ -331,6 +333,17 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Level
             {
                 Ended(this, EventArgs.Empty);
             }
+        }
+
+        /// <summary>
+        /// Writes the player's totals to the leaderboard once the level is won.
+        /// </summary>
+        /// <param name="sender">The sender of the event.</param>
+        /// <param name="e">The event arguments.</param>
+        private void HandleLevelCompleted([NotNull] object sender, [NotNull] EventArgs e)
+        {
+            var playerData = GameData.PlayerData;
+            InstanceContainer.Resolve<LeaderboardService>().UpdateLeaderboard(playerData.CoinsCount, playerData.CompletedLevels.Count, playerData.TotalPlaytime);
         }
 
         /// <summary>
