@@ -1,5 +1,5 @@
 // Stand-in for Microsoft.Xna.Framework.GamerServices.GamerServicesComponent (the component that drove
-// Xbox LIVE, not available here): a plain GameComponent with nothing to drive.
+// Xbox LIVE, not available here): a plain GameComponent whose first update signs the local gamer in.
 namespace Microsoft.Xna.Framework.GamerServices
 {
     public class GamerServicesComponent : GameComponent
@@ -7,6 +7,11 @@ namespace Microsoft.Xna.Framework.GamerServices
         public GamerServicesComponent(Game game)
             : base(game)
         {
+        }
+
+        public override void Update(GameTime gameTime)
+        {
+            Gamer.SignInLocalGamer();
         }
     }
 }

@@ -1,7 +1,8 @@
 // Stand-in for Microsoft.Xna.Framework.GamerServices Gamer, SignedInGamer, SignedInGamerCollection,
 // SignedInEventArgs, SignedOutEventArgs and Achievement (Xbox LIVE sign-in and achievements, not available
-// here). One local gamer, player one, is signed in from the start and stays signed in, so SignedIn and
-// SignedOut are never raised. Achievements awarded are kept in memory for the run and read back from there.
+// here). One local gamer, player one, signs in when gamer services start (the first update of the
+// GamerServicesComponent, which raises SignedIn as Xbox LIVE does) and stays signed in, so SignedOut is never
+// raised. Achievements awarded are kept in memory for the run and read back from there.
 namespace Microsoft.Xna.Framework.GamerServices
 {
     using System;
@@ -11,8 +12,8 @@ namespace Microsoft.Xna.Framework.GamerServices
 
     public abstract class Gamer
     {
-        private static readonly SignedInGamerCollection _signedInGamers =
-            new SignedInGamerCollection(new[] { new SignedInGamer("Player", PlayerIndex.One) });
+        private static readonly List<SignedInGamer> _gamers = new List<SignedInGamer>();
+        private static readonly SignedInGamerCollection _signedInGamers = new SignedInGamerCollection(_gamers);
 
         private readonly string _gamertag;
 
@@ -24,6 +25,20 @@ namespace Microsoft.Xna.Framework.GamerServices
         public static SignedInGamerCollection SignedInGamers
         {
             get { return _signedInGamers; }
+        }
+
+        /// <summary>
+        /// Signs the local gamer in, once, and raises SignedIn.
+        /// </summary>
+        internal static void SignInLocalGamer()
+        {
+            if (_gamers.Count > 0)
+            {
+                return;
+            }
+
+            _gamers.Add(new SignedInGamer("Player", PlayerIndex.One));
+            SignedInGamer.RaiseSignedIn();
         }
 
         public string Gamertag
@@ -48,6 +63,14 @@ namespace Microsoft.Xna.Framework.GamerServices
         public static event EventHandler<SignedInEventArgs> SignedIn;
 
         public static event EventHandler<SignedOutEventArgs> SignedOut;
+
+        internal static void RaiseSignedIn()
+        {
+            if (SignedIn != null)
+            {
+                SignedIn(null, new SignedInEventArgs());
+            }
+        }
 
         public bool IsSignedInToLive
         {

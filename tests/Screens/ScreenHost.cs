@@ -28,6 +28,7 @@ using Dalvetra.FarmFrenzy2.Gameplay.MainMenu;
 using Dalvetra.FarmFrenzy2.Gameplay.Map;
 using Dalvetra.FarmFrenzy2.Gameplay.XBoxLiveServices;
 using Microsoft.Xna.Framework;
+using GamerServicesComponent = Microsoft.Xna.Framework.GamerServices.GamerServicesComponent;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
@@ -121,6 +122,9 @@ namespace Tests.Screens
             var leaderboardService = new LeaderboardService(10, leaderboardProvider, gamerWatcher, Guide);
             Container.RegisterType(r => leaderboardService, true);
             achievementService.Initialize();
+
+            // Gamer services start on the game's first update and sign the local gamer in.
+            new GamerServicesComponent(host.Game).Update(new GameTime());
         }
 
         /// <summary>Starts the game at the loading screen, with the main menu next, as Game.LoadContent does.</summary>
