@@ -22,8 +22,11 @@ namespace Dalvetra.FarmFrenzy2
 
             using (var game = new Dalvetra.FarmFrenzy2.Game(performanceTestMode, numberOfUpdatesToTest, countRenderCalls))
             {
-                // The host is a desktop: the mouse acts on the touch panel. The touch panel exists
-                // only once the game does.
+                // The host is a desktop: the game runs in a window of the phone's screen size and the
+                // mouse acts on the touch panel. The touch panel exists only once the game does.
+                var graphics = (GraphicsDeviceManager)game.Services.GetService(typeof(IGraphicsDeviceManager));
+                graphics.IsFullScreen = false;
+                graphics.ApplyChanges();
                 game.IsMouseVisible = true;
                 TouchPanel.EnableMouseTouchPoint = true;
                 TouchPanel.EnableMouseGestures = true;
