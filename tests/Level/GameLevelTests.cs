@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using CYVEREX.Framework.Render;
 using Dalvetra.FarmFrenzy2.Gameplay;
 using Dalvetra.FarmFrenzy2.Gameplay.Animals;
 using Dalvetra.FarmFrenzy2.Gameplay.Buildings;
@@ -38,6 +39,12 @@ namespace Tests.Level
 
         private static bool HasProduct(GameLevel level, ProductType type) => level.Meadow.Products.Any(x => x.ProductType == type);
 
+        /// <summary>The middle of a sprite as it is drawn, where the player taps it.</summary>
+        private static Vector2 Drawn(ImageSprite sprite) => sprite.Position - sprite.CurrentState.Origin
+            + new Vector2(sprite.CurrentState.FrameWidth, sprite.CurrentState.FrameHeight) / 2;
+
+        private static Vector2 Drawn(Building building) => Drawn(building.GetSpritesByLevel()[building.CurrentLevel]);
+
         [Fact]
         public void FedChickenLaysOnTimeAndAStarvingOneDies()
         {
@@ -71,7 +78,7 @@ namespace Tests.Level
         }
 
         [Fact]
-        public void AirplaneDeliversThePaidOrderTapsFillTheStorehouseAndTheCarSellsIt()
+        public void TappedBuildingsOpenTheirDepotsTheAirplaneDeliversTapsFillTheStorehouseAndTheCarSellsIt()
         {
             RenderHost.Run(host =>
             {
@@ -79,6 +86,16 @@ namespace Tests.Level
                 LevelDescription description = Description();
                 description.AccessibleAirplaneProducts.Add(ProductType.CheeseFerment);
                 GameLevel level = game.Start(description);
+
+                // The car and the storehouse open the depot, the airplane its own, where they are drawn.
+                int depots = 0, airplaneDepots = 0;
+                level.ShowDepot += (sender, e) => depots++;
+                level.ShowAirplaneDepot += (sender, e) => airplaneDepots++;
+                game.Tap(Drawn(level.Car));
+                game.Tap(Drawn(level.Storehouse));
+                game.Tap(Drawn(level.Airplane));
+                Assert.Equal(2, depots);
+                Assert.Equal(1, airplaneDepots);
 
                 // Two boxes of 15 at 30 each; the depot's OK marks the plane, and the level pays and sends it.
                 var order = level.AirplaneWarehouse.AvailableProducts.Single();
@@ -100,7 +117,7 @@ namespace Tests.Level
                 level.Storehouse.Fail += (sender, e) => fails++;
                 for (int i = 0; i < 7; i++)
                 {
-                    game.Tap(level.Meadow.Products.First().Position);
+                    game.Tap(Drawn(level.Meadow.Products.First().GetSprite()));
                     game.Run(OneFrame);
                 }
 
@@ -124,11 +141,64 @@ namespace Tests.Level
         }
 
         [Fact]
+        public void TheEmptiedWellFailsAndATapRefillsItForMoney()
+        {
+            RenderHost.Run(host =>
+            {
+                using var game = new LevelHost(host);
+                GameLevel level = game.Start(Description());
+                int fails = 0;
+                level.Well.Fail += (sender, e) => fails++;
+
+                // Five taps of 20 empty the well of 100; the sixth grows nothing.
+                for (int i = 0; i < 6; i++)
+                {
+                    game.Tap(Meadow + new Vector2(30 * i, 0));
+                    game.Run(OneFrame);
+                }
+
+                Assert.Equal(5, level.Meadow.Grass.Count);
+                Assert.Equal(1, fails);
+
+                // A tap on the well buys the refill of level 0 for 19; it is full again after 3 s.
+                game.Tap(Drawn(level.Well));
+                Assert.Equal(9981, level.Money.Amount);
+                Assert.Equal(BuildingState.Working, level.Well.State);
+                game.Run(Seconds(3.1));
+                Assert.Equal(BuildingState.Idle, level.Well.State);
+                game.Tap(Meadow - new Vector2(0, 40));
+                game.Run(OneFrame);
+                Assert.Equal(6, level.Meadow.Grass.Count);
+            });
+        }
+
+        [Fact]
+        public void TheWellUpgradedByItsButtonFallsBackOntoItsPlace()
+        {
+            RenderHost.Run(host =>
+            {
+                using var game = new LevelHost(host);
+                game.Data.GameData.PlayerData.BuildingUpgradeLevels.Add(
+                    new BuildingUpgradeLevel { BuildingType = UpgradeableBuildingType.Well, Level = 1 });
+                GameLevel level = game.Start(Description());
+                Vector2 place = level.Well.Position;
+
+                // The button sits on the placeholder well; level 1 costs 300 and drops in from above.
+                game.Tap(Drawn(level.Well));
+                Assert.Equal(9700, level.Money.Amount);
+                Assert.Equal(BuildingState.Upgrading, level.Well.State);
+                game.Run(Seconds(1));
+                Assert.Equal(1, level.Well.CurrentLevel);
+                Assert.Equal(BuildingState.Idle, level.Well.State);
+                Assert.Equal(place, level.Well.Position);
+            });
+        }
+
+        [Fact]
         public void DryingShedTurnsAStoredEggIntoDriedEggs()
         {
             RenderHost.Run(host =>
             {
-                LevelHost.BuildingCorners["-1447721680"] = new Point(145, 145);
                 using var game = new LevelHost(host);
                 LevelDescription description = Description(AnimalType.Chicken);
                 description.Buildings.Add(new ProducingBuildingSiteDescription
@@ -142,7 +212,7 @@ namespace Tests.Level
                 game.Run(OneFrame);
                 Assert.Equal(new[] { ProductType.Egg }, level.Storehouse.Products);
 
-                game.Tap(new Vector2(165, 165));
+                game.Tap(Drawn(level.ProducingBuildings.Single().GetBuilding()));
                 Assert.Empty(level.Storehouse.Products);
                 TimeSpan started = level.Playtime;
                 TimeSpan made = game.Run(Seconds(20), () => HasProduct(level, ProductType.DriedEggs));

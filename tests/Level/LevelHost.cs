@@ -36,9 +36,6 @@ namespace Tests.Level
     {
         private static readonly TimeSpan Frame = TimeSpan.FromSeconds(1.0 / 30);
 
-        /// <summary>Where the test wants a building sheet's hit bounds: its name and top-left corner (40x40).</summary>
-        public static readonly Dictionary<string, Point> BuildingCorners = new Dictionary<string, Point>();
-
         public readonly InstanceContainer Container = new InstanceContainer();
         public readonly UiScene Scene;
         public readonly SavedGame Data;
@@ -172,7 +169,7 @@ namespace Tests.Level
 
         /// <summary>
         /// Serves every asset the level asks for: sprite sheets with every state the code selects, silent sounds and
-        /// box-glyph fonts. Sheets named in BuildingCorners get an origin that puts their hit bounds there.
+        /// box-glyph fonts.
         /// </summary>
         private sealed class PlaceholderContent : IContentService
         {
@@ -223,16 +220,13 @@ namespace Tests.Level
 
             private static SpriteSheetData Sheet(string name)
             {
-                Point corner;
-                Vector2 origin = BuildingCorners.TryGetValue(name, out corner) ? new Vector2(20 - corner.X, 40 - corner.Y) : Vector2.Zero;
                 var sheet = new SpriteSheetData { DefaultStateName = "down" };
                 foreach (string state in StateNames)
                 {
                     sheet.States.Add(new SpriteStateData
                     {
                         Name = state, ImageFileName = "level-cells", SourceRectangle = new Rectangle(0, 0, 240, 40),
-                        NumberOfFramesPerRow = 6, NumberOfRows = 1, StartFrame = 0, EndFrame = 5, AnimationDuration = 0.5f,
-                        Origin = origin
+                        NumberOfFramesPerRow = 6, NumberOfRows = 1, StartFrame = 0, EndFrame = 5, AnimationDuration = 0.5f
                     });
                 }
 

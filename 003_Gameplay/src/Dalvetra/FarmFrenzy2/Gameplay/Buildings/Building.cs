@@ -350,7 +350,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Buildings
             }
 
             State = BuildingState.Upgrading;
-            // Lift the building 480 units so UpdateMovement can drop it back onto its origin.
+            // Lift the building 480 units so UpdateMovement can drop it back onto its resting point.
             Position = new Vector2(Position.X, Position.Y - 480f);
         }
 
@@ -380,12 +380,12 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Buildings
                                        (float)(2300d*
                                         testGameTime.ElapsedGameTime.TotalSeconds));
 
-                // Snap to the origin on overshoot so the final position is exact regardless of
-                // frame length.
-                if (Position.Y >= GetOrigin().Y)
+                // Snap to the resting point on overshoot so the final position is exact regardless
+                // of frame length.
+                if (Position.Y >= GetPlacement().Y)
                 {
                     State = BuildingState.Idle;
-                    Position = GetOrigin();
+                    Position = GetPlacement();
                 }
             }
 
@@ -597,9 +597,9 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Buildings
 
             Rectangle calculatedBounds = spriteState.FrameRectangle;
 
-            // Shift the frame so its minimum corner lands on the origin, e.g. origin (10, 40) and
-            // frame at (2, 5) offset by (8, 35).
-            Vector2 delta = GetOrigin() - calculatedBounds.GetMinimumPoint().ToVector();
+            // Move the frame to where BuildingTemplate draws the sprite: at the position less the
+            // origin, drawn back by the sprite's own origin, so the position is its bottom centre.
+            Vector2 delta = Position - GetOrigin() - spriteState.Origin - calculatedBounds.GetMinimumPoint().ToVector();
             
             calculatedBounds.Offset((int) delta.X, (int) delta.Y);
             SetBounds(calculatedBounds);

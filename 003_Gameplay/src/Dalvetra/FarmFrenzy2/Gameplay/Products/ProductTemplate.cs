@@ -56,8 +56,9 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Products
             // gives 60x45.
             int spriteSheetWidth = (int)(frameSize.FrameWidth * frameSize.Scale.X);
             int spriteSheetHeight = (int)(frameSize.FrameHeight * frameSize.Scale.Y);
-            // Moves the sprite so Model.Position names the top-left of the scaled frame. For 60x45
-            // with origin (30, 45) the offset is (0, 0); with origin (0, 0) it is (30, 45).
+            // Moves the sprite so Model.Position names the bottom centre of the scaled frame, as the
+            // product's bounds take it. For 60x45 with origin (30, 45) the offset is (0, 0); with
+            // origin (0, 0) the sprite goes up and left by (30, 45).
             Vector2 removeScaleAndOriginOffset = new Vector2(
                 (spriteSheetWidth / 2f) - frameSize.Origin.X, (spriteSheetHeight) - frameSize.Origin.Y);
 
@@ -65,7 +66,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Products
             // reads Model.GetSize().
             Model.SetSize(new Vector2(spriteSheetWidth, spriteSheetHeight));
             var productPositioner = new LambdaConverter<Vector2, Vector2>(
-                coordinate => coordinate + removeScaleAndOriginOffset);
+                coordinate => coordinate - removeScaleAndOriginOffset);
             productPositioner.SetBinding(ValueConverterBase<Vector2, Vector2>.InputValueProperty, Model, Product.PositionProperty);
             productSprite.SetBinding(Sprite.PositionProperty, productPositioner, ValueConverterBase<Vector2, Vector2>.OutputValueProperty);
             result.Add(productPositioner);
