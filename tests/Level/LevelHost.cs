@@ -197,7 +197,7 @@ namespace Tests.Level
             {
                 if (typeof(T) == typeof(SpriteSheet))
                 {
-                    return resolver.Resolve<SpriteSheet, SpriteSheetData>(Sheet(assetName)) as T;
+                    return resolver.Resolve<SpriteSheet, SpriteSheetData>(Sheet()) as T;
                 }
 
                 if (typeof(T) == typeof(Sound))
@@ -218,7 +218,7 @@ namespace Tests.Level
                 return host.Container.Resolve<IContentService>().Load<T>(assetName);
             }
 
-            private static SpriteSheetData Sheet(string name)
+            private static SpriteSheetData Sheet()
             {
                 var sheet = new SpriteSheetData { DefaultStateName = "down" };
                 foreach (string state in StateNames)
