@@ -70,8 +70,7 @@ namespace Tests.Screens
         private TimeSpan time;
         private bool ended;
 
-        /// <param name="content">The assets the screens load; placeholders made here when not given.</param>
-        public ScreenHost(RenderHost host, MapData mapData, Func<ScreenHost, IContentService> content = null)
+        public ScreenHost(RenderHost host, MapData mapData)
         {
             this.host = host;
             Data = new Data(mapData);
@@ -84,7 +83,7 @@ namespace Tests.Screens
 
             host.MakeTexture("screen-cells", 240, new Color[240 * 40]);
             Container.AddChildInstanceResolver(host.Container);
-            Container.RegisterType<IContentService>(r => content?.Invoke(this) ?? new Placeholders(this), true);
+            Container.RegisterType<IContentService>(r => new Placeholders(this), true);
 
             // Input as Game.InitializeInput maps it: Back, taps and drags are the UI's input command.
             var configuration = new InputCommandMappingCollection();

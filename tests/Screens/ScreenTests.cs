@@ -43,7 +43,7 @@ namespace Tests.Screens
         }
 
         /// <summary>Closes the hints and the goals a screen opens with, by Back once they take input.</summary>
-        internal static void Dismiss(ScreenHost host)
+        private static void Dismiss(ScreenHost host)
         {
             for (int i = 0; i < 30 && host.Controls.OfType<Dialog>().Any(d => d.Visibility); i++)
             {
@@ -54,7 +54,7 @@ namespace Tests.Screens
             Assert.DoesNotContain(host.Controls.OfType<Dialog>(), d => d.Visibility);
         }
 
-        internal static Button[] LevelButtons(ScreenHost host) => host.Find<Canvas>(MapCanvas).Children.OfType<Button>().ToArray();
+        private static Button[] LevelButtons(ScreenHost host) => host.Find<Canvas>(MapCanvas).Children.OfType<Button>().ToArray();
 
         [Fact]
         public void EachScreenHandsOnToTheNextOnItsUsersAction()
