@@ -299,7 +299,8 @@ namespace Dalvetra.FarmFrenzy2
 
             _isSuspended = true;
             // One update per second keeps the loop alive cheaply. Update returns early while
-            // _isSuspended is set.
+            // _isSuspended is set. MonoGame, unlike XNA, refuses a target above MaxElapsedTime.
+            MaxElapsedTime = TimeSpan.FromSeconds(1);
             TargetElapsedTime = TimeSpan.FromSeconds(1);
 
             BackgroundMusicPlayer.Pause();

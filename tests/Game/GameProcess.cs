@@ -10,7 +10,10 @@ namespace Tests.Start
     /// </summary>
     internal static class GameProcess
     {
-        public static (int ExitCode, string Output) Run(string missingAsset, params string[] args)
+        public static (int ExitCode, string Output) Run(string missingAsset, params string[] args) => Run(missingAsset, null, args);
+
+        /// <summary>Runs the game; <paramref name="whileRunning"/> acts on it from the test's thread until the game exits.</summary>
+        public static (int ExitCode, string Output) Run(string missingAsset, Action whileRunning, string[] args)
         {
             string root = AppContext.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "FarmFrenzy2.slnx")))
@@ -51,6 +54,7 @@ namespace Tests.Start
                 using var process = Process.Start(start);
                 var error = process.StandardError.ReadToEndAsync();
                 var output = process.StandardOutput.ReadToEndAsync();
+                whileRunning?.Invoke();
                 if (!process.WaitForExit(TimeSpan.FromMinutes(2)))
                 {
                     process.Kill(true);

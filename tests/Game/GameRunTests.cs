@@ -1,3 +1,4 @@
+using System.Threading;
 using Xunit;
 using Assert = Xunit.Assert;
 
@@ -15,6 +16,25 @@ namespace Tests.Start
 
             Assert.True(exitCode == 0, output);
             Assert.DoesNotContain("Message box", output);
+        }
+
+        /// <summary>
+        /// Another window takes the focus and gives it back: the game, suspended at one update a second meanwhile,
+        /// runs on to its last update and exits by itself.
+        /// </summary>
+        [Fact]
+        public void DeactivatedGameRunsOnWhenActivatedAgain()
+        {
+            (int exitCode, string output) = GameProcess.Run(null, () =>
+            {
+                X11Window.FocusGame(true);
+                Thread.Sleep(500);
+                X11Window.FocusGame(false);
+                Thread.Sleep(2500);
+                X11Window.FocusGame(true);
+            }, new[] { "Map", "600", "false" });
+
+            Assert.True(exitCode == 0, output);
         }
 
         /// <summary>
