@@ -6,7 +6,7 @@ namespace Tests.Start
 {
     /// <summary>
     /// Runs the built game in a process of its own (one graphics device per process) as its user starts it, from a
-    /// copy of 001's output folder with its built content, and with its saves under a new temporary XDG_DATA_HOME.
+    /// copy of 001's output folder with its built content, and with its saves under a new temporary XDG_DATA_HOME and no console input.
     /// </summary>
     internal static class GameProcess
     {
@@ -40,6 +40,7 @@ namespace Tests.Start
             {
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
+                RedirectStandardInput = true,
             };
             start.ArgumentList.Add(Path.Combine(folder, "Dalvetra.FarmFrenzy2.dll"));
             foreach (string arg in args)
@@ -52,6 +53,7 @@ namespace Tests.Start
             try
             {
                 using var process = Process.Start(start);
+                process.StandardInput.Close();
                 var error = process.StandardError.ReadToEndAsync();
                 var output = process.StandardOutput.ReadToEndAsync();
                 whileRunning?.Invoke();

@@ -47,7 +47,7 @@ namespace Tests.Start
             (int exitCode, string output) = GameProcess.Run("MainScreen/Textures/MainScreen.xnb");
 
             Assert.True(exitCode == 0, output);
-            Assert.Contains("Message box: Warning\nUnfortunately, save failed.\nButtons: Exit | Send a Request\n", output);
+            Assert.Contains("Message box: Warning\nUnfortunately, save failed.\nButtons: 1 Exit | 2 Send a Request\n", output);
         }
     }
 }
