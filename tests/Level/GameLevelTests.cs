@@ -141,6 +141,45 @@ namespace Tests.Level
         }
 
         [Fact]
+        public void AnAirplaneOrderBeyondItsBoxesCostsWhatTheBoxesTook()
+        {
+            RenderHost.Run(host =>
+            {
+                using var game = new LevelHost(host);
+                LevelDescription description = Description();
+                description.AccessibleAirplaneProducts.Add(ProductType.CheeseFerment);
+                GameLevel level = game.Start(description);
+
+                // One, then more than the two boxes of 15 have room for: 30 are paid at 30 each.
+                var order = level.AirplaneWarehouse.AvailableProducts.Single();
+                order.Dispatch(1);
+                order.Dispatch(30);
+                Assert.Equal(900, level.AirplaneWarehouse.TotalPrice);
+                level.Airplane.Active = true;
+                game.Run(OneFrame);
+                Assert.Equal(9100, level.Money.Amount);
+            });
+        }
+
+        [Fact]
+        public void ACatCarriesALaidEggIntoTheStorehouseAndTheLevelPlaysOn()
+        {
+            RenderHost.Run(host =>
+            {
+                using var game = new LevelHost(host);
+                GameLevel level = game.Start(Description(AnimalType.Chicken, AnimalType.Cat));
+                game.Tap(Meadow);
+                game.Run(Seconds(40), () => HasProduct(level, ProductType.Egg));
+                Assert.True(HasProduct(level, ProductType.Egg));
+
+                game.Run(Seconds(30), () => level.Storehouse.Products.Count > 0);
+                game.Run(Seconds(1));
+                Assert.Equal(ProductType.Egg, level.Storehouse.Products.Single());
+                Assert.False(HasProduct(level, ProductType.Egg));
+            });
+        }
+
+        [Fact]
         public void TheEmptiedWellFailsAndATapRefillsItForMoney()
         {
             RenderHost.Run(host =>

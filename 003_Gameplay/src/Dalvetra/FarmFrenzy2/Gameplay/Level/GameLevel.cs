@@ -321,8 +321,11 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Level
             Playtime += gameTime.ElapsedGameTime;
             SpawnBears(previousPlaytime, Playtime);
 
+            // A product leaves the meadow only when its next update applies the removal queue: what a
+            // cat collects during this update is stored on the next one.
+            int collectedBeforeMeadow = this.collectedProducts.Count;
             Meadow.Update(gameTime);
-            StoreCollectedProducts();
+            StoreCollectedProducts(collectedBeforeMeadow);
 
             Storehouse.UpdateMovement(gameTime);
             Well.UpdateMovement(gameTime);
@@ -707,14 +710,14 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Level
             product.Dispose();
         }
 
-        private void StoreCollectedProducts()
+        private void StoreCollectedProducts(int count)
         {
-            foreach (var product in this.collectedProducts)
+            foreach (var product in this.collectedProducts.Take(count))
             {
                 Storehouse.TryStore(product);
             }
 
-            this.collectedProducts.Clear();
+            this.collectedProducts.RemoveRange(0, count);
         }
 
         private void OnProductCollecting([NotNull] object sender, [NotNull] CancelEventArgs e)
