@@ -71,9 +71,9 @@ internal sealed class DepotDialog : GameObjectTemplate<Dialog>
         groupSelector.LayerId = SpriteLayerId.Dialog;
         groupSelector.VerticalAlignment = Alignment.Center;
         groupSelector.HorizontalAlignment = Alignment.Center;
-        // This tab starts checked and disabled. It carries the Goods caption, but clicking it
-        // shows the animals scroll, so the captions and the handlers should be kept in step with
-        // each other.
+        // This tab carries the Goods caption and starts checked and disabled, as the goods list is
+        // shown first. A click on either tab shows the list its caption names, checks and disables
+        // that tab and frees the other one.
         groupSelector.Toggled = true;
         groupSelector.Enabled = false;
         groupSelector.AllowDragClick = false;
@@ -104,15 +104,18 @@ internal sealed class DepotDialog : GameObjectTemplate<Dialog>
 
         groupSelector.Click += (sender, args) =>
             {
-                animalsGroup.Visibility = true;
-                goodsGroup.Visibility = false;
+                animalsGroup.Visibility = false;
+                goodsGroup.Visibility = true;
+                groupSelector.Enabled = productToggle.Toggled = false;
+                productToggle.Enabled = true;
             };
 
         productToggle.Click += (sender, args) =>
             {
-                animalsGroup.Visibility = false;
-                goodsGroup.Visibility = true;
-
+                animalsGroup.Visibility = true;
+                goodsGroup.Visibility = false;
+                productToggle.Enabled = groupSelector.Toggled = false;
+                groupSelector.Enabled = true;
             };
 
         var goodsToggleLabel = animalsToggleTemplate.Build<Label>(resolver);

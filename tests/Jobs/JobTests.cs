@@ -138,6 +138,41 @@ namespace Tests.Jobs
         }
 
         [Fact]
+        public void TheDepotsAnimalsTabLoadsAnAnimalOntoTheCarThatSellsIt()
+        {
+            RenderHost.Run(render =>
+            {
+                using var host = new ScreenHost(render, Map());
+                GameLevel level = StartLevel(render, host, 1);
+                Assert.True(level.BuyAnimal(AnimalType.Chicken, 50));
+                host.Update(TimeSpan.FromSeconds(3));
+                Dismiss(host);
+                host.Tap(level.Car.GetBounds().Center.ToVector2());
+                host.Update();
+
+                // Each tab shows the list its caption names, and the one not shown can be tapped.
+                Toggle Tab(string caption) => host.Controls.OfType<Toggle>().First(t => t.Children.OfType<Label>().Single().Text.ToString() == caption);
+                host.Tap(Tab("Animals"));
+                host.Update();
+                var animals = host.Find<Control>("AnimalsScroll");
+                Assert.True(animals.Visibility);
+                Assert.False(host.Find<Control>("ProductsScroll").Visibility);
+                host.Tap(host.Controls.SkipWhile(c => c != animals).OfType<Button>().First(b => b.Enabled));
+                host.Update();
+                host.Tap(host.Controls.OfType<Button>().First(b => b.Children.OfType<Label>().Any(l => l.Text.ToString() == "OK")));
+                host.Update();
+                Assert.Empty(level.Meadow.Animals);
+                host.Update(TimeSpan.FromSeconds(21));
+                Assert.Equal(50 + AnimalCatalog.GetProducingProperties(AnimalType.Chicken).SellPrice, level.Money.Amount);
+
+                host.Tap(level.Car.GetBounds().Center.ToVector2());
+                host.Tap(Tab("Goods"));
+                Assert.True(host.Find<Control>("ProductsScroll").Visibility);
+                Assert.False(animals.Visibility);
+            });
+        }
+
+        [Fact]
         public void EachHelpHintShowsOnceAndThePlayerDataRemembersIt()
         {
             RenderHost.Run(render =>

@@ -135,7 +135,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Level.AirplaneDepot
         /// <summary>
         /// Adds one unit at a time: it first fills a partly filled box of the same type, then
         /// claims an empty slot. When no slot is left, the remaining units are dropped without
-        /// notice and the price is not recalculated.
+        /// notice, and the price is that of the units put in.
         /// </summary>
         private void AddBoxes(ProductType productType, int count)
         {
@@ -145,7 +145,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Level.AirplaneDepot
                 if (boxItem == null)
                 {
                     Box emptyBox = Boxes.FirstOrDefault(IsEmptyBox);
-                    if (emptyBox == null) return;
+                    if (emptyBox == null) break;
                     boxItem = ReplaceBox(emptyBox, productType);
                 }
                 boxItem.Value += 1;
