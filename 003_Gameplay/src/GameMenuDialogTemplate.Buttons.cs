@@ -37,7 +37,6 @@ internal sealed partial class GameMenuDialogTemplate
 		button.Name = text;
 		button.Margin = new Thickness(35, 60 + row * 110, 0, 0);
 		button.LayerId = SpriteLayerId.Dialog;
-		button.LayerDepth = 0.2f;
 
 		var label = new LabelTemplate { Skin = new FontSkin(LocalizationHelper.Localize(StringTable.GetString(-144776144))) }.Build<Label>(instanceResolver);
 		label.Text.Append(text);

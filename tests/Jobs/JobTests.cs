@@ -233,6 +233,47 @@ namespace Tests.Jobs
         }
 
         [Fact]
+        public void TheAwardsAndLeaderboardOverAMenuTakeTheTapsInsideThem()
+        {
+            RenderHost.Run(render =>
+            {
+                using var host = new ScreenHost(render, Map());
+                host.Data.GameData.PlayerData.CompletedLevels.Add(new CompletedLevelData { LevelId = "1_1", Result = CompletedLevelResult.Gold });
+
+                // Opens the dialog, taps where the menu's button lies under it (drawn below the dialog), then the middle of the OK.
+                void OpenTapAndClose(string opener, string under = null)
+                {
+                    host.Tap(host.Find<Button>(opener));
+                    host.Update();
+                    Dialog dialog = host.Controls.OfType<Dialog>().First(d => d.Visibility && d.Name != "Dialog");
+                    Button ok = host.Controls.SkipWhile(c => c != dialog).OfType<Button>().First(b => b.Children.OfType<Label>().Any(l => l.Text.ToString() == "OK"));
+                    if (under != null)
+                    {
+                        host.Tap(host.Find<Button>(under));
+                        Assert.True(dialog.Visibility);
+                        Assert.True(host.Find<Button>(under).LayerDepth < ok.LayerDepth);
+                    }
+
+                    host.Tap(ok);
+                    Assert.False(dialog.Visibility);
+                }
+
+                // The main menu's New game lies under both OK buttons.
+                ShowMenu(render, host);
+                OpenTapAndClose("AwardsButton");
+                OpenTapAndClose("ExitButton");
+
+                StartLevel(render, host, 0);
+                host.Back();
+                OpenTapAndClose("Awards", "LevelMap");
+                OpenTapAndClose("Leaderboard", "LevelMap");
+                Assert.True(host.Find<Dialog>("Dialog").Visibility);
+                Assert.DoesNotContain("DefaultNewGame", host.Guide.Shown);
+                Assert.DoesNotContain("LevelMap", host.Guide.Shown);
+            });
+        }
+
+        [Fact]
         public void AWonLevelsScoreIsWrittenAndTheMenusLeaderboardReadsItsPage()
         {
             RenderHost.Run(render =>

@@ -362,9 +362,10 @@ namespace CYVEREX.Framework.UI.Controls
 		}
 
 		/// <summary>
-		///   Gets or sets <see cref="Visibility" /> under the name the game's dialogs and buttons use.
+		///   Gets or sets <see cref="Visibility" /> under the name the game's dialogs and buttons use; a dialog
+		///   shows and closes itself through it.
 		/// </summary>
-		public bool Visible
+		public virtual bool Visible
 		{
 			get => Visibility;
 

@@ -58,6 +58,16 @@ namespace CYVEREX.Framework.UI.Controls
         }
 
         /// <summary>
+        /// Gets or sets a value indicating whether the dialog is shown: as <see cref="LockedVisibility"/>, a
+        /// dialog made visible comes over the controls it was built among and takes their taps.
+        /// </summary>
+        public override bool Visible
+        {
+            get => Visibility;
+            set => LockedVisibility = value;
+        }
+
+        /// <summary>
         /// Closes this instance with a false <see cref="DialogResult"/>.
         /// </summary>
         public void Cancel()
