@@ -70,6 +70,16 @@ namespace Tests.Jobs
             return level;
         }
 
+        /// <summary>Starts the trial's level, buys a chicken for 50 of its 100 and closes the hints that come with it.</summary>
+        private static GameLevel StartLevelWithABoughtChicken(RenderHost render, ScreenHost host)
+        {
+            GameLevel level = StartLevel(render, host, 1);
+            Assert.True(level.BuyAnimal(AnimalType.Chicken, 50));
+            host.Update(TimeSpan.FromSeconds(3));
+            Dismiss(host);
+            return level;
+        }
+
         /// <summary>Wins "1_1" on a new level screen after the time given, by the chicken its goal asks for.</summary>
         private static void WinLevel(RenderHost render, ScreenHost host, double seconds)
         {
@@ -114,10 +124,7 @@ namespace Tests.Jobs
             RenderHost.Run(render =>
             {
                 using var host = new ScreenHost(render, Map());
-                GameLevel level = StartLevel(render, host, 1);
-                Assert.True(level.BuyAnimal(AnimalType.Chicken, 50));
-                host.Update(TimeSpan.FromSeconds(3));
-                Dismiss(host);
+                GameLevel level = StartLevelWithABoughtChicken(render, host);
 
                 host.Back();
                 Assert.True(level.IsPaused);
@@ -143,10 +150,7 @@ namespace Tests.Jobs
             RenderHost.Run(render =>
             {
                 using var host = new ScreenHost(render, Map());
-                GameLevel level = StartLevel(render, host, 1);
-                Assert.True(level.BuyAnimal(AnimalType.Chicken, 50));
-                host.Update(TimeSpan.FromSeconds(3));
-                Dismiss(host);
+                GameLevel level = StartLevelWithABoughtChicken(render, host);
                 host.Tap(level.Car.GetBounds().Center.ToVector2());
                 host.Update();
 
