@@ -296,6 +296,33 @@ namespace Tests.Jobs
         }
 
         [Fact]
+        public void TheOnlineServicesComeUpWithTheStartsSignInAndStayOffAfterATitleUpdateNotice()
+        {
+            var data = new Data(Map());
+            var guide = new Guide();
+            using var watcher = new TestSignedInGamerWatcher(false);
+            using var achievements = new AchievementService(data, new TestAchievementDataProvider(guide, false), watcher, guide, data);
+            using var leaderboard = new LeaderboardService(10, new TestLeaderboardDataProvider(false, false, 0, 5), watcher, guide);
+            achievements.Initialize();
+
+            // Built before the start's sign-in, as Game builds them: no title update is asked for, and the sign-in brings them up.
+            leaderboard.GetCurrentUserStatsPage();
+            watcher.IsSignedIn = true;
+            achievements.Synchronize();
+            Assert.Equal((ServiceState.Ready, ServiceState.Ready), (achievements.State, leaderboard.State));
+            Assert.Empty(guide.Shown);
+
+            // Turned off after the title-update notice, as Game does it: the watcher's sign-out that follows leaves them off.
+            achievements.Disable();
+            leaderboard.Disable();
+            watcher.Disable();
+            achievements.Synchronize();
+            leaderboard.GetCurrentUserStatsPage();
+            Assert.Equal((ServiceState.Disabled, ServiceState.Disabled), (achievements.State, leaderboard.State));
+            Assert.Equal(new[] { "TitleUpdate" }, guide.Shown);
+        }
+
+        [Fact]
         public void TrialOffersTheMarketplaceFromBuyAndTheLockedLevelUntilBought()
         {
             RenderHost.Run(render =>

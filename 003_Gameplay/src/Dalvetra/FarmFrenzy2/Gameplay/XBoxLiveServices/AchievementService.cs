@@ -144,7 +144,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.XBoxLiveServices
 
             // The base constructor set State from the sign-in state as well; it is set again here
             // after the list is loaded.
-            State = IsSignedIn ? ServiceState.NotSynchronized : ServiceState.Disabled;
+            State = IsSignedIn ? ServiceState.NotSynchronized : ServiceState.NotSignedIn;
         }
 
         public void Synchronize()
@@ -198,13 +198,14 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.XBoxLiveServices
 
         protected override void OnGamerSignInStatusChanged()
         {
-            // Disabled is sticky here: a sign-in change never re-enables it.
+            // Disabled (a title update is required) is sticky here: a sign-in change never
+            // re-enables it. A service waiting in NotSignedIn comes up with the sign-in.
             if (State == ServiceState.Disabled)
                 return;
 
             State = IsSignedIn
                 ? ServiceState.NotSynchronized
-                : ServiceState.Disabled;
+                : ServiceState.NotSignedIn;
         }
 
         private void AwardNextLocalAchievement()

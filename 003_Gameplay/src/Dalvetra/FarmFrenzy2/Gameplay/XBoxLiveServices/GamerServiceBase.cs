@@ -26,8 +26,8 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.XBoxLiveServices
             this.gamerWatcher = gamerWatcher;
             this.gamerWatcher.SignInStatusChanged += OnGamerSignInStatusChanged;
             stateValue = GetDependencyPropertyValue(StateProperty);
-            // The service starts Disabled when nobody is signed in.
-            stateValue.Value = gamerWatcher.IsSignedIn ? ServiceState.NotSynchronized : ServiceState.Disabled;
+            // The service starts NotSignedIn when nobody is signed in yet.
+            stateValue.Value = gamerWatcher.IsSignedIn ? ServiceState.NotSynchronized : ServiceState.NotSignedIn;
         }
 
         public bool IsSignedIn

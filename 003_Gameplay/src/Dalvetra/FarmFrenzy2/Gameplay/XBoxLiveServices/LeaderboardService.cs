@@ -260,13 +260,13 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.XBoxLiveServices {
     protected override void OnGamerSignInStatusChanged() {
       // The cache belongs to the previous gamer, so it is cleared before the state changes.
       entries.Clear();
-      // Disabled is sticky: after this point a sign-in change never moves the service back to
-      // Ready.
+      // Disabled (a title update is required) is sticky: after this point a sign-in change never
+      // moves the service back to Ready. A service waiting in NotSignedIn comes up with the sign-in.
       if (State == ServiceState.Disabled) {
         return;
       }
 
-      State = IsSignedInToLive ? ServiceState.Ready : ServiceState.Disabled;
+      State = IsSignedInToLive ? ServiceState.Ready : ServiceState.NotSignedIn;
     }
 
     private bool CanRefreshPage() {
