@@ -91,6 +91,8 @@ namespace Tests.Content
                 {
                     var bear = Sprite(AnimalCatalog.GetBearProperties(type).SpriteFileName);
                     Assert.Single(bear.States, state => state.Name == "down");
+                    // Bear.InitializeVariables hit-tests the frame around its bottom centre, where the bear and its cage are drawn from.
+                    Assert.All(bear.States, state => Assert.Equal(new Vector2(state.FrameWidth / 2, state.FrameHeight), state.Origin));
                     // Bear.SetCagedSpriteState
                     bear.CurrentStateName = "-144775391";
                     bear.CurrentAnimationFrame = 5;
@@ -99,6 +101,7 @@ namespace Tests.Content
                         var sprite = Sprite(cage.SpriteFileName + cage.Level);
                         sprite.CurrentStateName = type.ToString();
                         sprite.CurrentAnimationFrame = cage.NumberOfClicksToBuild - 1;
+                        Assert.Equal(bear.CurrentState.Origin, sprite.CurrentState.Origin);
                     }
                 }
 
@@ -131,13 +134,7 @@ namespace Tests.Content
         [Fact]
         public void BuiltMapDataLoadsThroughTheGameContentManagerIntoTheLevelsOfTheXml()
         {
-            var output = Path.Combine(AppContext.BaseDirectory, "BuiltMap");
-            Builder.Build(GameAssetList(), output, TextWriter.Null);
-            MapData map;
-            using (var content = new CYVEREX.Framework.Content.ContentManager(new GameServiceContainer(), "BuiltMap/" + Builder.ContentFolder))
-            {
-                map = content.Load<MapData>(nameof(MapData));
-            }
+            MapData map = BuiltMapData();
 
             // The map starts at "1_1" and each level links to the next, up to the one the trial locks.
             Assert.Equal(new[] { "1_1", "1_2", "1_3", "1_4", "1_5", "-144771456" }, map.Levels.Select(level => level.Id));
@@ -172,6 +169,36 @@ namespace Tests.Content
             var sheets = Asset.ReadList(GameAssetList()).Where(asset => asset.Kind == "spritesheet").Select(asset => asset.Name).ToList();
             Assert.All(map.InitiallyShownPictures.Concat(map.Levels.SelectMany(level => level.PicturesToShow)),
                 picture => Assert.Contains(picture.AssetName, sheets));
+        }
+
+        [Fact]
+        public void EveryLevelOfTheBuiltMapDataLoadsForAPlayerWithTheShopUpgradesTheMapAsksFor()
+        {
+            MapData map = BuiltMapData();
+            Tests.Render.RenderHost.Run(render =>
+            {
+                using var host = new Tests.Screens.ScreenHost(render, map);
+                foreach (LevelDescription level in map.Levels)
+                {
+                    foreach (var required in level.RequiredBuildings)
+                    {
+                        host.Data.GameData.PlayerData.BuildingUpgradeLevels.Add(required);
+                    }
+
+                    var previous = host.Current;
+                    host.Show(new GameLevelScreen(host.Container, level));
+                    previous?.Dispose();
+                    host.Update();
+                }
+            });
+        }
+
+        private static MapData BuiltMapData()
+        {
+            var output = Path.Combine(AppContext.BaseDirectory, "BuiltMap");
+            Builder.Build(GameAssetList(), output, TextWriter.Null);
+            using var content = new CYVEREX.Framework.Content.ContentManager(new GameServiceContainer(), "BuiltMap/" + Builder.ContentFolder);
+            return content.Load<MapData>(nameof(MapData));
         }
 
         [Fact]

@@ -333,7 +333,7 @@ namespace Tests.Screens
                     "Default", string.Empty, "Normal", "Over", "Pressed", "Hover", "Down", "Disabled", "On", "Off", "icon", "Empty", "Shadow",
                     "UniversalBuilding", "UIPackFrame", "down", "right", "rightup", "up", "leftup", "leftleft", "leftdown",
                     "rightrightdown", "Attack", "Idle", "Working", "BuildingIconPlaceholder", "Button", "Gauge", "Checked", "Unchecked",
-                    "-144775391", "-144769697", "-144769367", "-144775550", "-144773636", "-144775273", "-144775225", "-144771174"
+                    "-144775391", "-144769697", "-144769367", "-144775550", "-144773636", "-144775273", "-144775225", "-144771174", "-144775505"
                 }
                 .Concat(Enum.GetNames(typeof(AnimalType)))
                 .Concat(Enum.GetNames(typeof(Dalvetra.FarmFrenzy2.Gameplay.Products.ProductType)).Select(x => "Fill" + x))

@@ -64,7 +64,7 @@ namespace ContentBuilder
         /// <summary>Reads the argument at <paramref name="index"/> as a size "&lt;width&gt;x&lt;height&gt;".</summary>
         public (int Width, int Height) GetSize(int index)
         {
-            var parts = index < Arguments.Count ? Arguments[index].Split('x') : Array.Empty<string>();
+            var parts = index < Arguments.Count ? Arguments[index].Split('@')[0].Split('x') : Array.Empty<string>();
             if (parts.Length != 2 || !int.TryParse(parts[0], out var width) || !int.TryParse(parts[1], out var height)
                 || width <= 0 || height <= 0)
             {
@@ -72,6 +72,24 @@ namespace ContentBuilder
             }
 
             return (width, height);
+        }
+
+        /// <summary>Reads the origin "@&lt;x&gt;,&lt;y&gt;" written after the size or state at <paramref name="index"/>; (0, 0) when none is.</summary>
+        public (int X, int Y) GetOrigin(int index)
+        {
+            var parts = Arguments[index].Split('@');
+            if (parts.Length == 1)
+            {
+                return (0, 0);
+            }
+
+            var coordinates = parts[1].Split(',');
+            if (parts.Length != 2 || coordinates.Length != 2 || !int.TryParse(coordinates[0], out var x) || !int.TryParse(coordinates[1], out var y))
+            {
+                throw Error($"'{Arguments[index]}': an origin @<x>,<y> is expected after '@'");
+            }
+
+            return (x, y);
         }
 
         public FormatException Error(string message)

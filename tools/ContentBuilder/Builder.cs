@@ -72,7 +72,7 @@ namespace ContentBuilder
         }
 
         /// <summary>
-        /// <c>spritesheet &lt;name&gt; &lt;width&gt;x&lt;height&gt; &lt;state&gt;[:&lt;frames&gt;]...</c>: SpriteSheetData for
+        /// <c>spritesheet &lt;name&gt; &lt;width&gt;x&lt;height&gt;[@&lt;x&gt;,&lt;y&gt;] &lt;state&gt;[:&lt;frames&gt;][@&lt;x&gt;,&lt;y&gt;]...</c>: SpriteSheetData for
         /// the reader "CYVEREX.Framework.Render.Assets.SpriteSheetReader, CYVEREX.Framework.Render" (the first state is the
         /// default), plus one placeholder texture per state's ImageFileName "&lt;name&gt;.state&lt;index&gt;", holding the
         /// state's frames of that size in one row, a tenth of a second each.
@@ -80,6 +80,7 @@ namespace ContentBuilder
         private bool WriteSpriteSheet(Asset asset)
         {
             var (width, height) = asset.GetSize(0);
+            var (originX, originY) = asset.GetOrigin(0);
             if (asset.Arguments.Count < 2)
             {
                 throw asset.Error("at least one state is expected");
@@ -88,7 +89,8 @@ namespace ContentBuilder
             var data = new SpriteSheetData();
             for (var index = 1; index < asset.Arguments.Count; index++)
             {
-                var (name, frames) = ParseState(asset, asset.Arguments[index]);
+                var (name, frames) = ParseState(asset, asset.Arguments[index].Split('@')[0]);
+                var (stateOriginX, stateOriginY) = asset.Arguments[index].Contains('@') ? asset.GetOrigin(index) : (originX, originY);
                 if (data.States.Any(state => state.Name == name))
                 {
                     throw asset.Error($"state '{name}' is listed twice");
@@ -103,7 +105,8 @@ namespace ContentBuilder
                     EndFrame = frames - 1,
                     NumberOfFramesPerRow = frames,
                     NumberOfRows = 1,
-                    SourceRectangle = new Rectangle(0, 0, width * frames, height)
+                    SourceRectangle = new Rectangle(0, 0, width * frames, height),
+                    Origin = new Vector2(stateOriginX, stateOriginY)
                 });
                 WriteTexture(image, width * frames, height);
             }
