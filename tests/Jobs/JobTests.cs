@@ -5,6 +5,7 @@ using System.Linq;
 using CYVEREX.Framework.UI.Controls;
 using Dalvetra.FarmFrenzy2.Gameplay;
 using Dalvetra.FarmFrenzy2.Gameplay.Animals;
+using Dalvetra.FarmFrenzy2.Gameplay.Buildings;
 using Dalvetra.FarmFrenzy2.Gameplay.Level;
 using Dalvetra.FarmFrenzy2.Gameplay.MainMenu;
 using Dalvetra.FarmFrenzy2.Gameplay.Map;
@@ -123,7 +124,9 @@ namespace Tests.Jobs
         {
             RenderHost.Run(render =>
             {
-                using var host = new ScreenHost(render, Map());
+                MapData map = Map();
+                map.Levels[1].Buildings.Add(new ProducingBuildingSiteDescription { BuildingType = ProducingBuildingType.DriedEggsHouse, IsBuilt = true, Place = ProducingBuildingPlace.TopLeft });
+                using var host = new ScreenHost(render, map);
                 GameLevel level = StartLevelWithABoughtChicken(render, host);
 
                 host.Back();
@@ -141,6 +144,14 @@ namespace Tests.Jobs
                 Assert.Equal(100, level.Money.Amount);
                 Assert.Empty(level.Meadow.Animals);
                 Assert.True(level.Playtime < TimeSpan.FromSeconds(1));
+                Assert.True(level.ProducingBuildings.Single().PrimaryBuilding.IsBuilt);
+
+                // The goals show again, and closing them lets the level run.
+                Assert.True(level.IsPaused);
+                Dismiss(host);
+                Assert.False(level.IsPaused);
+                host.Update(TimeSpan.FromSeconds(2));
+                Assert.True(level.Playtime > TimeSpan.FromSeconds(1));
             });
         }
 

@@ -441,15 +441,13 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Level
                 site.Dispose();
             }
 
+            // Each site is started before it is added: the level screen builds its picture as it is added.
             ProducingBuildings.Clear();
             foreach (var siteDescription in description.Buildings)
             {
-                ProducingBuildings.Add(CreateSite(siteDescription));
-            }
-
-            foreach (var site in ProducingBuildings)
-            {
+                var site = CreateSite(siteDescription);
                 StartSite(site, true);
+                ProducingBuildings.Add(site);
             }
 
             // The goals are zeroed after the meadow lets its animals go; the start animals it queues
