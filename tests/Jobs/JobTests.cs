@@ -255,8 +255,9 @@ namespace Tests.Jobs
                 using var host = new ScreenHost(render, Map());
                 host.Data.GameData.PlayerData.CompletedLevels.Add(new CompletedLevelData { LevelId = "1_1", Result = CompletedLevelResult.Gold });
 
-                // Opens the dialog, taps where the menu's button lies under it (drawn below the dialog), then the middle of the OK.
-                void OpenTapAndClose(string opener, string under = null)
+                // Opens the dialog, taps where the menu's button lies under it (drawn below the dialog) or opens an award's
+                // details, then taps the middle of the OK: the menu takes the next opener's tap.
+                void OpenTapAndClose(string opener, string under = null, bool details = false)
                 {
                     host.Tap(host.Find<Button>(opener));
                     host.Update();
@@ -269,18 +270,27 @@ namespace Tests.Jobs
                         Assert.True(host.Find<Button>(under).LayerDepth < ok.LayerDepth);
                     }
 
+                    if (details)
+                    {
+                        int shown = host.Controls.OfType<Dialog>().Count(d => d.ActualVisibility);
+                        host.Tap(host.Find<Canvas>("-144769681").Children.OfType<Button>().Skip(1).First(b => b.Visibility));
+                        host.Update();
+                        Assert.Equal(shown + 1, host.Controls.OfType<Dialog>().Count(d => d.ActualVisibility));
+                    }
+
                     host.Tap(ok);
                     Assert.False(dialog.Visibility);
                 }
 
                 // The main menu's New game lies under both OK buttons.
                 ShowMenu(render, host);
-                OpenTapAndClose("AwardsButton");
+                OpenTapAndClose("AwardsButton", details: true);
                 OpenTapAndClose("ExitButton");
 
                 StartLevel(render, host, 0);
                 host.Back();
                 OpenTapAndClose("Awards", "LevelMap");
+                OpenTapAndClose("Awards", details: true);
                 OpenTapAndClose("Leaderboard", "LevelMap");
                 Assert.True(host.Find<Dialog>("Dialog").Visibility);
                 Assert.DoesNotContain("DefaultNewGame", host.Guide.Shown);

@@ -17,12 +17,12 @@ namespace CYVEREX.Framework.UI.Controls
 
         /// <summary>
         /// Initializes a new instance of the <see cref="Dialog"/> class. A dialog starts hidden
-        /// until it is shown.
+        /// until it is shown; one out of view (hidden, or under a hidden parent) takes no taps.
         /// </summary>
         public Dialog()
         {
             Visibility = false;
-            SetCommandHandlers<InputGesture>(UICommands.InputCommand, HandleCommandPreview, HandleCommand);
+            SetCommandHandlers<InputGesture>(UICommands.InputCommand, (sender, e) => e.ContinueRouting &= ActualVisibility, HandleCommand);
         }
 
         /// <summary>
