@@ -239,8 +239,8 @@ namespace Dalvetra.FarmFrenzy2
         /// </summary>
         public void SaveCurrentPlayerGameState(GameLevel gameLevel)
         {
-            // Same name as GetGameStateFileName. The existence cache is not updated here, so a
-            // player cached as absent still reads as absent until a delete or a restart.
+            // Same name as GetGameStateFileName. The existence cache is marked present once the
+            // save succeeds.
             string fileName = GameData.PlayerData.Id.ToString();
             try
             {
@@ -253,6 +253,7 @@ namespace Dalvetra.FarmFrenzy2
                         SerializeGameState(fileStream, gameLevel);
                     }
                 }
+                _playerGameStateExistance[GameData.PlayerData.Id] = true;
             }
             catch
             {
