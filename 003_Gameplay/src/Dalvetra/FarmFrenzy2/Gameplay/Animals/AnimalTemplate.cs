@@ -157,14 +157,16 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Animals
 			}
 
 			// Landing
-			if (Animal.GetAnimalProperties().LandingSound != null)
 			{
-				var sound = contentService.Load<Sound>(Animal.GetAnimalProperties().LandingSound);
-				var effect = new SoundEffect(sound);
-				Emitter.Children.Add(effect);
-				result.Add(effect); // Dispose on close.
-
-				var playbacks = new List<IPlayback> { new SoundPlayback(Emitter, effect) };
+				var playbacks = new List<IPlayback>();
+				if (Animal.GetAnimalProperties().LandingSound != null)
+				{
+					var sound = contentService.Load<Sound>(Animal.GetAnimalProperties().LandingSound);
+					var effect = new SoundEffect(sound);
+					Emitter.Children.Add(effect);
+					result.Add(effect); // Dispose on close.
+					playbacks.Add(new SoundPlayback(Emitter, effect));
+				}
                 if (heroSprite != null)
                 {
                     playbacks.Add(new PropertyValuePlayback<bool>(heroSprite, Drawable.VisibilityProperty, false));
@@ -176,7 +178,10 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Animals
 
 				// Registered as an old-state sequence, so it runs when the animal leaves Landing.
 				// That hides the icon and shows the health bar.
-				stateManager.RegisterOldStateSequence(AnimalState.Landing, playbacks);
+				if (playbacks.Any())
+				{
+					stateManager.RegisterOldStateSequence(AnimalState.Landing, playbacks);
+				}
 			}
 
 			// Death
