@@ -278,7 +278,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Animals
       {
         float acceleration = Properties.Speed / GetCageProperties().NumberOfClicksToBuild;
 
-        CurrentSpeed = Properties.Speed - (Properties.Speed / acceleration) * CageBuildProgress;
+        CurrentSpeed = Properties.Speed - acceleration * CageBuildProgress;
       }
     }
 
