@@ -458,6 +458,11 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Buildings
 
             products.Dispose();
             buildingSpritesCache.Clear();
+            if (coins != null)
+            {
+                coins.AmountChanged -= CoinsAmountChanged;
+            }
+
             Built = null;
             CurrentLevelChanged = null;
             StateChanged = null;
