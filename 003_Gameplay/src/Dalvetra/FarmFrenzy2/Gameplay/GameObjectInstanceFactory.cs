@@ -50,6 +50,12 @@ namespace Dalvetra.FarmFrenzy2.Gameplay
             {
                 this.RestoreInstance(instance);
             }
+            else
+            {
+                this.EnsureInstance(model);
+                instance = this.activeObjects[model];
+                this.RestoreInstance(instance);
+            }
 
             return instance;
         }
