@@ -186,9 +186,9 @@ namespace Dalvetra.FarmFrenzy2.Gameplay
 				action.Invoke();
 			}
 
-			// A null selection also yields 0, so closing the box without choosing a button opens
-			// the store just as "Yes" does.
-			if(selectedItem.GetValueOrDefault() == 0)
+			// Only "Yes" opens the store; a null selection means the box was closed without
+			// choosing a button.
+			if(selectedItem == 0)
 			{
 				// Trial builds go through the queue and the overlay; full builds launch the store
 				// detail task directly.
