@@ -16,7 +16,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay
 {
 	public sealed class HelpPopupTracker
 	{
-		private readonly List<HelpPopupId> animalHints = new List<HelpPopupId> {HelpPopupId.WellHint, HelpPopupId.NoMoneyHint, HelpPopupId.AnimalsBuyButtonHint, HelpPopupId.DepotHint, HelpPopupId.DepotFullHint, HelpPopupId.GoalsHint};
+		private readonly List<HelpPopupId> animalHints = new List<HelpPopupId> {HelpPopupId.ChickenHint, HelpPopupId.CowHint, HelpPopupId.PigHint};
 		private readonly List<HelpPopupId> bearHints = new List<HelpPopupId> {HelpPopupId.BearHint, HelpPopupId.BearClickHint, HelpPopupId.BearCageHint};
 		private readonly Queue<HelpPopupId> pendingPopups = new Queue<HelpPopupId>();
 		private readonly Dictionary<HelpPopupId, Rectangle> popupTargets = new Dictionary<HelpPopupId, Rectangle>();
