@@ -44,7 +44,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Leaderboard
         {
             // Above 999 the count is divided by 999 and printed with one optional decimal digit.
             // Example: 1500 gives 1500/999 ≈ 1.5, printed as "1.5K".
-            if (levelsComplete > 999) return (levelsComplete / (float)999).ToString(@"#\.#", CultureInfo.CurrentCulture) + "K";
+            if (levelsComplete > 999) return (levelsComplete / (float)999).ToString("#.#", CultureInfo.CurrentCulture) + "K";
             return levelsComplete.ToString(CultureInfo.CurrentCulture);
         }
 
@@ -60,7 +60,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Leaderboard
         {
             // Above 999999 the score is shown in millions with one optional decimal digit.
             // Example: 2,340,000 gives "2.3M".
-            if (score > 999999) return (score / (float)1000000).ToString(@"#\.#", CultureInfo.CurrentCulture) + "M";
+            if (score > 999999) return (score / (float)1000000).ToString("#.#", CultureInfo.CurrentCulture) + "M";
             return score.ToString(CultureInfo.CurrentCulture);
         }
 
