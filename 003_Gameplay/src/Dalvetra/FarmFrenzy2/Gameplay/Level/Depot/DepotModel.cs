@@ -138,7 +138,8 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Level.Depot
                     // Take(box.Value) takes the first matching animals in meadow order. If the
                     // meadow holds fewer than box.Value of this type, fewer are deleted, and no
                     // error is raised.
-                    var deleted = meadowAnimals.Where(animal => animal.Type == box.AnimalType).Take(box.Value).ToList();
+                    var deleted = meadowAnimals.Where(animal => animal.Type == box.AnimalType
+                        && animal.State != AnimalState.Dying && animal.State != AnimalState.Killed).Take(box.Value).ToList();
                     meadowAnimals = meadowAnimals.Except(deleted).ToList();
 
                     meadow.QueueAnimalsRemoval(deleted);
