@@ -494,12 +494,20 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Products
             else if (this.State == ProductState.Destroyed)
             {
                 // Shrinks by 0.7 per second, so from scale 1 the spin-away lasts about 1.43 s.
+                if (this.scale <= 0)
+                {
+                    return;
+                }
+
                 this.scale -= (float)(0.699999988079071 * value.ElapsedGameTime.TotalSeconds);
                 if (this.scale <= 0)
                 {
-                    // Unlike the InGame branch this call has no null check, so a Destroyed product
-                    // with no subscribers throws here.
-                    this.destroyed(this, EventArgs.Empty);
+                    // Raised once, on the frame the scale first reaches zero.
+                    if (this.destroyed != null)
+                    {
+                        this.destroyed(this, EventArgs.Empty);
+                    }
+
                     return;
                 }
 
