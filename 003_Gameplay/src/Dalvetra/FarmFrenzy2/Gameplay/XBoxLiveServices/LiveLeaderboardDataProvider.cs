@@ -96,6 +96,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.XBoxLiveServices {
       entry.Columns.SetValue(StringTable.GetString(-144771593), score);
       entry.Columns.SetValue(StringTable.GetString(-144771645), LeaderboardOutcome.Win);
       entry.Columns.SetValue(StringTable.GetString(-144771631), DateTime.Now);
+      entry.Columns.SetValue(StringTable.GetString(-144771835), levelsComplete);
       try {
         BinaryWriter writer = new BinaryWriter(entry.Columns.GetValueStream(StringTable.GetString(-144771807)));
         // Play time is stored as a double count of seconds, which ConvertEntry reads back with
