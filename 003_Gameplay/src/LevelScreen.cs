@@ -270,11 +270,11 @@ internal sealed class GameHudTemplate : GameObjectTemplate<Control>
 			var moveConverter = new LambdaConverter<float, Vector2>(inputValue =>
 			{
 				// Splits progress into count equal bands and clamps the band index to 0..count, so
-				// the canvas steps down 35 pixels per band. Example with count 5: progress 0.5
+				// the canvas steps down 175 / count pixels per band, 175 pixels at full progress. Example with count 5: progress 0.5
 				// gives 0.5 / 0.2 = 2.5, truncated to 2, offset (0, 70); progress 1.0 gives index
 				// 5, offset (0, 175); negative progress clamps to 0.
 				var index = Math.Max(0, Math.Min(count, (int)(inputValue / (1.0f / count))));
-				return new Vector2(0, index * 35);
+				return new Vector2(0, index * 175.0f / count);
 			});
 			moveConverter.SetBinding(ValueConverterBase<float, Vector2>.InputValueProperty, building, Building.CurrentProgressProperty);
 			canvas.SetBinding(Control.PositionProperty, moveConverter, ValueConverterBase<float, Vector2>.OutputValueProperty);
