@@ -220,12 +220,12 @@ namespace CYVEREX.Framework
         {
             Matrix r = Matrix.CreateFromQuaternion(Rotation);
             var worldMovement = new Vector3();
-            // This multiplies by the rotation matrix rows, i.e. the transpose of how
+            // This multiplies by the rotation matrix columns, i.e. the same way
             // Vector3.Transform applies an XNA row-vector matrix. For example a forward step of 2
-            // is (0, 0, -2), and X becomes -2 * M13.
-            worldMovement.X = r.M11 * movement.X + r.M12 * movement.Y + r.M13 * movement.Z;
-            worldMovement.Y = r.M21 * movement.X + r.M22 * movement.Y + r.M23 * movement.Z;
-            worldMovement.Z = r.M31 * movement.X + r.M32 * movement.Y + r.M33 * movement.Z;
+            // is (0, 0, -2), and X becomes -2 * M31.
+            worldMovement.X = r.M11 * movement.X + r.M21 * movement.Y + r.M31 * movement.Z;
+            worldMovement.Y = r.M12 * movement.X + r.M22 * movement.Y + r.M32 * movement.Z;
+            worldMovement.Z = r.M13 * movement.X + r.M23 * movement.Y + r.M33 * movement.Z;
             // Assigning Position raises its change callback, which marks the world matrix stale.
             Position += worldMovement;
         }
