@@ -172,23 +172,28 @@ namespace CYVEREX.Framework.Bindings
 			this.value = value;
 			this.settingValue = true;
 
-
-			if (this.bindingValueChanged != null)
+			try
 			{
-				// Coerce callbacks may replace the stored value by reference, while change
-				// handlers still receive the value as it was passed in.
-				this.bindingValueChanged(ref this.value);
+				if (this.bindingValueChanged != null)
+				{
+					// Coerce callbacks may replace the stored value by reference, while change
+					// handlers still receive the value as it was passed in.
+					this.bindingValueChanged(ref this.value);
+				}
+
+
+				if (this.valueChanged != null)
+				{
+					this.valueChanged(oldValue, value);
+				}
+
+
+				this.unsetFlag = false;
 			}
-
-
-			if (this.valueChanged != null)
+			finally
 			{
-				this.valueChanged(oldValue, value);
+				this.settingValue = false;
 			}
-
-
-			this.unsetFlag = false;
-			this.settingValue = false;
 		}
 
 
