@@ -180,12 +180,17 @@ namespace CYVEREX.Framework.Bindings
                 // instead of converting back into InputValue.
                 if (isProcessing) return;
 
-                // The flag is cleared only after the conversion returns normally. If
-                // ConvertInputValue throws, it stays set, and every later change in either
-                // direction is ignored.
+                // The flag is cleared once the conversion ends, whether it returns normally or
+                // throws, so later changes in either direction are still converted.
                 isProcessing = true;
-                ConvertInputValue(oldValue, newValue);
-                isProcessing = false;
+                try
+                {
+                    ConvertInputValue(oldValue, newValue);
+                }
+                finally
+                {
+                    isProcessing = false;
+                }
             });
 
             outputPropertyValue = GetDependencyPropertyValue(OutputValueProperty);
@@ -196,8 +201,14 @@ namespace CYVEREX.Framework.Bindings
                 if (isProcessing) return;
 
                 isProcessing = true;
-                ConvertOutputValue(oldValue, newValue);
-                isProcessing = false;
+                try
+                {
+                    ConvertOutputValue(oldValue, newValue);
+                }
+                finally
+                {
+                    isProcessing = false;
+                }
             });
             // The comparer decides whether a newly written output value counts as a change. It is
             // assigned after the callbacks are registered but before the constructor returns, so
