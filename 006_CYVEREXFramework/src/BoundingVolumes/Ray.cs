@@ -197,14 +197,14 @@ namespace CYVEREX.Framework.BoundingVolumes
     {
       // The second point is scaled to Length after normalizing. If the vector is zero, Normalize
       // leaves NaN components.
-      var direction = _ray.Position + _ray.Direction;
+      var direction = _ray.Direction;
       direction.Normalize();
 
       // The array always holds exactly two points, and the merge methods build boxes and spheres
       // from them.
       var rayCorners = new Vector3[2];
       rayCorners[0] = _ray.Position;
-      rayCorners[1] = direction*Length;
+      rayCorners[1] = _ray.Position + direction*Length;
       return rayCorners;
     }
 
