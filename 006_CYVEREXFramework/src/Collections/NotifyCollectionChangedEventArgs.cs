@@ -172,7 +172,7 @@ namespace CYVEREX.Framework.Collections
         {
             SetNewStartingIndex(-1);
             SetOldStartingIndex(-1);
-            SetCollectionChange(NotifyCollectionChangedAction.Move, items, items, oldIndex, newIndex);
+            SetCollectionChange(NotifyCollectionChangedAction.Move, items, items, newIndex, oldIndex);
         }
 
         internal void SetMovedItem(TItem item, int oldIndex, int newIndex)
@@ -181,7 +181,7 @@ namespace CYVEREX.Framework.Collections
             SetOldStartingIndex(-1);
             TItem[] items;
             items = new TItem[] { item };
-            SetCollectionChange(NotifyCollectionChangedAction.Move, items, items, oldIndex, newIndex);
+            SetCollectionChange(NotifyCollectionChangedAction.Move, items, items, newIndex, oldIndex);
         }
 
         internal void SetReplacedItemAt(TItem newItem, TItem oldItem, int index)

@@ -480,7 +480,7 @@ namespace CYVEREX.Framework.Collections
         /// <param name="oldIndex">舊編號。</param>
         private void NotifyCollectionChanged(T item, int newIndex, int oldIndex)
         {
-            eventArgs.SetMovedItem(item, newIndex, oldIndex);
+            eventArgs.SetMovedItem(item, oldIndex, newIndex);
             OnCollectionChanged();
         }
 
