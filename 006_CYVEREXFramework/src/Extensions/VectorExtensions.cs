@@ -18,18 +18,24 @@ namespace CYVEREX.Framework.Extensions
 
 
         /// <summary>
-        /// Compares the sum of the point's distances to the vertices with the perimeter; the test
-        /// is strict, so equal totals count as outside.
+        /// Checks that the point lies on the inner side of every edge, seen along the triangle's
+        /// normal; the test is strict, so points on an edge count as outside.
         /// </summary>
         public static bool IsInsideTriangle(this Vector3 point, Vector3 vertex1, Vector3 vertex2, Vector3 vertex3)
         {
-            return (Vector3.Distance(point, vertex1) +
-                Vector3.Distance(point, vertex2) +
-                   Vector3.Distance(point, vertex3)) < Perimeter(vertex1, vertex2, vertex3);
+            return IsInsideEdges(point, vertex1, vertex2, vertex3);
+        }
+
+        private static bool IsInsideEdges(Vector3 p, Vector3 a, Vector3 b, Vector3 c)
+        {
+            Vector3 n = Vector3.Cross(b - a, c - a);
+            return Vector3.Dot(Vector3.Cross(b - a, p - a), n) > 0 &&
+                   Vector3.Dot(Vector3.Cross(c - b, p - b), n) > 0 &&
+                   Vector3.Dot(Vector3.Cross(a - c, p - c), n) > 0;
         }
 
         /// <summary>
-        /// Same test as above, also returning the distances it used.
+        /// Same test as above, also returning the perimeter and the point's distances to the vertices.
         /// </summary>
         public static bool IsInsideTriangle(this Vector3 point, Vector3 vertex1, Vector3 vertex2, Vector3 vertex3,
             out double perimeter, out double pointToV1Distance, out double pointToV2Distance, out double pointToV3Distance)
@@ -39,7 +45,7 @@ namespace CYVEREX.Framework.Extensions
             pointToV2Distance = Vector3.Distance(point, vertex2);
             pointToV3Distance = Vector3.Distance(point, vertex3);
 
-            return pointToV1Distance + pointToV2Distance + pointToV3Distance < perimeter;
+            return IsInsideEdges(point, vertex1, vertex2, vertex3);
         }
 
         public static double Perimeter(Vector3 vertex1, Vector3 vertex2, Vector3 vertex3)
