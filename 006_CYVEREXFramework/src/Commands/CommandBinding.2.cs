@@ -329,7 +329,7 @@ namespace CYVEREX.Framework.Commands
             foreach (var item in entities)
             {
                 var commandBinding = item.GetCommandBinding(Command);
-                if (commandBinding != null)
+                if (commandBinding != null && commandBinding.parent == this)
                 {
                     commandBinding.SetParent(null);
                 }

@@ -361,6 +361,8 @@ namespace CYVEREX.Framework.Hierarchy
       {
          foreach (var child in entities)
          {
+            if (child.gameEntityParent != null && child.gameEntityParent.gameEntityChildren.Contains(child))
+               continue;
             child.GameEntitySetParent(null);
             child.SetInGame(false);
          }
