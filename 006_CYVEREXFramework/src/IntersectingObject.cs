@@ -22,9 +22,13 @@ namespace CYVEREX.Framework
         {
             this.intersectingObjectEvaluator = (FunctionalityExistsConditionEvaluator)this.ConditionEvaluator;
             this.intersectingObjectEvaluator.FunctionalityChanged += this.Functionality_Changed;
-            // The volume taken here is not subscribed to; Changed is forwarded only after the
-            // first FunctionalityChanged. It may be null, and then BoundingVolume throws.
+            // The volume taken here is subscribed to so its Changed is forwarded.
+            // It may be null, and then BoundingVolume throws.
             this.intersectingObject = (IntersectionVolume)this.intersectingObjectEvaluator.Functionality;
+            if (this.intersectingObject != null)
+            {
+                this.intersectingObject.Changed += this.IntersectionVolume_Changed;
+            }
         }
 
         public event EventHandler Changed
