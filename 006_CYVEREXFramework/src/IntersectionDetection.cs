@@ -15,7 +15,7 @@ namespace CYVEREX.Framework
     {
         /// <summary>
         /// Objects whose volume changed since the last update; filled by Changed events and emptied
-        /// after each pass.
+        /// at the start of each pass.
         /// </summary>
         readonly List<IntersectingObject> active = new List<IntersectingObject>();
 
@@ -150,7 +150,11 @@ namespace CYVEREX.Framework
         {
             // Two changed objects that overlap are found from both sides, so the command pair runs
             // twice, four commands in all.
-            foreach (IntersectingObject activeObject in this.active)
+            // Cleared before the loop; a Changed raised by a command during the loop is kept for
+            // the next pass.
+            IntersectingObject[] pass = this.active.ToArray();
+            this.active.Clear();
+            foreach (IntersectingObject activeObject in pass)
             {
                 foreach (IntersectingObject isi in this.implemented)
                 {
@@ -165,10 +169,6 @@ namespace CYVEREX.Framework
                     }
                 }
             }
-
-            // Cleared after the loop; a Changed raised by a command during the loop would modify
-            // the list while it is being enumerated.
-            this.active.Clear();
         }
     }
 }
