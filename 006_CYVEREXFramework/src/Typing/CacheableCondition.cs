@@ -38,9 +38,10 @@ namespace CYVEREX.Framework.Typing
 				evaluatorReference = gameEntity.conditionCache[this];
 				// A dead entry is kept and retargeted below rather than added again, which would
 				// throw on the duplicate key.
-				if (evaluatorReference.IsAlive)
+				ConditionEvaluator cachedEvaluator = (ConditionEvaluator)evaluatorReference.Target;
+				if (cachedEvaluator != null)
 				{
-					return (ConditionEvaluator)evaluatorReference.Target;
+					return cachedEvaluator;
 				}
 			}
 
