@@ -198,12 +198,15 @@ namespace CYVEREX.Framework.Audio
             }
 
             // A zero delay means a new wait starts: the delay is fetched and counting begins on
-            // the next update. A delay function returning zero makes each idle update fetch again
-            // and never play.
+            // the next update. A delay function returning zero or less lets the sound play on this
+            // same update.
             if (this.currentDelay == TimeSpan.Zero)
             {
                 this.currentDelay = this.getDelayFunction();
-                return;
+                if (this.currentDelay > TimeSpan.Zero)
+                {
+                    return;
+                }
             }
 
             // Example: a 2 s delay at 16 ms per frame reaches zero or below after 125 frames, then
