@@ -63,9 +63,8 @@ namespace CYVEREX.Framework.Input.Gestures
         /// <param name="other">The other gesture.</param>
         protected override bool IsEqualTo(InputGesture other)
         {
-            // The cast is valid because the base Equals has already matched device types; a
-            // subclass with the same device type but an unrelated gesture class would fail this
-            // cast.
+            // The cast is valid because the base Equals has already matched device and gesture
+            // types.
             var otherAxisGesture = (AxisGesture)other;
 
             // The static Equals is used, so that two null axis ids also count as equal here.

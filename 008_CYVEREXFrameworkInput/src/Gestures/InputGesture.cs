@@ -65,9 +65,9 @@ namespace CYVEREX.Framework.Input.Gestures
             if (ReferenceEquals(this, other))
                 return true;
 
-            // IsEqualTo is only reached when the device types match, which is what makes the casts
-            // in subclasses valid.
-            return Equals(other.DeviceType, DeviceType) && IsEqualTo(other);
+            // IsEqualTo is only reached when the device types and the gesture types match, which is
+            // what makes the casts in subclasses valid.
+            return Equals(other.DeviceType, DeviceType) && other.GetType() == GetType() && IsEqualTo(other);
         }
 
         /// <summary>
