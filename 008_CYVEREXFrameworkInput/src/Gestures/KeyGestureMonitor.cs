@@ -61,8 +61,8 @@ namespace CYVEREX.Framework.Input.Gestures
             switch (this.m_Gesture.GestureType)
             {
                 case KeyGestureType.KeyUp:
-                    // The flag starts false, so a key that is already up at the first update
-                    // raises KeyUp once, before it was ever pressed.
+                    // The flag starts true, so a key that is already up at the first update
+                    // raises no KeyUp before it was ever pressed.
                     if (m_KeysState.IsKeyUp(m_Gesture.Key) && !m_IsKeyWasUpOnLastUpdate)
                     {
                         m_IsKeyWasUpOnLastUpdate = true;
@@ -111,7 +111,7 @@ namespace CYVEREX.Framework.Input.Gestures
         private readonly KeysState<TKeys> m_KeysState;
         private Boolean m_IsKeyWasDownOnLastUpdate;
 
-        private Boolean m_IsKeyWasUpOnLastUpdate;
+        private Boolean m_IsKeyWasUpOnLastUpdate = true;
 
         #endregion
     }
