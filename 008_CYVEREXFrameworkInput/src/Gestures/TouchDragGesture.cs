@@ -113,6 +113,7 @@ namespace CYVEREX.Framework.Input.Gestures
             if (this.m_TouchLocationState.State == TouchLocationState.Moved && !m_IsGestureExecuted)
             {
                 var delta = this.m_TouchLocationState.AxisDelta;
+                this.m_Gesture.AxisDelta = delta;
 
                         // The squared components are truncated to Int32, so moves shorter than one
                         // unit per update add nothing to the directional totals.
@@ -202,7 +203,10 @@ namespace CYVEREX.Framework.Input.Gestures
             {
                 // Only a release clears the flag; other states just clear the output.
                 if (this.m_TouchLocationState.State == TouchLocationState.Released)
+                {
                     m_IsGestureExecuted = false;
+                    this.m_DragDelta = 0;
+                }
 
                 // The delta is zeroed so that listeners see no movement when the gesture is not
                 // moving.
