@@ -35,8 +35,8 @@ namespace CYVEREX.Framework.Render.Assets
 
             // Example: a 1.5 second duration over 10 frames gives 1500 / 10 = 150 ms per frame.
             // Integer division truncates any remainder.
-            oneFrameDuration = (long)(this.spriteStateData.AnimationDuration * 1000) /
-                               this.spriteStateData.AnimationFramesCount;
+            oneFrameDuration = Math.Max(1L, (long)(this.spriteStateData.AnimationDuration * 1000) /
+                                            this.spriteStateData.AnimationFramesCount);
 
             // Example: a source rectangle 256 pixels wide with 4 frames per row gives frames 64
             // pixels wide.
