@@ -361,8 +361,8 @@ namespace CYVEREX.Framework.Render
                     int layerHeight = y[j + 1] - y[j];
 
                     Rectangle layerRect = new Rectangle(x[i], y[j], layerWidth, layerHeight);
-                    float xScale = scales[i].X * spriteState.Scale.X;
-                    float yScale = scales[j].Y * spriteState.Scale.Y;
+                    float xScale = scales[i].X;
+                    float yScale = scales[j].Y;
                     Vector2 layerScale = new Vector2(xScale, yScale);
                     Vector2 layerPosition = position + new Vector2(xAccumulated, yAccumulated);
 
