@@ -45,6 +45,12 @@ namespace CYVEREX.Framework.Render
          base.RemoveItem(index);
       }
 
+      protected override void ClearItems()
+      {
+         this.layersById.Clear();
+         base.ClearItems();
+      }
+
       protected override void SetItem(
          int index,
          [NotNull] SpriteLayer layer)
