@@ -534,6 +534,7 @@ namespace CYVEREX.Framework.UI.Controls
 				Control_VisibilityPropertyValueChanged);
 			positionValue.AddValueChangedCallback(Control_PositionPropertyValueChanged);
 			sizeValue.AddValueChangedCallback(Control_SizePropertyValueChanged);
+			scaleValue.AddValueChangedCallback(Control_ScalePropertyValueChanged);
 			actualVisibilityValue.AddValueChangedCallback(
 				Control_ActualVisibilityPropertyValueChanged);
 			actualPositionValue.AddValueChangedCallback(
@@ -569,6 +570,10 @@ namespace CYVEREX.Framework.UI.Controls
 			InvalidateParameters = true;
 
 		private void Control_SizePropertyValueChanged(
+			Vector2 oldValue, Vector2 newValue) =>
+			InvalidateParameters = true;
+
+		private void Control_ScalePropertyValueChanged(
 			Vector2 oldValue, Vector2 newValue) =>
 			InvalidateParameters = true;
 
