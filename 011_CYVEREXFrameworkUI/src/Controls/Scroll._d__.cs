@@ -82,16 +82,16 @@ namespace CYVEREX.Framework.UI.Controls
                 newPadding = new Thickness(newPadding.Left, Size.Y - size.Y, 0, 0);
             }
 
-            // A positive offset is not clamped to 0; the current padding is kept instead. Example:
-            // Left -10 with a drag of +30 gives 20, so Left stays -10.
+            // A positive offset is clamped to 0. Example:
+            // Left -10 with a drag of +30 gives 20, so Left becomes 0.
             if (newPadding.Left > 0)
             {
-                newPadding = new Thickness(padding.Left, newPadding.Top, 0, 0);
+                newPadding = new Thickness(0, newPadding.Top, 0, 0);
             }
 
             if (newPadding.Top > 0)
             {
-                newPadding = new Thickness(newPadding.Left, padding.Top, 0, 0);
+                newPadding = new Thickness(newPadding.Left, 0, 0, 0);
             }
 
             // Right and Bottom always end up 0.
