@@ -422,10 +422,15 @@ namespace CYVEREX.Framework.BoundingVolumes
 
 			// Centre is the midpoint per axis. For example, Min (0,2,4) and Max (2,6,8) give
 			// Position (1,4,6) and Size (2,4,4).
-			this.Position = new Vector3((min.X + max.X) / 2.0f, (min.Y + max.Y) / 2.0f, (min.Z + max.Z) / 2.0f);
-			this.Size = max - min;
-
-			this.isUpdatingProperties = false;
+			try
+			{
+				this.Position = new Vector3((min.X + max.X) / 2.0f, (min.Y + max.Y) / 2.0f, (min.Z + max.Z) / 2.0f);
+				this.Size = max - min;
+			}
+			finally
+			{
+				this.isUpdatingProperties = false;
+			}
 		}
 
 		#endregion

@@ -324,9 +324,12 @@ namespace CYVEREX.Framework.BoundingVolumes {
 			// The flag stops the coerce callbacks from writing Normal and D back into the plane
 			// during the copy; it must be reset afterwards or later edits would be lost.
 			inChanging = true;
-			Normal = plane.Normal;
-			Distance = plane.D;
-			inChanging = false;
+			try {
+				Normal = plane.Normal;
+				Distance = plane.D;
+			} finally {
+				inChanging = false;
+			}
 		}
 	}
 }
