@@ -128,6 +128,15 @@ namespace Tests.Input
             slot.Update(Time);
             Assert.Empty(log);
 
+            // A new touch counts from zero: 40 after a released 40 stays short of it.
+            Touch(touchPanel, TouchLocationState.Released, 160, 100);
+            slot.Update(Time);
+            Touch(touchPanel, TouchLocationState.Pressed, 200, 100);
+            slot.Update(Time);
+            Touch(touchPanel, TouchLocationState.Moved, 160, 100);
+            slot.Update(Time);
+            Assert.Empty(log);
+
             // 40 + 40 to the left passes the threshold of 50; the drag fires once per touch.
             Touch(touchPanel, TouchLocationState.Moved, 120, 100);
             slot.Update(Time);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using CYVEREX.Framework.UI.Controls;
@@ -195,11 +196,12 @@ namespace Tests.Jobs
                 using var host = new ScreenHost(render, Map());
                 var tracker = host.Container.Resolve<HelpPopupTracker>();
                 var shown = new List<HelpPopupId>();
-                void PlayLevel()
+                GameLevel PlayLevel()
                 {
-                    Replace(render, host, new GameLevelScreen(host.Container, host.Data.MapData.Levels[0]));
+                    GameLevel level = Replace(render, host, new GameLevelScreen(host.Container, host.Data.MapData.Levels[0])).GameLevel;
                     tracker.PopupShown += (sender, e) => shown.Add(e.PopupId);
                     Dismiss(host);
+                    return level;
                 }
 
                 PlayLevel();
@@ -209,6 +211,20 @@ namespace Tests.Jobs
                 // The level played again shows none of them.
                 PlayLevel();
                 Assert.Equal(shown, host.Data.GameData.PlayerData.ShownHelpPopups);
+
+                // A player who has seen every other hint still gets an animal's hint when one is bought.
+                Collection<HelpPopupId> seen = host.Data.GameData.PlayerData.ShownHelpPopups;
+                foreach (HelpPopupId id in new[] { HelpPopupId.WellHint, HelpPopupId.NoMoneyHint, HelpPopupId.AnimalsBuyButtonHint, HelpPopupId.DepotHint, HelpPopupId.DepotFullHint, HelpPopupId.GoalsHint }.Except(seen).ToList())
+                {
+                    seen.Add(id);
+                }
+
+                GameLevel level = PlayLevel();
+                shown.Clear();
+                Assert.True(level.BuyAnimal(AnimalType.Pig, 0));
+                host.Update(TimeSpan.FromSeconds(3));
+                host.Update();
+                Assert.Equal(new[] { HelpPopupId.PigHint }, shown);
             });
         }
 
@@ -311,7 +327,7 @@ namespace Tests.Jobs
 
                 LeaderboardEntry entry = host.Container.Resolve<LeaderboardService>().CurrentPageEntries.Single();
                 Assert.True(entry.IsCurrentGamerEntry);
-                Assert.Equal(host.Data.GameData.PlayerData.CoinsCount, entry.Score);
+                Assert.Equal((host.Data.GameData.PlayerData.CoinsCount, 1), (entry.Score, entry.LevelsComplete));
                 Assert.Contains(host.Controls, c => c.Name == "BackShadow" && c.ActualVisibility);
             });
         }

@@ -83,6 +83,26 @@ namespace Tests.UI
         }
 
         [Fact]
+        public void ScrollFollowsTheDragWithinItsContent()
+        {
+            RenderHost.Run(host =>
+            {
+                using var scene = new UiScene(host);
+                var scroll = new Scroll { Size = new Vector2(100, 100), ContentSize = new Vector2(100, 300) };
+                scene.Root.Children.Add(scroll);
+                scene.Update();
+
+                // Dragged up, the content follows the finger; dragged back down past its start, it stops there.
+                scene.Touch(TouchLocationState.Pressed, 50, 80);
+                scene.Touch(TouchLocationState.Moved, 50, 50);
+                Assert.Equal(-30, scroll.Padding.Top);
+                scene.Touch(TouchLocationState.Moved, 50, 90);
+                scene.Touch(TouchLocationState.Released, 50, 90);
+                Assert.Equal(0, scroll.Padding.Top);
+            });
+        }
+
+        [Fact]
         public void ModalDialogTakesTheInputAndClosesOnBack()
         {
             RenderHost.Run(host =>
