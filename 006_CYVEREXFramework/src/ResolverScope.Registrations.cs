@@ -12,7 +12,7 @@ internal sealed partial class ResolverScope
     /// Gets the child scope kept for <typeparamref name="T"/>, creating it on first use.
     /// </summary>
     [NotNull]
-    public ResolverScope bc<T>()
+    public ResolverScope GetOrAddChildScope<T>()
     {
         ResolverScope scope;
         if (!_children.TryGetValue(typeof(T), out scope))
@@ -25,7 +25,7 @@ internal sealed partial class ResolverScope
     }
 
     [NotNull]
-    public IEnumerable<ResolverScope> bc()
+    public IEnumerable<ResolverScope> GetChildScopes()
     {
         return _children.Values;
     }
@@ -33,7 +33,7 @@ internal sealed partial class ResolverScope
     /// <summary>
     /// Tries to get the child scope kept for <typeparamref name="T"/>; nothing is created on a miss.
     /// </summary>
-    public bool bb<T>(out ResolverScope scope, out InvalidOperationException exception)
+    public bool TryGetChildScope<T>(out ResolverScope scope, out InvalidOperationException exception)
     {
         exception = null;
         if (_children.TryGetValue(typeof(T), out scope))
@@ -53,7 +53,7 @@ internal sealed partial class ResolverScope
     /// instance, any other registration creates a new one per call. A name given again replaces
     /// the earlier registration.
     /// </summary>
-    public void bb<TEntity>([NotNull] Func<IInstanceResolver, TEntity> createInstanceDelegate, [NotNull] string name, bool singleton)
+    public void Register<TEntity>([NotNull] Func<IInstanceResolver, TEntity> createInstanceDelegate, [NotNull] string name, bool singleton)
     {
         _registrations[name ?? string.Empty] = singleton
             ? new CachedFactory(createInstanceDelegate)
@@ -63,13 +63,13 @@ internal sealed partial class ResolverScope
     /// <summary>
     /// Registers the default factory of a scope kept for an argument type.
     /// </summary>
-    public void bb<TArgument, TEntity>([NotNull] Func<IInstanceResolver, TArgument, TEntity> createInstanceDelegate)
+    public void Register<TArgument, TEntity>([NotNull] Func<IInstanceResolver, TArgument, TEntity> createInstanceDelegate)
     {
         _registrations[string.Empty] = new DelegateFactory(createInstanceDelegate);
     }
 
     [NotNull]
-    public IEnumerable<DelegateFactory> bb()
+    public IEnumerable<DelegateFactory> GetRegistrations()
     {
         return _registrations.Values;
     }
@@ -77,7 +77,7 @@ internal sealed partial class ResolverScope
     /// <summary>
     /// Looks a registration up by name; a null name means the default registration.
     /// </summary>
-    public bool bb([CanBeNull] string name, out DelegateFactory entry, out InvalidOperationException exception)
+    public bool TryGetRegistration([CanBeNull] string name, out DelegateFactory entry, out InvalidOperationException exception)
     {
         exception = null;
         if (_registrations.TryGetValue(name ?? string.Empty, out entry))

@@ -63,9 +63,9 @@ namespace CYVEREX.Framework.DependencyInjection
             Validate.ArgumentNotNull(createInstanceDelegate, string.Empty);
 
             var argumentDelegate =
-                _registryContainer.bc<TEntity>();
+                _registryContainer.GetOrAddChildScope<TEntity>();
 
-            argumentDelegate.bb(createInstanceDelegate, name, singleton);
+            argumentDelegate.Register(createInstanceDelegate, name, singleton);
         }
 
         /// <summary>
@@ -78,9 +78,9 @@ namespace CYVEREX.Framework.DependencyInjection
         {
             Validate.ArgumentNotNull(createInstanceDelegate, string.Empty);
 
-            var argumentDelegate = _registryContainer.bc<TEntity>().bc<TArgument>();
+            var argumentDelegate = _registryContainer.GetOrAddChildScope<TEntity>().GetOrAddChildScope<TArgument>();
 
-            argumentDelegate.bb(createInstanceDelegate);
+            argumentDelegate.Register(createInstanceDelegate);
         }
 
         #region Implementation of IInstanceResolver
@@ -145,7 +145,7 @@ namespace CYVEREX.Framework.DependencyInjection
         {
             // Only cached factories hold an instance the container owns, so only those are
             // collected for disposal.
-            var gameEntries = register.bb().Where(s => s is CachedFactory).Cast<CachedFactory>();
+            var gameEntries = register.GetRegistrations().Where(s => s is CachedFactory).Cast<CachedFactory>();
 
             foreach (var gameEntry in gameEntries)
             {
@@ -159,7 +159,7 @@ namespace CYVEREX.Framework.DependencyInjection
             }
 
             // Walks nested scopes, so argument-level registrations are included too.
-            foreach (var entry in register.bc())
+            foreach (var entry in register.GetChildScopes())
             {
                 AddGameDispose(entry, disposables);
             }
@@ -208,7 +208,7 @@ namespace CYVEREX.Framework.DependencyInjection
 
             DelegateFactory entry;
 
-            if (!entryContainer.bb(name, out entry, out exception))
+            if (!entryContainer.TryGetRegistration(name, out entry, out exception))
             {
                 return false;
             }
@@ -236,7 +236,7 @@ namespace CYVEREX.Framework.DependencyInjection
                 return false;
             }
 
-            var entries = entryContainer.bb();
+            var entries = entryContainer.GetRegistrations();
 
             // Every registration for the type is created eagerly, one per entry.
             returnValue = entries.Select(s => s.Create<TEntity, TArgument>(this, argument)).ToList();
@@ -250,7 +250,7 @@ namespace CYVEREX.Framework.DependencyInjection
             out InvalidOperationException exception)
             where TArgument : class
         {
-            var identDelegate = _registryContainer.bb<TEntity>(out entryContainer, out exception);
+            var identDelegate = _registryContainer.TryGetChildScope<TEntity>(out entryContainer, out exception);
 
             if (!identDelegate)
             {
@@ -259,7 +259,7 @@ namespace CYVEREX.Framework.DependencyInjection
 
             // With a non-null argument, the lookup moves down into the scope keyed by the
             // argument's type; a null argument stays at the entity level.
-            if ((argument != null) && !entryContainer.bb<TArgument>(out entryContainer, out exception))
+            if ((argument != null) && !entryContainer.TryGetChildScope<TArgument>(out entryContainer, out exception))
             {
                 return false;
             }
