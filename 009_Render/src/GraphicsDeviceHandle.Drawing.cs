@@ -24,7 +24,7 @@ internal sealed partial class GraphicsDeviceHandle
     /// <summary>
     /// Creates the sprite batch; the graphics device must exist by now.
     /// </summary>
-    internal void aa()
+    internal void CreateSpriteBatch()
     {
         _spriteBatch = new SpriteBatch(_graphicsDeviceService.GraphicsDevice);
     }
@@ -32,7 +32,7 @@ internal sealed partial class GraphicsDeviceHandle
     /// <summary>
     /// Queues a sprite on the layer of the current viewport that its layer id names.
     /// </summary>
-    internal void aa([NotNull] Sprite sprite)
+    internal void QueueSprite([NotNull] Sprite sprite)
     {
         SpriteLayer layer = sprite.LayerId == null ? null : _previousViewport.SpriteLayers.GetById(sprite.LayerId);
 

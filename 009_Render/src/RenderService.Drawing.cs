@@ -19,7 +19,7 @@ internal sealed partial class RenderService
     /// themselves on the device handle, and the handle then draws the queue. The back buffer is
     /// bound again at the end, so the frame can be presented.
     /// </summary>
-    internal void ba([NotNull] GameTime gameTime)
+    internal void DrawFrame([NotNull] GameTime gameTime)
     {
         GraphicsDevice device = _graphicsDeviceManager.GraphicsDevice;
 

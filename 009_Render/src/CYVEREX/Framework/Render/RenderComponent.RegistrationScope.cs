@@ -13,7 +13,7 @@ namespace CYVEREX.Framework.Render
             /// Builds a sprite sheet from data made in code; it has no file, so nothing is released
             /// when it is disposed but the textures of its states.
             /// </summary>
-            public SpriteSheet gq(IInstanceResolver resolver, SpriteSheetData data)
+            public SpriteSheet CreateSpriteSheet(IInstanceResolver resolver, SpriteSheetData data)
             {
                 return Container.Resolve<SpriteSheetFactory>().CreateSpriteSheet(data, null, Container.Resolve<IContentManager>());
             }

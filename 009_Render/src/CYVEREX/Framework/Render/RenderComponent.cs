@@ -78,7 +78,7 @@ namespace CYVEREX.Framework.Render
         {
             // The render service draws first, and base.Draw follows after the frame's passes have
             // been issued.
-            renderService.ba(gameTime);
+            renderService.DrawFrame(gameTime);
             base.Draw(gameTime);
         }
 
@@ -89,7 +89,7 @@ namespace CYVEREX.Framework.Render
         {
             // Initialize is overridden without calling the base, so only the device handle setup
             // runs here.
-            graphicsDeviceHandle.aa();
+            graphicsDeviceHandle.CreateSpriteBatch();
         }
 
         /// <summary>
@@ -145,7 +145,7 @@ namespace CYVEREX.Framework.Render
             // Every asset type is built over the view state and device handle owned by this
             // component.
             instanceContainer.RegisterType(resolver => new Model(viewState, graphicsDeviceHandle));
-            instanceContainer.RegisterType<SpriteSheet, SpriteSheetData>(scope.gq);
+            instanceContainer.RegisterType<SpriteSheet, SpriteSheetData>(scope.CreateSpriteSheet);
             instanceContainer.RegisterType<ImageSprite, SpriteSheet>((resolver, spriteSheet) => new ImageSprite(viewState, graphicsDeviceHandle, spriteSheet));
             // A bare texture is wrapped in a sprite sheet, so the texture route and the sheet
             // route both give the same sprite type.

@@ -181,7 +181,7 @@ namespace CYVEREX.Framework.Render
       protected override void RenderCommandExecuted(
          GameTime gameTime)
       {
-         this.GetOwner().aa(this);
+         this.GetOwner().QueueSprite(this);
       }
 
       private void OnPositionChanged(Vector2 sender, Vector2 args) =>
