@@ -15,12 +15,11 @@ namespace CYVEREX.Framework.Commands
     {
         /// <summary>
         /// One args instance per closed generic type is shared by every binding of that parameter
-        /// type and made again when another command of that type executes, so routing reuses and
-        /// mutates it; nested executions of the same parameter type overwrite each other's state.
+        /// type and pointed at the executing command's own args, so routing reuses and mutates them;
+        /// nested executions of the same parameter type overwrite each other's state.
         /// </summary>
         private static ExecutedEventArgs<TParameter> executedArgs;
         private static PreviewExecutedEventArgs<TParameter> previewArgs;
-        private static RoutedCommand<TParameter> argsCommand;
 
         private readonly List<CommandBinding<TParameter>> childBindings = new List<CommandBinding<TParameter>>();
         private readonly Func<bool> routeFunc;
@@ -39,12 +38,11 @@ namespace CYVEREX.Framework.Commands
             owner = gameEntity;
             owner.GetChildren().CollectionChanged += OnChildrenChanged;
 
-            // Only the first binding created for this parameter type creates the shared args; they
-            // are recreated on execution when a different command of this type runs.
+            // Only the first binding created for this parameter type creates the shared args; each
+            // execution points them at its command's own args.
             if (executedArgs == null)
             {
                 executedArgs = new ExecutedEventArgs<TParameter>(command);
-                argsCommand = command;
             }
 
             if (previewArgs == null)
@@ -171,12 +169,8 @@ namespace CYVEREX.Framework.Commands
         /// </summary>
         internal bool ExecuteWithParameter(TParameter parameter)
         {
-            if (argsCommand != command)
-            {
-                executedArgs = new ExecutedEventArgs<TParameter>(command);
-                previewArgs = new PreviewExecutedEventArgs<TParameter>(command);
-                argsCommand = command;
-            }
+            executedArgs = command.GetExecutedArgs();
+            previewArgs = command.GetPreviewArgs();
 
             executedArgs.Handled = false;
             executedArgs.SetOriginalTarget(owner);
