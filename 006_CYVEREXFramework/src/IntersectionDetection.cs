@@ -123,7 +123,8 @@ namespace CYVEREX.Framework
         {
             foreach (GameObject entity in entities)
             {
-                var isi = (IntersectingObject)entity;
+                // The wrapper made on attach is looked up, as a cast would make a new one.
+                var isi = this.implemented.Find(i => i == entity) ?? this.unimplemented.Find(i => i == entity);
                 this.RemoveFromImplementationLists(isi);
                 isi.Changed -= this.IntersectingObject_Changed;
                 isi.IsImplementedChanged -= this.IntersectingObject_ImplementedChanged;

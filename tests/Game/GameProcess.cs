@@ -48,7 +48,7 @@ namespace Tests.Start
                 start.ArgumentList.Add(arg);
             }
 
-            start.Environment["ALSOFT_DRIVERS"] = "null";
+            start.Environment["ALSOFT_DRIVERS"] = "null,";
             start.Environment["XDG_DATA_HOME"] = Directory.CreateTempSubdirectory().FullName;
             try
             {

@@ -329,7 +329,41 @@ namespace Tests.Jobs
                 Assert.True(entry.IsCurrentGamerEntry);
                 Assert.Equal((host.Data.GameData.PlayerData.CoinsCount, 1), (entry.Score, entry.LevelsComplete));
                 Assert.Contains(host.Controls, c => c.Name == "BackShadow" && c.ActualVisibility);
+
+                // A tap on the row opens its details.
+                host.Tap(host.Controls.OfType<Button>().First(b => b.Size == new Vector2(800, 30)));
+                host.Update();
+                Assert.Contains(host.Controls, c => c.Name == "btnDimming" && c.ActualVisibility);
             });
+        }
+
+        [Fact]
+        public void TheLeaderboardPagesFromItsCacheOnlyAFullPageAndShowsTheGamerWhereTheyAre()
+        {
+            using var watcher = new TestSignedInGamerWatcher(true);
+            var guide = new Guide();
+
+            // The gamer's page, asked for when the cache holds the gamer but not a full page after them, comes full from
+            // the server.
+            using (var leaderboard = new LeaderboardService(10, new TestLeaderboardDataProvider(false, false, 97, 250), watcher, guide))
+            {
+                leaderboard.GetTopRecordsPage();
+                leaderboard.GetCurrentUserStatsPage();
+                Assert.Equal(10, leaderboard.CurrentPageEntries.Count);
+                Assert.True(leaderboard.IsCurrentUserVisible);
+            }
+
+            // Paging down past the cache carries its rest before the server's entries: the gamer is shown as visible on
+            // the page that holds them, and only there.
+            using (var leaderboard = new LeaderboardService(30, new TestLeaderboardDataProvider(false, false, 125, 250), watcher, guide))
+            {
+                leaderboard.GetTopRecordsPage();
+                for (var page = 0; page < 4; page++)
+                {
+                    leaderboard.PageDown();
+                    Assert.Equal(leaderboard.CurrentPageEntries.Any(e => e.IsCurrentGamerEntry), leaderboard.IsCurrentUserVisible);
+                }
+            }
         }
 
         [Fact]

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using CYVEREX.Framework.Render;
 using CYVEREX.Framework.Input.Gestures;
 using CYVEREX.Framework.UI;
 using CYVEREX.Framework.UI.Controls;
@@ -46,6 +48,18 @@ namespace Tests.UI
                 scene.Touch(TouchLocationState.Released, 160, 60);
                 Assert.Equal(1, clicks);
                 Assert.Equal("Normal", button.SkinSprite.CurrentStateName);
+            });
+        }
+
+        [Fact]
+        public void ProgressBarDrawsItsBaseUnderItsGauge()
+        {
+            RenderHost.Run(host =>
+            {
+                using var scene = new UiScene(host);
+                var bar = new ProgressBarTemplate { Skin = new SpriteSheetSkin("sheet") }.Build<ProgressBar>(host.Container);
+                scene.Root.Children.Add(bar);
+                Assert.Equal(new[] { "Gauge", "Normal" }, bar.Functionalities.OfType<ImageSprite>().Select(s => s.CurrentStateName));
             });
         }
 

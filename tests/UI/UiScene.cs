@@ -53,12 +53,14 @@ namespace Tests.UI
             slot.AddInputConfiguration(PlayerIndex.One, configuration);
             slot.AddInputListener(PlayerIndex.One, Root);
 
-            // A sprite sheet of 8x8 cells: "Normal" and "Down" one cell each, "Button" two cells wide.
+            // A sprite sheet of 8x8 cells: "Normal", "Down" and a progress bar's "Gauge" one cell each, "Button" two cells
+            // wide.
             host.MakeTexture("cells", 16, new Color[16 * 8]);
             var sheet = new SpriteSheetData { DefaultStateName = "Normal" };
             sheet.States.Add(State("Normal", new Rectangle(0, 0, 8, 8)));
             sheet.States.Add(State("Down", new Rectangle(8, 0, 8, 8)));
             sheet.States.Add(State("Button", new Rectangle(0, 0, 16, 8)));
+            sheet.States.Add(State("Gauge", new Rectangle(8, 0, 8, 8)));
             host.Textures["sheet"] = sheet;
 
             // A font whose glyphs 'a' to 'c' are 6 wide, with lines 12 high.

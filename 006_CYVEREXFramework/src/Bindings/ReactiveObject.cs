@@ -50,8 +50,8 @@ namespace CYVEREX.Framework.Bindings
             if (getValue != null)
             {
                 // The handler is subscribed before the first read, so a change raised during
-                // construction is not missed. The target holds a reference to this instance for as
-                // long as the subscription lasts.
+                // construction is not missed. The target holds a reference to this instance until
+                // it is disposed.
                 target.PropertyChanged += this.GettingValueOnPropertyChanged;
                 // Reads the initial value from the target. With a getter present, the target's
                 // value wins over the property default.
@@ -102,6 +102,23 @@ namespace CYVEREX.Framework.Bindings
             [UsedImplicitly]
             get => valueDependencyProperty.Value;
             set => valueDependencyProperty.Value = value;
+        }
+
+        #endregion
+
+        #region Protected methods
+
+        /// <summary>
+        /// Stops listening to the target, so it no longer holds or updates this instance.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && getValue != null)
+            {
+                target.PropertyChanged -= this.GettingValueOnPropertyChanged;
+            }
+
+            base.Dispose(disposing);
         }
 
         #endregion

@@ -138,6 +138,8 @@ namespace CYVEREX.Framework.Collections
         /// </summary>
         public void Add([NotNull] KeyValuePair<TKey, TValue> item)
         {
+            if (isReadOnly)
+                throw new System.NotSupportedException();
             if (!dictionary.ContainsKey(item.Key))
                 dictionary.Add(item.Key, new List<TValue>());
             dictionary[item.Key].Add(item.Value);
@@ -145,6 +147,8 @@ namespace CYVEREX.Framework.Collections
 
         public void Clear()
         {
+            if (isReadOnly)
+                throw new System.NotSupportedException();
             dictionary.Clear();
         }
 
@@ -170,6 +174,8 @@ namespace CYVEREX.Framework.Collections
 
         public bool Remove([NotNull] KeyValuePair<TKey, TValue> item)
         {
+            if (isReadOnly)
+                throw new System.NotSupportedException();
             // Removes only the first matching value under the key.
             if (dictionary.ContainsKey(item.Key) && dictionary[item.Key].Remove(item.Value))
             {

@@ -43,9 +43,8 @@ namespace CYVEREX.Framework.Collections
     public TItem this[int index]
     {
       get { return items[index]; }
-      // This setter writes through to the wrapped collection, so this view is not write-protected
-      // through the indexer.
-      set { items[index] = value; }
+      // The view is read-only: assigning through the indexer is refused.
+      set { throw new NotSupportedException(); }
     }
     #endregion
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Microsoft.Xna.Framework;
 using CYVEREX.Framework.Bindings;
 using CYVEREX.Framework.DependencyInjection;
@@ -46,11 +45,8 @@ namespace CYVEREX.Framework.UI.Templates
 
             disposables.Add(clipRegionUpdater);
 
-            // The base skin is only built when the gauge sprite has a "Hover" state.
-            if (gauge.States.Any(state => state.Name == "Hover"))
-            {
-                this.Skin.BuildSkin(gameObject, instanceResolver, disposables);
-            }
+            // The base skin is built under the gauge.
+            this.Skin.BuildSkin(gameObject, instanceResolver, disposables);
 
             return disposables;
         }

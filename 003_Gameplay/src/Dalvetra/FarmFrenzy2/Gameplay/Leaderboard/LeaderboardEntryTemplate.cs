@@ -89,7 +89,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.Leaderboard
 
             clickableCanvas.Click += (s, e) =>
                                      {
-                                         dialog.Close();
+                                         dialog.ShowModal(null, null);
                                          dialog.DialogResult = true;
                                      };
 

@@ -297,7 +297,7 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.XBoxLiveServices {
       // Returns true when the cache cannot be extended downwards or when a full page fits after
       // the gamer's index; only in the remaining case is the server asked.
       bool fitInRest = index + entriesPerPage <= entries.Count;
-      return !(fitInRest && leaderboardDataProvider.CanPageDown);
+      return fitInRest || !leaderboardDataProvider.CanPageDown;
     }
 
     private bool IsAlreadyShowStartPage() {
@@ -440,8 +440,8 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.XBoxLiveServices {
 
       entries.Clear();
       entries.AddRange(leaderboardEntries);
-      // The gamer index is always taken from the server entries alone, before any carried page is
-      // merged in.
+      // The gamer index is taken from the server entries here, and again below once a carried page
+      // is merged in.
       var currentgamerentry = entries.Where(e => e.IsCurrentGamerEntry).FirstOrDefault();
       if (currentgamerentry == null) {
         currentGamerIndex = null;
@@ -475,6 +475,13 @@ namespace Dalvetra.FarmFrenzy2.Gameplay.XBoxLiveServices {
         } else {
           TryGetGamerEntryIndex(out lastFirstEntryIndex);
         }
+      }
+
+      // A carried page merged in shifts the server entries when put before them, and may hold the
+      // gamer.
+      if (newEntries != null) {
+        currentgamerentry = entries.FirstOrDefault(e => e.IsCurrentGamerEntry);
+        currentGamerIndex = currentgamerentry == null ? (int?)null : entries.IndexOf(currentgamerentry);
       }
 
       // A cache smaller than one page can make the computed index negative.
